@@ -1,0 +1,21 @@
+namespace BelviRen.Social.Analytics {
+	using System;
+
+	/// <summary>
+	/// No-op implementation; every call is discarded.
+	/// </summary>
+	public class GoogleAnalyticsStub : IGoogleAnalytics
+	{
+		public void LogUI(string element) { }
+		public void LogEvent(string category, string name) { }
+		public void LogEvent(string category, string name, string label) { }
+		public void LogEvent(string category, string name, string label, int value) { }
+
+		public void LogTiming(TimeSpan time, string category, string variable, string label) { }
+
+		public void LogError(string message) { }
+		public void LogException(Exception ex) { }
+
+		public void SetVariable(int index, string value) { }
+	}
+}

@@ -1,0 +1,7 @@
+namespace BelviRen.Social.Analytics.Models
+{
+	class RaceStartEventModel : BaseClientEventModel
+	{
+		public string GameId;
+	}
+}

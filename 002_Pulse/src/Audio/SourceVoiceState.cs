@@ -1,0 +1,12 @@
+namespace Pulse.Audio
+{
+    /// <summary>
+    /// Playback state of a single audio voice.
+    /// </summary>
+    public enum SourceVoiceState
+    {
+        Played,
+        Paused,
+        Stopped
+    }
+}

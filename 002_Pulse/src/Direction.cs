@@ -1,0 +1,11 @@
+namespace Pulse
+{
+    /// <summary>
+    /// Axis choice used by layout or movement code.
+    /// </summary>
+    public enum Direction
+    {
+        Horizontal,
+        Vertical
+    }
+}

@@ -1,0 +1,24 @@
+using Pulse.Input;
+
+namespace Pulse.Events
+{
+	/// <summary>
+	/// Wheel event with direction and delta.
+	/// </summary>
+	public sealed class WheelEvent : AbstractTouchEvent
+    {
+        #region Public fields
+        public readonly float WheelDelta;
+        public readonly Direction Direction;
+        #endregion
+        #region Constructors
+        public WheelEvent(Touch touch, Direction direction, float wheelDelta)
+            : base(touch)
+        {
+            WheelDelta = wheelDelta;
+            Direction = direction;
+        }
+        #endregion
+    }
+
+}

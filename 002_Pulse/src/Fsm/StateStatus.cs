@@ -1,0 +1,12 @@
+namespace Pulse.Fsm
+{
+    /// <summary>
+    /// Progress of a single state through enter and exit.
+    /// </summary>
+    public enum StateStatus
+    {
+        Exited,
+        Entering,
+        Entered
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pulse.Graphics
+{
+    /// <summary>
+    /// Brightness adjustment of a drawable.
+    /// </summary>
+    public interface IBrightness
+    {
+        float BrightnessFactor { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Pulse.Graphics
+{
+    /// <summary>
+    /// Up to three extra textures, each with its own combine function.
+    /// </summary>
+    public interface IMultiTexture
+    {
+        TextureFunction SecondTextureFunction { get; set; }
+        TextureFunction ThirdTextureFunction { get; set; }
+        TextureFunction FourthTextureFunction { get; set; }
+
+        Texture2D SecondTexture { get; set; }
+        Texture2D ThirdTexture { get; set; }
+        Texture2D FourthTexture { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Pulse.Graphics
+{
+    /// <summary>
+    /// Mask placement passed to the shader.
+    /// </summary>
+    public struct MaskParameters
+    {
+        public Vector2D MaskTexCoord;
+        public Vector2D MaskTexCoordScale;
+        public Vector2D MaskPosition;
+        public Vector2D MaskOrigin;
+        public Matrix2D MaskMatrix;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Pulse.Graphics.States
+{
+    /// <summary>
+    /// Parallel is orthographic projection.
+    /// </summary>
+    public enum ProjectionMode
+    {
+        Parallel,
+        Perspective
+    }
+}

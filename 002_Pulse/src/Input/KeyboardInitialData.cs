@@ -1,0 +1,10 @@
+namespace Pulse.Input
+{
+    /// <summary>
+    /// Text shown when the keyboard opens.
+    /// </summary>
+    public struct KeyboardInitialData
+    {
+        public string Text;
+    }
+}

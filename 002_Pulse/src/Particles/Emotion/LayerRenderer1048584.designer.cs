@@ -1,0 +1,6 @@
+namespace Pulse.Particles.Emotion
+{
+	public class LayerRenderer1048584 : LayerRenderer
+	{
+	}
+}

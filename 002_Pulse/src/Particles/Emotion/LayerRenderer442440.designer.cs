@@ -1,0 +1,6 @@
+namespace Pulse.Particles.Emotion
+{
+	public class LayerRenderer442440 : LayerRenderer
+	{
+	}
+}

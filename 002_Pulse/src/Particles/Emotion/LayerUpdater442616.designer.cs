@@ -1,0 +1,6 @@
+namespace Pulse.Particles.Emotion
+{
+	public class LayerUpdater442616 : LayerUpdater
+	{
+	}
+}

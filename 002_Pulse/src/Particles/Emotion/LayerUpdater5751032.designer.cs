@@ -1,0 +1,6 @@
+namespace Pulse.Particles.Emotion
+{
+	public class LayerUpdater5751032 : LayerUpdater
+	{
+	}
+}

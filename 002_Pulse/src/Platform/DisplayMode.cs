@@ -1,0 +1,29 @@
+namespace Pulse.Platform
+{
+    /// <summary>
+    /// Screen dimensions in pixels, orientation, and stencil bit depth.
+    /// </summary>
+    public struct DisplayMode
+    {
+        public ScreenOrientation Orientation;
+        public int Width;
+        public int Height;
+        public int Stencil;
+        
+        public DisplayMode(int width, int height, ScreenOrientation orientation, int stencil)
+        {
+            Orientation = orientation;
+            Width = width;
+            Height = height;
+            Stencil = stencil;
+        }
+
+        public Size Size
+        {
+            get
+            {
+                return new Size(Width, Height);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Pulse.Resource.SceneBin
+{
+	public struct GpuStateBindingResource
+	{
+		public uint StateIndex;
+
+		public uint NodeIndex;
+	}
+}

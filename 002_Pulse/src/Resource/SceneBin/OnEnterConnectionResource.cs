@@ -1,0 +1,9 @@
+namespace Pulse.Resource.SceneBin
+{
+	public struct OnEnterConnectionResource
+	{
+		public uint StateIndex;
+
+		public uint ActionIndex;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pulse.Resource.SceneJson
+{
+	public enum ChildMode
+	{
+		Exclusive,
+		Parallel
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pulse.Resource.SceneJson
+{
+	public enum InterpolationMethod
+	{
+		Linear,
+		Cubic,
+		Bezier
+	}
+}

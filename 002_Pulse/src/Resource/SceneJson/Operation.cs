@@ -1,0 +1,9 @@
+namespace Pulse.Resource.SceneJson
+{
+	public enum Operation
+	{
+		Set,
+		Add,
+		Mult
+	}
+}

@@ -1,0 +1,12 @@
+namespace Pulse.Resource.SceneJson
+{
+	public enum TimeFunctionType
+	{
+		Linear,
+		CubicBezier,
+		QuadIn,
+		QuadOut,
+		ParametricQuadIn,
+		ParametricQuadOut
+	}
+}

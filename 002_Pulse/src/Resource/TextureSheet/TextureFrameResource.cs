@@ -1,0 +1,9 @@
+namespace Pulse.Resource.TextureSheet
+{
+	public struct TextureFrameResource
+	{
+		public string TextureName;
+
+		public Rectangle SourceFrame;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pulse.Rules
+{
+	public interface IParameterRule
+	{
+		int ParametersCount { get; }
+	}
+}

@@ -1,0 +1,11 @@
+using Pulse.Components;
+
+namespace Pulse.Scene.BinBuilders
+{
+	public struct NodeReflectInfo
+	{
+		public IPropertyHolder[] PropertyHolder;
+
+		public IMethodHolder[] MethodHolder;
+	}
+}

@@ -1,0 +1,9 @@
+using Pulse.Rules;
+
+namespace Pulse.Scene.BinBuilders
+{
+	public struct RuleBuilderResult
+	{
+		public AbstractRule[] Rules;
+	}
+}

@@ -1,0 +1,9 @@
+using Pulse.Fsm;
+
+namespace Pulse.Scene.BinBuilders
+{
+	public struct StateBuilderResult
+	{
+		public AbstractState[] States;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pulse.Scene.Builders
+{
+	public struct ParameterRuleContext
+	{
+		public object[] Params;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Pulse.Scene.Builders
+{
+	public struct SignalEventInfo
+	{
+		public object Source;
+
+		public string SignalName;
+	}
+}

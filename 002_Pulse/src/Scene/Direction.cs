@@ -1,0 +1,8 @@
+namespace Pulse.Scene
+{
+	public enum Direction
+	{
+		Horizontal,
+		Vertical
+	}
+}

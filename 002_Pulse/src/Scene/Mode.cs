@@ -1,0 +1,10 @@
+namespace Pulse.Scene
+{
+	public enum Mode
+	{
+		AlwaysBottom,
+		Normal,
+		AlwaysTop,
+		Modal
+	}
+}

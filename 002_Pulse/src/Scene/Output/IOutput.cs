@@ -1,0 +1,7 @@
+namespace Pulse.Scene.Output
+{
+	public interface IOutput<in T>
+	{
+		void SetData(T data);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pulse.Scene
+{
+	public enum ResizeMode
+	{
+		Fixed,
+		Content
+	}
+}

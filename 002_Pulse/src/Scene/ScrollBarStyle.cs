@@ -1,0 +1,10 @@
+namespace Pulse.Scene
+{
+	public enum ScrollBarStyle
+	{
+		Auto,
+		DependsContent,
+		AlwaysVisible,
+		Hidden
+	}
+}

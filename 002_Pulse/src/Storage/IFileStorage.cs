@@ -1,0 +1,15 @@
+using System;
+
+namespace Pulse.Storage
+{
+	public interface IFileStorage : IStorage, IDisposable
+	{
+		string RootDirectory
+		{
+			get;
+			set;
+		}
+
+		IFileStorage CreateSubStorage(string directory);
+	}
+}

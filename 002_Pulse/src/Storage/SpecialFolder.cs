@@ -1,0 +1,8 @@
+namespace Pulse.Storage
+{
+	public enum SpecialFolder
+	{
+		Asset,
+		Fonts
+	}
+}

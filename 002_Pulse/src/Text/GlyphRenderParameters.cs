@@ -1,0 +1,9 @@
+namespace Pulse.Text
+{
+	public struct GlyphRenderParameters
+	{
+		public Glyph Glyph;
+
+		public int Advance;
+	}
+}

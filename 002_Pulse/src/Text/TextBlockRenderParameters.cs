@@ -1,0 +1,11 @@
+namespace Pulse.Text
+{
+	public struct TextBlockRenderParameters
+	{
+		public TextLineRenderParameters[] Lines;
+
+		public float VerticalJustify;
+
+		public Size Bounds;
+	}
+}

@@ -1,0 +1,10 @@
+namespace Pulse.TtfFont
+{
+	public enum OutlineType
+	{
+		None,
+		Normal,
+		Outside,
+		Inside
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pulse.Video
+{
+	public enum VideoFrameFormat
+	{
+		Rgb,
+		Yuv
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pulse.Zip
+{
+	public interface IZipEntryTest
+	{
+		bool CheckEntry(ZipArchiveEntry entry);
+	}
+}

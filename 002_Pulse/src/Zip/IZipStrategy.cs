@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace Pulse.Zip
+{
+	public interface IZipStrategy
+	{
+		AbstractZipReader GetZipReader(Stream input);
+
+		Stream GetDecodedStream(Stream input, CompressionMethod method);
+
+		IZipEntryTest GetEntryTest();
+	}
+}

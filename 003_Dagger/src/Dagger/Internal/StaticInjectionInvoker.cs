@@ -1,0 +1,29 @@
+using System;
+using Android.Runtime;
+
+namespace Dagger.Internal {
+	[global::Android.Runtime.Register ("dagger/internal/StaticInjection", DoNotGenerateAcw=true)]
+	partial class StaticInjectionInvoker : StaticInjection {
+		static IntPtr id_attach_Ldagger_internal_Linker_;
+		
+		static IntPtr id_inject;
+		public StaticInjectionInvoker (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer) {}
+
+		protected override Type ThresholdType {
+			get { return typeof (StaticInjectionInvoker); }
+		}
+
+
+		[Register ("inject", "()V", "GetInjectHandler")]
+		public unsafe override void Inject ()
+		{
+			if (id_inject == IntPtr.Zero)
+				id_inject = JNIEnv.GetMethodID (StaticInjection.class_ref, "inject", "()V");
+			try {
+				JNIEnv.CallVoidMethod  (Handle, id_inject);
+			} finally {
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,11 @@
+namespace BelviRen.Common.CachedTable
+{
+	/// <summary>
+	/// Sizing mode for cached table items.
+	/// </summary>
+	public enum SizeMode
+	{
+		Keep,
+		Fit
+	}
+}

@@ -1,0 +1,15 @@
+namespace BelviRen.Common
+{
+    /// <summary>
+    /// Setup values for this build; each one is a placeholder key string.
+    /// </summary>
+    public static class FbConstants
+    {
+        public const string AppsFlyerDevKey = "YOUR_APPSFLYER_DEV_KEY";
+        public const string IOSAppId = "YOUR_IOS_APP_ID";
+        public const string IOSHockeyAppId = "YOUR_IOS_HOCKEYAPP_ID";
+        public const string AndroidHockeyAppId = "YOUR_ANDROID_HOCKEYAPP_ID";
+        public const string GCMSenderId = "YOUR_GCM_SENDER_ID";
+        public const string BranchKey = "YOUR_BRANCH_KEY";
+    }
+}

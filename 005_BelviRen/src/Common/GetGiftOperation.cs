@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using BelviRen.Network.Utils;
+using BelviRen.Social.Analytics;
+using BelviRen.Social.Network.Api.Common.Dto;
+using BelviRen.Social.Network.Api.Gift.Dto;
+using BelviRen.Social.Operations;
+using BelviRen.Social.Services;
+
+namespace BelviRen.Common
+{
+    public partial class GetGiftOperation : BaseAsyncOperation, IGiftReceiver
+    {
+        private readonly IGiftService _giftService;
+        private readonly IUserInfoHolder _userInfo;
+        private readonly IUserInfoHolder _userInfoHolder;
+        private readonly IAnalyticsService _analyticsService;
+        private readonly string _exchangeId;
+
+        public GetGiftOperation(IGiftService giftService, IUserInfoHolder userInfo, 
+            IUserInfoHolder userInfoHolder, IAnalyticsService analyticsService)
+        {
+            _userInfoHolder = userInfoHolder;
+            _giftService = giftService;
+            _userInfo = userInfo;
+            _analyticsService = analyticsService;
+            _exchangeId = EventTokenGenerator.GenerateEventToken();
+        }
+
+        public event Func<List<string>, Task> RequestRecived;
+        /// <summary>
+        /// GiftReceived starts with an empty handler so it can be raised without a null check.
+        /// </summary>
+        public event Action<double?> GiftReceived = val => { };
+
+
+        protected override async Task InternalExecute(CancellationToken token)
+        {
+            if (_userInfoHolder.IsSocialMode)
+            {
+                // Only social mode fetches gifts; otherwise the operation completes without a
+                // network call or any event.
+                var giftListResponse = await _giftService.ListGifts();
+                MaybeOperations.Do(giftListResponse, ListGiftReceive);
+
+                // Asking requests are forwarded only when the list response has a value and a
+                // non-empty AskingList.
+                if (giftListResponse.HasValue && giftListResponse.Value.AskingList != null &&
+                    giftListResponse.Value.AskingList.Count > 0)
+                {
+                    // RequestRecived has no default handler, so raising it with no subscriber
+                    // throws a NullReferenceException.
+                    await RequestRecived(giftListResponse.Value.AskingList);
+                }
+            }
+        }
+    }
+}

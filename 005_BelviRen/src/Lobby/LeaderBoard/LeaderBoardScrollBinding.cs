@@ -1,0 +1,18 @@
+using BelviRen.Common.CachedTable;
+using BelviRen.Common.Assets;
+using Pulse.MVC;
+using BelviRen.Common.MVC;
+using BelviRen.Play.Assets;
+
+namespace BelviRen.Lobby.LeaderBoard
+{
+	/// <summary>
+	/// Reuses LeaderBoardItemView rows for LeaderBoardModel data; it adds no behaviour of its own.
+	/// </summary>
+	internal class LeaderBoardScrollBinding : CachedDataViewBinding<LeaderBoardModel, LeaderBoardItemView>
+	{
+		public LeaderBoardScrollBinding(IChildViewCreator<LeaderBoardItemView> childProvider) : base(childProvider)
+		{
+		}
+	}
+}

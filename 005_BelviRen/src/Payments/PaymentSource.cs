@@ -1,0 +1,21 @@
+using BelviRen.Network.ApiClients;
+using BelviRen.Network.Utils;
+
+namespace BelviRen.Payments
+{
+    /// <summary>
+    /// LivesPaymentPage shares the paymentPage description, so both sources serialize to the same
+    /// string.
+    /// </summary>
+    public enum PaymentSource
+    {
+        [Description ("paymentPage")]
+        PaymentPage,
+
+        [Description ("personalOffer")]
+        PersonalOffer,
+
+        [Description ("paymentPage")]
+        LivesPaymentPage
+    }
+}

@@ -1,0 +1,16 @@
+using System.Threading.Tasks;
+using BelviRen.Utils;
+
+namespace BelviRen.Social.Services
+{
+    /// <summary>
+    /// Sharing does nothing and completes at once.
+    /// </summary>
+    public class SharingSeviceStub : ISharingSevice
+    {
+        public Task ShareUrl(string url)
+        {
+            return Task.FromResult(NullType.Value);
+        }
+    }
+}
