@@ -1,0 +1,91 @@
+// Stands in for android.content.pm of Xamarin's Mono.Android: the package manager of a device on
+// which this program is the one installed package, and the enums of the manifest attributes.
+using System;
+using System.IO;
+using System.Reflection;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Content.PM
+{
+	[Flags]
+	public enum PackageInfoFlags
+	{
+		MetaData = 0x80,
+		Configurations = 0x4000
+	}
+
+	public enum LaunchMode
+	{
+		Multiple = 0,
+		SingleTop = 1,
+		SingleTask = 2,
+		SingleInstance = 3
+	}
+
+	[Flags]
+	public enum ConfigChanges
+	{
+		Orientation = 0x80,
+		ScreenSize = 0x400
+	}
+
+	public enum ScreenOrientation
+	{
+		Unspecified = -1,
+		Landscape = 0,
+		Portrait = 1
+	}
+
+	[Register("android/content/pm/ApplicationInfo")]
+	public class ApplicationInfo : Java.Lang.Object
+	{
+		public string SourceDir { get; set; }
+		public Bundle MetaData { get; set; }
+	}
+
+	[Register("android/content/pm/PackageInfo")]
+	public class PackageInfo : Java.Lang.Object
+	{
+		public string PackageName { get; set; }
+		public string VersionName { get; set; }
+		public ApplicationInfo ApplicationInfo { get; set; }
+	}
+
+	[Register("android/content/pm/PackageManager")]
+	public class PackageManager : Java.Lang.Object
+	{
+		internal static readonly PackageManager Instance = new PackageManager();
+
+		/// <summary>
+		/// The installed package: named after the program, at the program's version, its package
+		/// file (base.apk, as Android names it) beside the program.
+		/// </summary>
+		private PackageManager()
+		{
+			var program = Assembly.GetEntryAssembly() ?? typeof(PackageManager).Assembly;
+			var version = program.GetName().Version ?? new Version(1, 0);
+			PackageName = program.GetName().Name.ToLowerInvariant();
+			VersionName = version.ToString(3);
+			SourceDir = Path.Combine(AppContext.BaseDirectory, "base.apk");
+		}
+
+		internal string PackageName { get; private set; }
+		internal string VersionName { get; private set; }
+		internal string SourceDir { get; private set; }
+
+		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+		{
+			return new PackageInfo
+			{
+				PackageName = packageName,
+				VersionName = VersionName,
+				ApplicationInfo = new ApplicationInfo
+				{
+					SourceDir = SourceDir,
+					MetaData = (flags & PackageInfoFlags.MetaData) != 0 ? new Bundle() : null
+				}
+			};
+		}
+	}
+}

@@ -1,0 +1,204 @@
+// Stands in for android.view's View, ViewGroup, SurfaceView and the surface holder of Xamarin's
+// Mono.Android. A view keeps its parent, focus flags, measured size and system UI flags; a surface
+// view's holder keeps its callbacks, its fixed size and its one surface.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Runtime;
+using Android.Views.InputMethods;
+
+namespace Android.Views
+{
+	[Register("android/view/ViewParent")]
+	public interface IViewParent : IJavaObject
+	{
+	}
+
+	[Register("android/view/View")]
+	public class View : Java.Lang.Object
+	{
+		public View(Context context)
+		{
+			Context = context;
+		}
+
+		public Context Context { get; private set; }
+		public IViewParent Parent { get; internal set; }
+		public bool Focusable { get; set; }
+		public bool FocusableInTouchMode { get; set; }
+		public StatusBarVisibility SystemUiVisibility { get; set; }
+		public int MeasuredWidth { get; private set; }
+		public int MeasuredHeight { get; private set; }
+
+		/// <summary>
+		/// The token of the window the view is attached to; null while it is attached to none.
+		/// </summary>
+		public Android.OS.IBinder WindowToken
+		{
+			get
+			{
+				IViewParent parent = Parent;
+				while (parent is View && !(parent is Window.DecorViewGroup))
+				{
+					parent = ((View)parent).Parent;
+				}
+				var decor = parent as Window.DecorViewGroup;
+				return decor == null ? null : decor.Token;
+			}
+		}
+
+		/// <summary>
+		/// Measures the view for the parent's specs; by default it takes no size.
+		/// </summary>
+		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
+		{
+			OnMeasure(widthMeasureSpec, heightMeasureSpec);
+		}
+
+		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+		{
+			SetMeasuredDimension(0, 0);
+		}
+
+		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+		{
+			MeasuredWidth = measuredWidth;
+			MeasuredHeight = measuredHeight;
+		}
+
+		protected virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
+		{
+		}
+
+		/// <summary>
+		/// A plain view takes no text input.
+		/// </summary>
+		public virtual IInputConnection OnCreateInputConnection(EditorInfo outAttrs)
+		{
+			return null;
+		}
+
+		public virtual bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
+		{
+			return false;
+		}
+	}
+
+	[Register("android/view/ViewGroup")]
+	public class ViewGroup : View, IViewParent
+	{
+		private readonly List<View> _children = new List<View>();
+
+		public ViewGroup(Context context)
+			: base(context)
+		{
+		}
+
+		public int ChildCount
+		{
+			get { return _children.Count; }
+		}
+
+		public void AddView(View child)
+		{
+			if (child.Parent != null)
+			{
+				throw new InvalidOperationException("The specified child already has a parent.");
+			}
+			_children.Add(child);
+			child.Parent = this;
+		}
+
+		public void RemoveView(View view)
+		{
+			if (_children.Remove(view))
+			{
+				view.Parent = null;
+			}
+		}
+
+		public void RemoveAllViews()
+		{
+			foreach (var child in _children)
+			{
+				child.Parent = null;
+			}
+			_children.Clear();
+		}
+	}
+
+	[Register("android/view/Surface")]
+	public class Surface : Java.Lang.Object
+	{
+		/// <summary>
+		/// True while the window system holds a buffer for it.
+		/// </summary>
+		public bool IsValid { get; internal set; }
+	}
+
+	[Register("android/view/SurfaceHolder$Callback")]
+	public interface ISurfaceHolderCallback : IJavaObject
+	{
+		void SurfaceCreated(ISurfaceHolder holder);
+		void SurfaceChanged(ISurfaceHolder holder, Android.Graphics.Format format, int width, int height);
+		void SurfaceDestroyed(ISurfaceHolder holder);
+	}
+
+	[Register("android/view/SurfaceHolder")]
+	public interface ISurfaceHolder : IJavaObject
+	{
+		Surface Surface { get; }
+		void AddCallback(ISurfaceHolderCallback callback);
+		void RemoveCallback(ISurfaceHolderCallback callback);
+		void SetFixedSize(int width, int height);
+	}
+
+	[Register("android/view/SurfaceView")]
+	public class SurfaceView : View
+	{
+		private readonly SurfaceHolder _holder = new SurfaceHolder();
+
+		public SurfaceView(Context context)
+			: base(context)
+		{
+		}
+
+		public ISurfaceHolder Holder
+		{
+			get { return _holder; }
+		}
+
+		private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
+		{
+			private readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();
+			private readonly Surface _surface = new Surface();
+
+			public Surface Surface
+			{
+				get { return _surface; }
+			}
+
+			public int FixedWidth { get; private set; }
+			public int FixedHeight { get; private set; }
+
+			public void AddCallback(ISurfaceHolderCallback callback)
+			{
+				if (!_callbacks.Contains(callback))
+				{
+					_callbacks.Add(callback);
+				}
+			}
+
+			public void RemoveCallback(ISurfaceHolderCallback callback)
+			{
+				_callbacks.Remove(callback);
+			}
+
+			public void SetFixedSize(int width, int height)
+			{
+				FixedWidth = width;
+				FixedHeight = height;
+			}
+		}
+	}
+}

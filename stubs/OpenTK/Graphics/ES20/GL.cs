@@ -1,0 +1,765 @@
+// Stands in for OpenTK.Graphics.ES20.GL of Xamarin's OpenTK. There is no GPU and no GL ES context
+// here, so nothing is drawn: the calls keep only the state that a caller reads back, as a GL ES 2.0
+// device keeps it: the names made by Gen* and Create* until deleted, the bindings, shader compile
+// and program link status, uniform and attribute locations, framebuffer completeness, the
+// GetInteger limits (8 texture units, 2048-pixel textures) and mapped buffer memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+
+namespace OpenTK.Graphics.ES20
+{
+	public static class GL
+	{
+		private const int MaxTextureImageUnits = 8;
+		private const int MaxTextureSize = 2048;
+		private const int MaxVertexAttribs = 8;
+
+		private sealed class Shader
+		{
+			public ShaderType Type;
+			public string Source;
+			public bool Compiled;
+		}
+
+		private sealed class Program
+		{
+			public readonly List<int> Shaders = new List<int>();
+			public readonly Dictionary<string, int> BoundAttributes = new Dictionary<string, int>();
+			public readonly Dictionary<string, int> Attributes = new Dictionary<string, int>();
+			public readonly Dictionary<string, int> Uniforms = new Dictionary<string, int>();
+			public bool Linked;
+			public string Log = string.Empty;
+			public string Source = string.Empty;
+		}
+
+		private static readonly object Sync = new object();
+		private static int _lastName;
+		private static ErrorCode _error;
+		private static readonly HashSet<int> Textures = new HashSet<int>();
+		private static readonly Dictionary<int, int> BufferSizes = new Dictionary<int, int>();
+		private static readonly Dictionary<int, IntPtr> MappedBuffers = new Dictionary<int, IntPtr>();
+		private static readonly Dictionary<int, int> Framebuffers = new Dictionary<int, int>();
+		private static readonly Dictionary<int, Shader> Shaders = new Dictionary<int, Shader>();
+		private static readonly Dictionary<int, Program> Programs = new Dictionary<int, Program>();
+		private static readonly int[] BoundTextures = new int[MaxTextureImageUnits];
+		private static int _activeUnit;
+		private static int _arrayBuffer;
+		private static int _elementArrayBuffer;
+		private static int _framebuffer;
+		private static int _program;
+
+		private static int NewName()
+		{
+			return ++_lastName;
+		}
+
+		private static void SetError(ErrorCode error)
+		{
+			if (_error == ErrorCode.NoError)
+			{
+				_error = error;
+			}
+		}
+
+		/// <summary>
+		/// The context is gone: every name made in it and every binding with it.
+		/// </summary>
+		internal static void LoseContext()
+		{
+			lock (Sync)
+			{
+				foreach (var memory in MappedBuffers.Values)
+				{
+					Marshal.FreeHGlobal(memory);
+				}
+				MappedBuffers.Clear();
+				Textures.Clear();
+				BufferSizes.Clear();
+				Framebuffers.Clear();
+				Shaders.Clear();
+				Programs.Clear();
+				Array.Clear(BoundTextures, 0, BoundTextures.Length);
+				_activeUnit = _arrayBuffer = _elementArrayBuffer = _framebuffer = _program = 0;
+				_error = ErrorCode.NoError;
+			}
+		}
+
+		public static ErrorCode GetError()
+		{
+			lock (Sync)
+			{
+				var error = _error;
+				_error = ErrorCode.NoError;
+				return error;
+			}
+		}
+
+		public static string GetString(StringName name)
+		{
+			switch (name)
+			{
+				case StringName.Vendor:
+					return "OpenTK stand-in";
+				case StringName.Renderer:
+					return "no GPU";
+				case StringName.Version:
+					return "OpenGL ES 2.0";
+				default:
+					return "GL_OES_mapbuffer";
+			}
+		}
+
+		public static void GetInteger(GetPName pname, out int @params)
+		{
+			lock (Sync)
+			{
+				switch (pname)
+				{
+					case GetPName.MaxTextureImageUnits:
+						@params = MaxTextureImageUnits;
+						break;
+					case GetPName.MaxTextureSize:
+						@params = MaxTextureSize;
+						break;
+					case GetPName.MaxVertexAttribs:
+						@params = MaxVertexAttribs;
+						break;
+					case GetPName.TextureBinding2D:
+						@params = BoundTextures[_activeUnit];
+						break;
+					case GetPName.ActiveTexture:
+						@params = (int)TextureUnit.Texture0 + _activeUnit;
+						break;
+					case GetPName.ArrayBufferBinding:
+						@params = _arrayBuffer;
+						break;
+					case GetPName.ElementArrayBufferBinding:
+						@params = _elementArrayBuffer;
+						break;
+					case GetPName.CurrentProgram:
+						@params = _program;
+						break;
+					case GetPName.FramebufferBinding:
+						@params = _framebuffer;
+						break;
+					default:
+						SetError(ErrorCode.InvalidEnum);
+						@params = 0;
+						break;
+				}
+			}
+		}
+
+		#region Textures
+
+		public static void GenTextures(int n, out int textures)
+		{
+			lock (Sync)
+			{
+				textures = NewName();
+				Textures.Add(textures);
+			}
+		}
+
+		/// <summary>
+		/// A deleted texture that is bound to a unit leaves that unit with none.
+		/// </summary>
+		public static void DeleteTextures(int n, ref int textures)
+		{
+			lock (Sync)
+			{
+				if (textures == 0 || !Textures.Remove(textures))
+				{
+					return;
+				}
+				for (var i = 0; i < BoundTextures.Length; i++)
+				{
+					if (BoundTextures[i] == textures)
+					{
+						BoundTextures[i] = 0;
+					}
+				}
+			}
+		}
+
+		public static void ActiveTexture(TextureUnit texture)
+		{
+			lock (Sync)
+			{
+				var unit = texture - TextureUnit.Texture0;
+				if (unit < 0 || unit >= MaxTextureImageUnits)
+				{
+					SetError(ErrorCode.InvalidEnum);
+					return;
+				}
+				_activeUnit = unit;
+			}
+		}
+
+		/// <summary>
+		/// Binds on the active unit; a name not made yet is made by its first binding.
+		/// </summary>
+		public static void BindTexture(TextureTarget target, int texture)
+		{
+			lock (Sync)
+			{
+				if (texture != 0)
+				{
+					Textures.Add(texture);
+				}
+				BoundTextures[_activeUnit] = texture;
+			}
+		}
+
+		public static void TexImage2D(TextureTarget target, int level, PixelFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels)
+		{
+			if (width < 0 || height < 0 || width > MaxTextureSize || height > MaxTextureSize || border != 0)
+			{
+				lock (Sync)
+				{
+					SetError(ErrorCode.InvalidValue);
+				}
+			}
+		}
+
+		public static void TexSubImage2D(TextureTarget target, int level, int xoffset, int yoffset, int width, int height, PixelFormat format, PixelType type, IntPtr pixels) { }
+		public static void TexParameter(TextureTarget target, TextureParameterName pname, int param) { }
+
+		#endregion
+
+		#region Buffers
+
+		public static void GenBuffers(int n, out int buffers)
+		{
+			lock (Sync)
+			{
+				buffers = NewName();
+				BufferSizes[buffers] = 0;
+			}
+		}
+
+		public static void DeleteBuffers(int n, ref int buffers)
+		{
+			lock (Sync)
+			{
+				if (buffers == 0 || !BufferSizes.Remove(buffers))
+				{
+					return;
+				}
+				Unmap(buffers);
+				if (_arrayBuffer == buffers)
+				{
+					_arrayBuffer = 0;
+				}
+				if (_elementArrayBuffer == buffers)
+				{
+					_elementArrayBuffer = 0;
+				}
+			}
+		}
+
+		public static void BindBuffer(BufferTarget target, int buffer)
+		{
+			lock (Sync)
+			{
+				if (buffer != 0 && !BufferSizes.ContainsKey(buffer))
+				{
+					BufferSizes[buffer] = 0;
+				}
+				if (target == BufferTarget.ArrayBuffer)
+				{
+					_arrayBuffer = buffer;
+				}
+				else
+				{
+					_elementArrayBuffer = buffer;
+				}
+			}
+		}
+
+		private static int Bound(BufferTarget target)
+		{
+			return target == BufferTarget.ArrayBuffer ? _arrayBuffer : _elementArrayBuffer;
+		}
+
+		/// <summary>
+		/// New storage of the given size for the bound buffer; a mapping of the old one ends.
+		/// </summary>
+		public static void BufferData(BufferTarget target, IntPtr size, IntPtr data, BufferUsage usage)
+		{
+			lock (Sync)
+			{
+				var buffer = Bound(target);
+				if (buffer == 0 || (long)size < 0)
+				{
+					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
+					return;
+				}
+				Unmap(buffer);
+				BufferSizes[buffer] = (int)size;
+			}
+		}
+
+		/// <summary>
+		/// Data past the end of the buffer's storage is an error, and nothing is written.
+		/// </summary>
+		public static void BufferSubData(BufferTarget target, IntPtr offset, IntPtr size, IntPtr data)
+		{
+			lock (Sync)
+			{
+				var buffer = Bound(target);
+				if (buffer == 0 || (long)offset < 0 || (long)size < 0 || (long)offset + (long)size > BufferSizes[buffer])
+				{
+					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
+				}
+			}
+		}
+
+		private static void Unmap(int buffer)
+		{
+			IntPtr memory;
+			if (MappedBuffers.TryGetValue(buffer, out memory))
+			{
+				Marshal.FreeHGlobal(memory);
+				MappedBuffers.Remove(buffer);
+			}
+		}
+
+		/// <summary>
+		/// The GL_OES_mapbuffer extension.
+		/// </summary>
+		public static class Oes
+		{
+			/// <summary>
+			/// Memory of the bound buffer's size to write into, until UnmapBuffer; IntPtr.Zero when
+			/// no buffer is bound or it is already mapped.
+			/// </summary>
+			public static IntPtr MapBuffer(All target, All access)
+			{
+				lock (Sync)
+				{
+					var buffer = Bound((BufferTarget)target);
+					if (buffer == 0 || MappedBuffers.ContainsKey(buffer))
+					{
+						SetError(ErrorCode.InvalidOperation);
+						return IntPtr.Zero;
+					}
+					var memory = Marshal.AllocHGlobal(Math.Max(1, BufferSizes[buffer]));
+					MappedBuffers[buffer] = memory;
+					return memory;
+				}
+			}
+
+			public static bool UnmapBuffer(All target)
+			{
+				lock (Sync)
+				{
+					var buffer = Bound((BufferTarget)target);
+					if (!MappedBuffers.ContainsKey(buffer))
+					{
+						SetError(ErrorCode.InvalidOperation);
+						return false;
+					}
+					Unmap(buffer);
+					return true;
+				}
+			}
+		}
+
+		#endregion
+
+		#region Framebuffers
+
+		public static void GenFramebuffers(int n, out int framebuffers)
+		{
+			lock (Sync)
+			{
+				framebuffers = NewName();
+				Framebuffers[framebuffers] = 0;
+			}
+		}
+
+		public static void DeleteFramebuffers(int n, ref int framebuffers)
+		{
+			lock (Sync)
+			{
+				if (framebuffers != 0 && Framebuffers.Remove(framebuffers) && _framebuffer == framebuffers)
+				{
+					_framebuffer = 0;
+				}
+			}
+		}
+
+		public static void BindFramebuffer(FramebufferTarget target, int framebuffer)
+		{
+			lock (Sync)
+			{
+				if (framebuffer != 0 && !Framebuffers.ContainsKey(framebuffer))
+				{
+					Framebuffers[framebuffer] = 0;
+				}
+				_framebuffer = framebuffer;
+			}
+		}
+
+		public static void FramebufferTexture2D(FramebufferTarget target, FramebufferSlot attachment, TextureTarget textarget, int texture, int level)
+		{
+			lock (Sync)
+			{
+				if (_framebuffer == 0)
+				{
+					SetError(ErrorCode.InvalidOperation);
+					return;
+				}
+				Framebuffers[_framebuffer] = texture;
+			}
+		}
+
+		/// <summary>
+		/// The window's framebuffer (0) is complete; another needs a live texture attached.
+		/// </summary>
+		public static FramebufferErrorCode CheckFramebufferStatus(FramebufferTarget target)
+		{
+			lock (Sync)
+			{
+				return _framebuffer == 0 || Textures.Contains(Framebuffers[_framebuffer])
+					? FramebufferErrorCode.FramebufferComplete
+					: FramebufferErrorCode.FramebufferIncompleteMissingAttachment;
+			}
+		}
+
+		#endregion
+
+		#region Shaders and programs
+
+		public static int CreateShader(ShaderType type)
+		{
+			lock (Sync)
+			{
+				var name = NewName();
+				Shaders[name] = new Shader { Type = type };
+				return name;
+			}
+		}
+
+		public static void ShaderSource(int shader, string source)
+		{
+			lock (Sync)
+			{
+				Shader s;
+				if (!Shaders.TryGetValue(shader, out s))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				s.Source = source;
+			}
+		}
+
+		/// <summary>
+		/// No GLSL compiler is here: a shader compiles when it has source text.
+		/// </summary>
+		public static void CompileShader(int shader)
+		{
+			lock (Sync)
+			{
+				Shader s;
+				if (!Shaders.TryGetValue(shader, out s))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				s.Compiled = !string.IsNullOrWhiteSpace(s.Source);
+			}
+		}
+
+		public static void GetShader(int shader, ShaderParameter pname, out int @params)
+		{
+			lock (Sync)
+			{
+				Shader s;
+				@params = 0;
+				if (!Shaders.TryGetValue(shader, out s))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				switch (pname)
+				{
+					case ShaderParameter.CompileStatus:
+						@params = s.Compiled ? 1 : 0;
+						break;
+					case ShaderParameter.ShaderType:
+						@params = (int)s.Type;
+						break;
+					case ShaderParameter.InfoLogLength:
+						@params = s.Compiled ? 0 : ShaderLog(s).Length + 1;
+						break;
+				}
+			}
+		}
+
+		private static string ShaderLog(Shader s)
+		{
+			return s.Compiled ? string.Empty : "ERROR: 0:1: '' : shader has no source";
+		}
+
+		public static string GetShaderInfoLog(int shader)
+		{
+			lock (Sync)
+			{
+				Shader s;
+				return Shaders.TryGetValue(shader, out s) ? ShaderLog(s) : string.Empty;
+			}
+		}
+
+		public static void DeleteShader(int shader)
+		{
+			lock (Sync)
+			{
+				Shaders.Remove(shader);
+			}
+		}
+
+		public static int CreateProgram()
+		{
+			lock (Sync)
+			{
+				var name = NewName();
+				Programs[name] = new Program();
+				return name;
+			}
+		}
+
+		public static void AttachShader(int program, int shader)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (!Programs.TryGetValue(program, out p) || !Shaders.ContainsKey(shader))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				if (p.Shaders.Contains(shader))
+				{
+					SetError(ErrorCode.InvalidOperation);
+					return;
+				}
+				p.Shaders.Add(shader);
+			}
+		}
+
+		public static void DetachShader(int program, int shader)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (Programs.TryGetValue(program, out p))
+				{
+					p.Shaders.Remove(shader);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Takes effect at the next link.
+		/// </summary>
+		public static void BindAttribLocation(int program, int index, string name)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (!Programs.TryGetValue(program, out p) || index < 0 || index >= MaxVertexAttribs)
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				p.BoundAttributes[name] = index;
+			}
+		}
+
+		/// <summary>
+		/// A program links when one compiled vertex shader and one compiled fragment shader are
+		/// attached; linking assigns its attribute locations and forgets its uniform locations.
+		/// </summary>
+		public static void LinkProgram(int program)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (!Programs.TryGetValue(program, out p))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				var shaders = p.Shaders.Where(Shaders.ContainsKey).Select(s => Shaders[s]).ToList();
+				var vertex = shaders.Count(s => s.Type == ShaderType.VertexShader);
+				var fragment = shaders.Count(s => s.Type == ShaderType.FragmentShader);
+				p.Linked = vertex == 1 && fragment == 1 && shaders.All(s => s.Compiled);
+				p.Log = p.Linked ? string.Empty : "error: a vertex and a fragment shader, both compiled, must be attached";
+				p.Source = string.Join("\n", shaders.Select(s => s.Source));
+				p.Attributes.Clear();
+				p.Uniforms.Clear();
+				foreach (var bound in p.BoundAttributes)
+				{
+					p.Attributes[bound.Key] = bound.Value;
+				}
+			}
+		}
+
+		public static void GetProgram(int program, ProgramParameter pname, out int @params)
+		{
+			lock (Sync)
+			{
+				Program p;
+				@params = 0;
+				if (!Programs.TryGetValue(program, out p))
+				{
+					SetError(ErrorCode.InvalidValue);
+					return;
+				}
+				switch (pname)
+				{
+					case ProgramParameter.LinkStatus:
+						@params = p.Linked ? 1 : 0;
+						break;
+					case ProgramParameter.AttachedShaders:
+						@params = p.Shaders.Count;
+						break;
+					case ProgramParameter.InfoLogLength:
+						@params = p.Log.Length == 0 ? 0 : p.Log.Length + 1;
+						break;
+				}
+			}
+		}
+
+		public static string GetProgramInfoLog(int program)
+		{
+			lock (Sync)
+			{
+				Program p;
+				return Programs.TryGetValue(program, out p) ? p.Log : string.Empty;
+			}
+		}
+
+		public static void DeleteProgram(int program)
+		{
+			lock (Sync)
+			{
+				if (Programs.Remove(program) && _program == program)
+				{
+					_program = 0;
+				}
+			}
+		}
+
+		public static void UseProgram(int program)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (program != 0 && (!Programs.TryGetValue(program, out p) || !p.Linked))
+				{
+					SetError(ErrorCode.InvalidOperation);
+					return;
+				}
+				_program = program;
+			}
+		}
+
+		private static bool Names(Program p, string name)
+		{
+			return Regex.IsMatch(p.Source, @"\b" + Regex.Escape(name) + @"\b");
+		}
+
+		/// <summary>
+		/// The location of a name that the linked program's sources use; -1 for any other.
+		/// </summary>
+		public static int GetUniformLocation(int program, string name)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (!Programs.TryGetValue(program, out p) || !p.Linked)
+				{
+					SetError(ErrorCode.InvalidOperation);
+					return -1;
+				}
+				int location;
+				if (!p.Uniforms.TryGetValue(name, out location))
+				{
+					location = Names(p, name) ? p.Uniforms.Count : -1;
+					if (location >= 0)
+					{
+						p.Uniforms[name] = location;
+					}
+				}
+				return location;
+			}
+		}
+
+		/// <summary>
+		/// The location bound before the link, or else the next free one, for a name the program's
+		/// sources use; -1 for any other.
+		/// </summary>
+		public static int GetAttribLocation(int program, string name)
+		{
+			lock (Sync)
+			{
+				Program p;
+				if (!Programs.TryGetValue(program, out p) || !p.Linked)
+				{
+					SetError(ErrorCode.InvalidOperation);
+					return -1;
+				}
+				int location;
+				if (!p.Attributes.TryGetValue(name, out location))
+				{
+					location = -1;
+					if (Names(p, name))
+					{
+						location = Enumerable.Range(0, MaxVertexAttribs).FirstOrDefault(i => !p.Attributes.ContainsValue(i), -1);
+						p.Attributes[name] = location;
+					}
+				}
+				return location;
+			}
+		}
+
+		#endregion
+
+		#region State that draws (nothing to keep)
+
+		public static void Enable(EnableCap cap) { }
+		public static void Disable(EnableCap cap) { }
+		public static void BlendEquationSeparate(BlendEquationMode modeRGB, BlendEquationMode modeAlpha) { }
+		public static void BlendFuncSeparate(BlendingFactorSrc srcRGB, BlendingFactorDest dstRGB, BlendingFactorSrc srcAlpha, BlendingFactorDest dstAlpha) { }
+		public static void ColorMask(bool red, bool green, bool blue, bool alpha) { }
+		public static void StencilFunc(StencilFunction func, int @ref, int mask) { }
+		public static void StencilMask(int mask) { }
+		public static void StencilOp(StencilOp fail, StencilOp zfail, StencilOp zpass) { }
+		public static void Scissor(int x, int y, int width, int height) { }
+		public static void Viewport(int x, int y, int width, int height) { }
+		public static void ClearColor(float red, float green, float blue, float alpha) { }
+		public static void ClearDepth(float depth) { }
+		public static void ClearStencil(int s) { }
+		public static void Clear(ClearBufferMask mask) { }
+		public static void EnableVertexAttribArray(int index) { }
+		public static void DisableVertexAttribArray(int index) { }
+		public static void VertexAttribPointer(int index, int size, VertexAttribPointerType type, bool normalized, int stride, IntPtr ptr) { }
+		public static void DrawArrays(PrimitiveType mode, int first, int count) { }
+		public static void DrawElements(PrimitiveType mode, int count, DrawElementsType type, IntPtr indices) { }
+		public static void Uniform1(int location, int x) { }
+		public static void Uniform1(int location, float x) { }
+		public static void Uniform2(int location, float x, float y) { }
+		public static void Uniform3(int location, float x, float y, float z) { }
+		public static void UniformMatrix2(int location, int count, bool transpose, float[] value) { }
+		public static void UniformMatrix3(int location, int count, bool transpose, float[] value) { }
+
+		#endregion
+	}
+}
