@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
-using Java.Interop;
 
 
 namespace Dagger.Internal {
 
 	[global::Android.Runtime.Register ("dagger/internal/Binding", DoNotGenerateAcw=true)]
-	public abstract partial class Binding : global::Java.Lang.Object, global::Dagger.Internal.IMembersInjector, global::Javax.Inject.IProvider {
+	public abstract partial class Binding : global::Java.Lang.Object, global::Dagger.IMembersInjector, global::Javax.Inject.IProvider {
 
 		/// <summary>
 		/// A C# const is copied into callers when they compile. A change here only reaches code
@@ -203,6 +202,17 @@ namespace Dagger.Internal {
 				} finally {
 				}
 			}
+			[Register ("setCycleFree", "(Z)V", "GetSetCycleFree_ZHandler")]
+			set {
+				if (id_setCycleFree_Z == IntPtr.Zero)
+					id_setCycleFree_Z = JNIEnv.GetMethodID (class_ref, "setCycleFree", "(Z)V");
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (value);
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_setCycleFree_Z, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "setCycleFree", "(Z)V"), __args);
+			}
 		}
 
 		/// <summary>
@@ -299,6 +309,17 @@ namespace Dagger.Internal {
 						return JNIEnv.CallNonvirtualBooleanMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "isVisiting", "()Z"));
 				} finally {
 				}
+			}
+			[Register ("setVisiting", "(Z)V", "GetSetVisiting_ZHandler")]
+			set {
+				if (id_setVisiting_Z == IntPtr.Zero)
+					id_setVisiting_Z = JNIEnv.GetMethodID (class_ref, "setVisiting", "(Z)V");
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (value);
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_setVisiting_Z, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "setVisiting", "(Z)V"), __args);
 			}
 		}
 
@@ -452,8 +473,8 @@ namespace Dagger.Internal {
 		{
 			if (id_getDependencies_Ljava_util_Set_Ljava_util_Set_ == IntPtr.Zero)
 				id_getDependencies_Ljava_util_Set_Ljava_util_Set_ = JNIEnv.GetMethodID (class_ref, "getDependencies", "(Ljava/util/Set;Ljava/util/Set;)V");
+			JValue* __args = stackalloc JValue [2];
 			try {
-				JValue* __args = stackalloc JValue [2];
 				// Each call makes a new local ref per set. Both are deleted in finally, so
 				// repeated calls do not fill the local reference table.
 				__args [0] = new JValue (global::Android.Runtime.JavaCollection.ToLocalJniHandle (p0)); 

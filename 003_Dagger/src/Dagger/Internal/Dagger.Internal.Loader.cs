@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Android.Runtime;
-using Java.Interop;
 
 
 namespace Dagger.Internal {
@@ -147,6 +146,44 @@ namespace Dagger.Internal {
 			return __ret;
 		}
 
+		[Register ("instantiate", "(Ljava/lang/String;Ljava/lang/ClassLoader;)Ljava/lang/Object;", "GetInstantiate_Ljava_lang_String_Ljava_lang_ClassLoader_Handler")]
+		protected virtual unsafe global::Java.Lang.Object Instantiate (string p0, global::Java.Lang.ClassLoader p1)
+		{
+			if (id_instantiate_Ljava_lang_String_Ljava_lang_ClassLoader_ == IntPtr.Zero)
+				id_instantiate_Ljava_lang_String_Ljava_lang_ClassLoader_ = JNIEnv.GetMethodID (class_ref, "instantiate", "(Ljava/lang/String;Ljava/lang/ClassLoader;)Ljava/lang/Object;");
+			IntPtr native_p0 = JNIEnv.NewString (p0);
+			try {
+				JValue* __args = stackalloc JValue [2];
+				__args [0] = new JValue (native_p0);
+				__args [1] = new JValue (p1);
+				if (GetType () == ThresholdType)
+					return global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (JNIEnv.CallObjectMethod (Handle, id_instantiate_Ljava_lang_String_Ljava_lang_ClassLoader_, __args), JniHandleOwnership.TransferLocalRef);
+				else
+					return global::Java.Lang.Object.GetObject<global::Java.Lang.Object> (JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "instantiate", "(Ljava/lang/String;Ljava/lang/ClassLoader;)Ljava/lang/Object;"), __args), JniHandleOwnership.TransferLocalRef);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p0);
+			}
+		}
+
+		[Register ("loadClass", "(Ljava/lang/ClassLoader;Ljava/lang/String;)Ljava/lang/Class;", "GetLoadClass_Ljava_lang_ClassLoader_Ljava_lang_String_Handler")]
+		protected virtual unsafe global::Java.Lang.Class LoadClass (global::Java.Lang.ClassLoader p0, string p1)
+		{
+			if (id_loadClass_Ljava_lang_ClassLoader_Ljava_lang_String_ == IntPtr.Zero)
+				id_loadClass_Ljava_lang_ClassLoader_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "loadClass", "(Ljava/lang/ClassLoader;Ljava/lang/String;)Ljava/lang/Class;");
+			IntPtr native_p1 = JNIEnv.NewString (p1);
+			try {
+				JValue* __args = stackalloc JValue [2];
+				__args [0] = new JValue (p0);
+				__args [1] = new JValue (native_p1);
+				if (GetType () == ThresholdType)
+					return global::Java.Lang.Object.GetObject<global::Java.Lang.Class> (JNIEnv.CallObjectMethod (Handle, id_loadClass_Ljava_lang_ClassLoader_Ljava_lang_String_, __args), JniHandleOwnership.TransferLocalRef);
+				else
+					return global::Java.Lang.Object.GetObject<global::Java.Lang.Class> (JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "loadClass", "(Ljava/lang/ClassLoader;Ljava/lang/String;)Ljava/lang/Class;"), __args), JniHandleOwnership.TransferLocalRef);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p1);
+			}
+		}
+
 		static Delegate GetInstantiate_Ljava_lang_String_Ljava_lang_ClassLoader_Handler ()
 		{
 			if (cb_instantiate_Ljava_lang_String_Ljava_lang_ClassLoader_ == null)
@@ -210,6 +247,46 @@ namespace Dagger.Internal {
 		/// </summary>
 		protected override Type ThresholdType {
 			get { return typeof (LoaderInvoker); }
+		}
+
+		[Register ("getAtInjectBinding", "(Ljava/lang/String;Ljava/lang/String;Ljava/lang/ClassLoader;Z)Ldagger/internal/Binding;", "GetGetAtInjectBinding_Ljava_lang_String_Ljava_lang_String_Ljava_lang_ClassLoader_ZHandler")]
+		public override unsafe Dagger.Internal.Binding GetAtInjectBinding (string p0, string p1, Java.Lang.ClassLoader p2, bool p3)
+		{
+			if (id_getAtInjectBinding_Ljava_lang_String_Ljava_lang_String_Ljava_lang_ClassLoader_Z == IntPtr.Zero)
+				id_getAtInjectBinding_Ljava_lang_String_Ljava_lang_String_Ljava_lang_ClassLoader_Z = JNIEnv.GetMethodID (class_ref, "getAtInjectBinding", "(Ljava/lang/String;Ljava/lang/String;Ljava/lang/ClassLoader;Z)Ldagger/internal/Binding;");
+			IntPtr native_p0 = JNIEnv.NewString (p0);
+			IntPtr native_p1 = JNIEnv.NewString (p1);
+			try {
+				JValue* __args = stackalloc JValue [4];
+				__args [0] = new JValue (native_p0);
+				__args [1] = new JValue (native_p1);
+				__args [2] = new JValue (p2);
+				__args [3] = new JValue (p3);
+				return global::Java.Lang.Object.GetObject<Dagger.Internal.Binding> (JNIEnv.CallObjectMethod (Handle, id_getAtInjectBinding_Ljava_lang_String_Ljava_lang_String_Ljava_lang_ClassLoader_Z, __args), JniHandleOwnership.TransferLocalRef);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p0);
+				JNIEnv.DeleteLocalRef (native_p1);
+			}
+		}
+
+		[Register ("getModuleAdapter", "(Ljava/lang/Class;)Ldagger/internal/ModuleAdapter;", "GetGetModuleAdapter_Ljava_lang_Class_Handler")]
+		public override unsafe Dagger.Internal.ModuleAdapter GetModuleAdapter (Java.Lang.Class p0)
+		{
+			if (id_getModuleAdapter_Ljava_lang_Class_ == IntPtr.Zero)
+				id_getModuleAdapter_Ljava_lang_Class_ = JNIEnv.GetMethodID (class_ref, "getModuleAdapter", "(Ljava/lang/Class;)Ldagger/internal/ModuleAdapter;");
+			JValue* __args = stackalloc JValue [1];
+			__args [0] = new JValue (p0);
+			return global::Java.Lang.Object.GetObject<Dagger.Internal.ModuleAdapter> (JNIEnv.CallObjectMethod (Handle, id_getModuleAdapter_Ljava_lang_Class_, __args), JniHandleOwnership.TransferLocalRef);
+		}
+
+		[Register ("getStaticInjection", "(Ljava/lang/Class;)Ldagger/internal/StaticInjection;", "GetGetStaticInjection_Ljava_lang_Class_Handler")]
+		public override unsafe Dagger.Internal.StaticInjection GetStaticInjection (Java.Lang.Class p0)
+		{
+			if (id_getStaticInjection_Ljava_lang_Class_ == IntPtr.Zero)
+				id_getStaticInjection_Ljava_lang_Class_ = JNIEnv.GetMethodID (class_ref, "getStaticInjection", "(Ljava/lang/Class;)Ldagger/internal/StaticInjection;");
+			JValue* __args = stackalloc JValue [1];
+			__args [0] = new JValue (p0);
+			return global::Java.Lang.Object.GetObject<Dagger.Internal.StaticInjection> (JNIEnv.CallObjectMethod (Handle, id_getStaticInjection_Ljava_lang_Class_, __args), JniHandleOwnership.TransferLocalRef);
 		}
 	}
 }

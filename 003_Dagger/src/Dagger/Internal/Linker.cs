@@ -150,6 +150,23 @@ namespace Dagger.Internal {
 #pragma warning restore 0169
 
 			static IntPtr id_handleErrors_Ljava_util_List_;
+			[Register ("handleErrors", "(Ljava/util/List;)V", "GetHandleErrors_Ljava_util_List_Handler")]
+			public virtual unsafe void HandleErrors (global::System.Collections.Generic.IList<string> p0)
+			{
+				if (id_handleErrors_Ljava_util_List_ == IntPtr.Zero)
+					id_handleErrors_Ljava_util_List_ = JNIEnv.GetMethodID (class_ref, "handleErrors", "(Ljava/util/List;)V");
+				IntPtr native_p0 = global::Android.Runtime.JavaList<string>.ToLocalJniHandle (p0);
+				try {
+					JValue* __args = stackalloc JValue [1];
+					__args [0] = new JValue (native_p0);
+					if (GetType () == ThresholdType)
+						JNIEnv.CallVoidMethod (Handle, id_handleErrors_Ljava_util_List_, __args);
+					else
+						JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "handleErrors", "(Ljava/util/List;)V"), __args);
+				} finally {
+					JNIEnv.DeleteLocalRef (native_p0);
+				}
+			}
 
 			protected ErrorHandler1 (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
 			{
@@ -254,6 +271,16 @@ namespace Dagger.Internal {
 #pragma warning restore 0169
 
 			IntPtr id_handleErrors_Ljava_util_List_;
+			public unsafe void HandleErrors (global::System.Collections.Generic.IList<string> p0)
+			{
+				if (id_handleErrors_Ljava_util_List_ == IntPtr.Zero)
+					id_handleErrors_Ljava_util_List_ = JNIEnv.GetMethodID (class_ref, "handleErrors", "(Ljava/util/List;)V");
+				IntPtr native_p0 = global::Android.Runtime.JavaList<string>.ToLocalJniHandle (p0);
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (native_p0);
+				JNIEnv.CallVoidMethod (Handle, id_handleErrors_Ljava_util_List_, __args);
+				JNIEnv.DeleteLocalRef (native_p0);
+			}
 
 		}
 

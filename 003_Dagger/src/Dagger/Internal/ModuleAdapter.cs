@@ -213,6 +213,20 @@ namespace Dagger.Internal
 			__this.GetBindings (p0, p1);
 		}
 
+		[Register ("getBindings", "(Ldagger/internal/BindingsGroup;Ljava/lang/Object;)V", "GetGetBindings_Ldagger_internal_BindingsGroup_Ljava_lang_Object_Handler")]
+		public virtual unsafe void GetBindings (global::Dagger.Internal.BindingsGroup p0, global::Java.Lang.Object p1)
+		{
+			if (id_getBindings_Ldagger_internal_BindingsGroup_Ljava_lang_Object_ == IntPtr.Zero)
+				id_getBindings_Ldagger_internal_BindingsGroup_Ljava_lang_Object_ = JNIEnv.GetMethodID (class_ref, "getBindings", "(Ldagger/internal/BindingsGroup;Ljava/lang/Object;)V");
+			JValue* __args = stackalloc JValue [2];
+			__args [0] = new JValue (p0);
+			__args [1] = new JValue (p1);
+			if (GetType () == ThresholdType)
+				JNIEnv.CallVoidMethod  (Handle, id_getBindings_Ldagger_internal_BindingsGroup_Ljava_lang_Object_, __args);
+			else
+				JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "getBindings", "(Ldagger/internal/BindingsGroup;Ljava/lang/Object;)V"), __args);
+		}
+
 		// Metadata.xml XPath method reference: path="/api/package[@name='dagger.internal']/class[@name='ModuleAdapter']/method[@name='hashCode' and count(parameter)=0]"
 		[Register ("hashCode", "()I", "")]
 		public sealed override unsafe int GetHashCode ()

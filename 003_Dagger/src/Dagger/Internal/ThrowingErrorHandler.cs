@@ -69,5 +69,19 @@ namespace Dagger.Internal
 		}
 
 		static IntPtr id_handleErrors_Ljava_util_List_;
+		[Register ("handleErrors", "(Ljava/util/List;)V", "")]
+		public unsafe void HandleErrors (global::System.Collections.Generic.IList<string> p0)
+		{
+			if (id_handleErrors_Ljava_util_List_ == IntPtr.Zero)
+				id_handleErrors_Ljava_util_List_ = JNIEnv.GetMethodID (class_ref, "handleErrors", "(Ljava/util/List;)V");
+			IntPtr native_p0 = global::Android.Runtime.JavaList<string>.ToLocalJniHandle (p0);
+			try {
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (native_p0);
+				JNIEnv.CallVoidMethod (Handle, id_handleErrors_Ljava_util_List_, __args);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_p0);
+			}
+		}
 	}
 }

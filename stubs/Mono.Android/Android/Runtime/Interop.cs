@@ -1,5 +1,5 @@
 // Stands in for the Android.Runtime interop types of Xamarin's Mono.Android: IJavaObject,
-// JniHandleOwnership, the Register attribute, JValue and JNINativeWrapper.
+// JniHandleOwnership, the Register and Annotation attributes, JValue and JNINativeWrapper.
 using System;
 
 namespace Android.Runtime
@@ -41,17 +41,31 @@ namespace Android.Runtime
 	}
 
 	/// <summary>
-	/// One JNI argument: a primitive or the handle of an object, in one 64-bit slot.
+	/// Names the Java annotation that a managed attribute stands for.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+	public sealed class AnnotationAttribute : Attribute
+	{
+		public AnnotationAttribute(string javaName)
+		{
+			JavaName = javaName;
+		}
+
+		public string JavaName { get; private set; }
+	}
+
+	/// <summary>
+	/// One JNI argument: a primitive or the handle of an object, in one 64-bit slot (l).
 	/// </summary>
 	public struct JValue
 	{
-		private readonly long _value;
+		public readonly IntPtr l;
 
-		public JValue(bool value) { _value = value ? 1 : 0; }
-		public JValue(int value) { _value = value; }
-		public JValue(long value) { _value = value; }
-		public JValue(IntPtr value) { _value = (long)value; }
-		public JValue(IJavaObject value) { _value = value == null ? 0 : (long)value.Handle; }
+		public JValue(bool value) { l = new IntPtr(value ? 1 : 0); }
+		public JValue(int value) { l = new IntPtr(value); }
+		public JValue(long value) { l = new IntPtr(value); }
+		public JValue(IntPtr value) { l = value; }
+		public JValue(IJavaObject value) { l = value == null ? IntPtr.Zero : value.Handle; }
 	}
 
 	public static class JNINativeWrapper

@@ -82,7 +82,20 @@ namespace Java.Lang
 			}
 			var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
 				new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);
-			return ctor == null ? null : (T)ctor.Invoke(new object[] { handle, transfer });
+			if (ctor == null)
+			{
+				return null;
+			}
+			try
+			{
+				return (T)ctor.Invoke(new object[] { handle, transfer });
+			}
+			catch (TargetInvocationException e)
+			{
+				// The peer's constructor refused the handle: its own exception is the answer.
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				throw;
+			}
 		}
 
 		public void Dispose()

@@ -1,5 +1,4 @@
 using System;
-using Java.Interop;
 using Android.Runtime;
 
 namespace Com.Nineoldandroids.Util {

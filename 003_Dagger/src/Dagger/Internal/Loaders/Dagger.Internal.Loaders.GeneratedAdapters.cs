@@ -1,6 +1,5 @@
 using System;
 using Android.Runtime;
-using Java.Interop;
 
 
 namespace Dagger.Internal.Loaders {

@@ -30,6 +30,20 @@ namespace Dagger.Internal.Loaders
 			get { return typeof (ReflectiveStaticInjection); }
 		}
 
+		[Register ("attach", "(Ldagger/internal/Linker;)V", "")]
+		public override unsafe void Attach (global::Dagger.Internal.Linker p0)
+		{
+			if (id_attach_Ldagger_internal_Linker_ == IntPtr.Zero)
+				id_attach_Ldagger_internal_Linker_ = JNIEnv.GetMethodID (class_ref, "attach", "(Ldagger/internal/Linker;)V");
+			try {
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (p0);
+				JNIEnv.CallVoidMethod  (Handle, id_attach_Ldagger_internal_Linker_, __args);
+			} finally {
+				global::System.GC.KeepAlive (p0);
+			}
+		}
+
 		// Metadata.xml XPath method reference: path="/api/package[@name='dagger.internal.loaders']/class[@name='ReflectiveStaticInjection']/method[@name='inject' and count(parameter)=0]"
 		[Register ("inject", "()V", "")]
 		public override unsafe void Inject ()
