@@ -1,5 +1,6 @@
 // Stands in for java.util.Locale of Xamarin's Mono.Android: the default locale, taken from the
-// process's current culture as Android takes it from the system settings.
+// process's current culture as Android takes it from the system settings; with no culture set,
+// en_US, Android's own default.
 using System.Globalization;
 using Android.Runtime;
 
@@ -21,22 +22,22 @@ namespace Java.Util
 		}
 
 		/// <summary>
-		/// The ISO 639 language code, such as "en"; empty for the invariant culture.
+		/// The ISO 639 language code, such as "en".
 		/// </summary>
 		public string Language
 		{
-			get { return _culture.Name.Length == 0 ? string.Empty : _culture.TwoLetterISOLanguageName; }
+			get { return _culture.Name.Length == 0 ? "en" : _culture.TwoLetterISOLanguageName; }
 		}
 
 		/// <summary>
-		/// The ISO 3166 country code, such as "US"; empty when the culture names no country.
+		/// The ISO 3166 country code, such as "US"; empty when the culture names a language only.
 		/// </summary>
 		public string Country
 		{
 			get
 			{
 				var parts = _culture.Name.Split('-');
-				return parts.Length > 1 ? parts[parts.Length - 1].ToUpperInvariant() : string.Empty;
+				return _culture.Name.Length == 0 ? "US" : parts.Length > 1 ? parts[parts.Length - 1].ToUpperInvariant() : string.Empty;
 			}
 		}
 	}

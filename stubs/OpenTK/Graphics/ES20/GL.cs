@@ -65,6 +65,39 @@ namespace OpenTK.Graphics.ES20
 		}
 
 		/// <summary>
+		/// The shader of that name; null, with InvalidValue, for a name that is none.
+		/// </summary>
+		private static Shader ShaderOf(int shader)
+		{
+			Shader s;
+			if (!Shaders.TryGetValue(shader, out s))
+			{
+				SetError(ErrorCode.InvalidValue);
+			}
+			return s;
+		}
+
+		/// <summary>
+		/// The program of that name; null, with InvalidValue, for a name that is none, and with
+		/// InvalidOperation for one that must be linked and is not.
+		/// </summary>
+		private static Program ProgramOf(int program, bool linked = false)
+		{
+			Program p;
+			if (!Programs.TryGetValue(program, out p))
+			{
+				SetError(linked ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
+				return null;
+			}
+			if (linked && !p.Linked)
+			{
+				SetError(ErrorCode.InvalidOperation);
+				return null;
+			}
+			return p;
+		}
+
+		/// <summary>
 		/// The context is gone: every name made in it and every binding with it.
 		/// </summary>
 		internal static void LoseContext()
@@ -449,10 +482,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Shader s;
-				if (!Shaders.TryGetValue(shader, out s))
+				var s = ShaderOf(shader);
+				if (s == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				s.Source = source;
@@ -466,10 +498,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Shader s;
-				if (!Shaders.TryGetValue(shader, out s))
+				var s = ShaderOf(shader);
+				if (s == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				s.Compiled = !string.IsNullOrWhiteSpace(s.Source);
@@ -480,11 +511,10 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Shader s;
+				var s = ShaderOf(shader);
 				@params = 0;
-				if (!Shaders.TryGetValue(shader, out s))
+				if (s == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				switch (pname)
@@ -538,10 +568,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (!Programs.TryGetValue(program, out p) || !Shaders.ContainsKey(shader))
+				var p = ProgramOf(program);
+				if (p == null || ShaderOf(shader) == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				if (p.Shaders.Contains(shader))
@@ -572,8 +601,8 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (!Programs.TryGetValue(program, out p) || index < 0 || index >= MaxVertexAttribs)
+				var p = ProgramOf(program);
+				if (p == null || index < 0 || index >= MaxVertexAttribs)
 				{
 					SetError(ErrorCode.InvalidValue);
 					return;
@@ -590,10 +619,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (!Programs.TryGetValue(program, out p))
+				var p = ProgramOf(program);
+				if (p == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				var shaders = p.Shaders.Where(Shaders.ContainsKey).Select(s => Shaders[s]).ToList();
@@ -615,11 +643,10 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
+				var p = ProgramOf(program);
 				@params = 0;
-				if (!Programs.TryGetValue(program, out p))
+				if (p == null)
 				{
-					SetError(ErrorCode.InvalidValue);
 					return;
 				}
 				switch (pname)
@@ -661,10 +688,8 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (program != 0 && (!Programs.TryGetValue(program, out p) || !p.Linked))
+				if (program != 0 && ProgramOf(program, true) == null)
 				{
-					SetError(ErrorCode.InvalidOperation);
 					return;
 				}
 				_program = program;
@@ -683,10 +708,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (!Programs.TryGetValue(program, out p) || !p.Linked)
+				var p = ProgramOf(program, true);
+				if (p == null)
 				{
-					SetError(ErrorCode.InvalidOperation);
 					return -1;
 				}
 				int location;
@@ -710,10 +734,9 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				Program p;
-				if (!Programs.TryGetValue(program, out p) || !p.Linked)
+				var p = ProgramOf(program, true);
+				if (p == null)
 				{
-					SetError(ErrorCode.InvalidOperation);
 					return -1;
 				}
 				int location;
