@@ -8,6 +8,10 @@ namespace Pulse
     public enum PassMode
     {
         Once,
-        Repeat
+        Repeat,
+        /// <summary>
+        /// A pass forgets its items after each run, so they must be queued again every frame.
+        /// </summary>
+        CleanHistory
     }
 }
