@@ -8,6 +8,18 @@ namespace Pulse
 	public static class ContextMarshaller
 	{
 		/// <summary>
+		/// Runs the action on the environment's thread and waits for it: at once when called there,
+		/// else through its synchronization context.
+		/// </summary>
+		public static void Marshal(IThreadEnvironment environment, Action action)
+		{
+			if (Environment.CurrentManagedThreadId == environment.ManagedThreadId)
+				action();
+			else
+				environment.SynchronizationContext.Send(state => ((Action)state)(), action);
+		}
+
+		/// <summary>
 		/// Queues the action on the game thread's synchronization context and returns at once.
 		/// </summary>
 		public static void MarshalAsync(this Game game, Action action)
