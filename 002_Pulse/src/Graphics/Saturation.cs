@@ -6,6 +6,9 @@ namespace Pulse.Graphics
     public class Saturation: Effect, ISaturation
     {
         public static readonly int InterfaceMask;
+        public const float RWeight = 0.299f;
+        public const float GWeight = 0.587f;
+        public const float BWeight = 0.114f;
 
         static Saturation()
         {
