@@ -2,14 +2,8 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using Pulse;
-using Pulse.Components.Rendering.Shaders;
-using Pulse.FS;
-using Pulse.Scripting;
 using Pulse.Graphics;
 using Pulse.Graphics.Batching;
-using Pulse.Graphics.Rendering;
-using Pulse.Components.Rendering.Batching;
-using Pulse.Components.Rendering;
 using System.Diagnostics;
 
 namespace Pulse.Components

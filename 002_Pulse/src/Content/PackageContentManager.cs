@@ -101,6 +101,21 @@ namespace Pulse.Content
 			return base.ReadResource(info);
 		}
 
+		public override string GetDirectoryName(string path)
+		{
+			return Path.GetDirectoryName(path);
+		}
+
+		public override string GetFileName(string path)
+		{
+			return Path.GetFileName(path);
+		}
+
+		public override string CombinePath(string path1, string path2)
+		{
+			return Path.Combine(path1, path2);
+		}
+
 		/// <summary>
 		/// Raw streams come straight from the package; a missing name yields whatever the package
 		/// returns for it.

@@ -8,7 +8,6 @@ using Pulse.Graphics;
 using Pulse.Particles;
 using Pulse.Particles.Emotion;
 using Pulse.Components;
-using Pulse.Resources;
 
 namespace Pulse.Scene
 {

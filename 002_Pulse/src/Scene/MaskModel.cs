@@ -1,5 +1,4 @@
 using Pulse;
-using Pulse.Geometry;
 using Pulse.Graphics;
 using Pulse.Renderers;
 

@@ -1,7 +1,6 @@
 using Pulse.Renderers;
 using Pulse.Components;
 using Pulse.Graphics.Batching;
-using Pulse.Geometry;
 using Pulse.Content;
 
 namespace Pulse.Scene

@@ -3,7 +3,6 @@ using Pulse.Components;
 using Pulse.Content;
 using Pulse.Graphics;
 using Pulse.Graphics.Batching;
-using Pulse.Math;
 using Pulse.Renderers;
 
 namespace Pulse.Scene

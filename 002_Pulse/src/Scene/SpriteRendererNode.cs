@@ -1,6 +1,4 @@
 using OpenTK;
-using Pulse.Assets;
-using Pulse.Animations;
 using Pulse.Renderers;
 using Pulse.Content;
 using Pulse.Graphics;

@@ -1,5 +1,4 @@
 using OpenTK;
-using Pulse.Assets;
 using Pulse.Renderers;
 using Pulse.Input;
 using Pulse.Events;

@@ -1,5 +1,4 @@
 using Pulse;
-using Pulse.Geometry;
 
 namespace Pulse.Scene
 {

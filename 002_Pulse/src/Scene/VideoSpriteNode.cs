@@ -1,9 +1,7 @@
 using System;
 using Pulse;
-using Pulse.Algorithms;
 using Pulse.Collections;
 using Pulse.Components;
-using Pulse.Content.Assets;
 using Pulse.Graphics.Batching;
 using OpenTK;
 using OpenTK.Graphics;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Pulse.BitmapFont;
 using Pulse.Graphics;
-using Pulse.Resource.Rule;
-using Pulse.Resource.Sound;
 using Pulse.Resource.Sprite;
 using Pulse.Utils;
 

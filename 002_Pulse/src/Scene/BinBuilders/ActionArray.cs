@@ -1,12 +1,8 @@
 using Pulse.Actions;
 using Pulse.Actions.Interval;
-using Pulse.Actions.Instant;
-using Pulse.FX;
 using Pulse.Graphics;
 using Pulse.Graphics.Batching;
 using Pulse.Graphics.States;
-using Pulse.IO;
-using Pulse.Management;
 using Pulse.Renderers;
 using Pulse.Scene.BinBuilders;
 

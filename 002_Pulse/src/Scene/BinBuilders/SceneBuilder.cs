@@ -9,10 +9,9 @@ using Pulse.Graphics.States;
 using Pulse.Resource.SceneBin;
 using Pulse.Rules;
 using Pulse.Scene.Output;
-using Pulse.Scene.Renderers;
 using Pulse.Utils;
 
-using NodeInfo = Pulse.Scene.NodeReflectInfo;
+using NodeInfo = Pulse.Scene.BinBuilders.NodeReflectInfo;
 
 namespace Pulse.Scene.BinBuilders
 {

@@ -1,7 +1,6 @@
 using Pulse.Actions;
 using Pulse.Rules;
 using Pulse.Resource.SceneJson;
-using Pulse.Physics;
 
 
 namespace Pulse.Scene.Builders

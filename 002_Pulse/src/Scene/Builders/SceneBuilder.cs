@@ -7,7 +7,6 @@ using JetBrains.Annotations;
 using Pulse.Fsm;
 using Pulse.Resource.SceneJson;
 using Pulse.Scene.Output;
-using Pulse.Utility;
 
 namespace Pulse.Scene.Builders
 {

@@ -1,0 +1,39 @@
+namespace Pulse.Actions.Interval
+{
+	/// <summary>
+	/// Runs any action Iterations times in a row, beginning it again each time it is done.
+	/// </summary>
+	public class RepeatAction : AbstractAction
+	{
+		readonly AbstractAction _action;
+		readonly int _iterations;
+		int _count;
+
+		public RepeatAction(AbstractAction action, int iterations)
+		{
+			_action = action;
+			_iterations = iterations;
+		}
+
+		protected override void OnBegin()
+		{
+			_count = 0;
+			_action.Begin();
+		}
+
+		protected override bool OnStep(float delta)
+		{
+			if (!_action.Step(delta))
+				return false;
+			if (++_count >= _iterations)
+				return true;
+			_action.Begin();
+			return false;
+		}
+
+		protected override void OnEnd()
+		{
+			_action.End();
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace Pulse.Zip
+{
+	/// <summary>
+	/// The archive handling used by default: plain archives, stored and deflated entries.
+	/// </summary>
+	internal class ZipStrategy : IZipStrategy, IZipEntryTest
+	{
+		public static readonly ZipStrategy Default = new ZipStrategy();
+
+		public AbstractZipReader GetZipReader(Stream input)
+		{
+			return new ZipReader(input);
+		}
+
+		public Stream GetDecodedStream(Stream input, CompressionMethod method)
+		{
+			switch (method)
+			{
+				case CompressionMethod.Store:
+					return input;
+				case CompressionMethod.Deflate:
+					return new DeflateStream(input, CompressionMode.Decompress);
+				default:
+					throw new NotSupportedException("Zip compression method " + method);
+			}
+		}
+
+		public IZipEntryTest GetEntryTest()
+		{
+			return this;
+		}
+
+		/// <summary>
+		/// Keeps the files this strategy can decode; directories are left out.
+		/// </summary>
+		public bool CheckEntry(ZipArchiveEntry entry)
+		{
+			return !entry.IsDirectory && (entry.CompressionMethod == CompressionMethod.Store || entry.CompressionMethod == CompressionMethod.Deflate);
+		}
+	}
+}
