@@ -39,7 +39,7 @@ namespace Pulse.Scene
 			}
 		}
 
-		protected override void UpdateScrollBarParams(System.Drawing.Size scrollSliderSize, System.Drawing.Size contentSize, System.Drawing.Size viewPortSize)
+		protected override void UpdateScrollBarParams(Size scrollSliderSize, Size contentSize, Size viewPortSize)
 		{
 			bool isHorizontal = Direction == Direction.Horizontal;
 			_orientedScrollSliderSize = isHorizontal ? scrollSliderSize.Width : scrollSliderSize.Height;

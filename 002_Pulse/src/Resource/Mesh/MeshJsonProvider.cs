@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Pulse.Json;
 using Pulse.Graphics;
 using Pulse.Resource.CommonJson;
+using VertexDescription = Pulse.Resource.CommonJson.VertexDescription;
 
 namespace Pulse.Resource.Mesh
 {

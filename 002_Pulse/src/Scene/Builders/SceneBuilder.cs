@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Pulse.Actions;
 using Pulse.Actions.Interval;
+using Pulse.Components;
 using Pulse.Events;
 using JetBrains.Annotations;
 using Pulse.Fsm;

@@ -1,0 +1,46 @@
+using System;
+
+namespace Pulse.MVC
+{
+	/// <summary>
+	/// A cell of a model: its row and column. Indices are equal when model, row and column are.
+	/// </summary>
+	public struct Index : IEquatable<Index>
+	{
+		public readonly AbstractModel Model;
+		public readonly int Row;
+		public readonly int Column;
+
+		public Index(AbstractModel model, int row, int column)
+		{
+			Model = model;
+			Row = row;
+			Column = column;
+		}
+
+		public bool Equals(Index other)
+		{
+			return Model == other.Model && Row == other.Row && Column == other.Column;
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Index && Equals((Index)obj);
+		}
+
+		public override int GetHashCode()
+		{
+			return (Row * 397) ^ Column;
+		}
+
+		public static bool operator ==(Index a, Index b)
+		{
+			return a.Equals(b);
+		}
+
+		public static bool operator !=(Index a, Index b)
+		{
+			return !a.Equals(b);
+		}
+	}
+}
