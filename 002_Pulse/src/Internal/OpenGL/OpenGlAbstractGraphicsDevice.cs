@@ -3,7 +3,6 @@
 using System;
 using OpenTK.Graphics.ES20;
 using OpenTK.Graphics;
-using Pulse.Geometry;
 using Pulse.Graphics;
 using Pulse.Graphics.States;
 using Pulse.Internal.OpenGL.States;

@@ -757,6 +757,7 @@ namespace OpenTK.Graphics.ES20
 		public static void Uniform1(int location, float x) { }
 		public static void Uniform2(int location, float x, float y) { }
 		public static void Uniform3(int location, float x, float y, float z) { }
+		public static void Uniform4(int location, float x, float y, float z, float w) { }
 		public static void UniformMatrix2(int location, int count, bool transpose, float[] value) { }
 		public static void UniformMatrix3(int location, int count, bool transpose, float[] value) { }
 
