@@ -1,5 +1,3 @@
-using System;
-
 namespace Pulse.Actions.Interval
 {
 	/// <summary>
@@ -8,22 +6,18 @@ namespace Pulse.Actions.Interval
 	/// </summary>
 	public class TimedIntervalAction : AbstractIntervalAction
 	{
-		readonly AbstractIntervalAction _action;
-		readonly int _iterations;
-		int _count;
+		readonly RepeatIntervalAction _runs;
 
 		public TimedIntervalAction(AbstractIntervalAction action, int duration, int iterations)
 		{
-			_action = action;
-			_iterations = iterations;
+			_runs = new RepeatIntervalAction(action, iterations);
 			Duration = duration;
 		}
 
 		protected override void OnBegin()
 		{
 			base.OnBegin();
-			_count = 0;
-			_action.Begin();
+			_runs.Begin();
 		}
 
 		protected override bool OnStep(float delta)
@@ -31,25 +25,15 @@ namespace Pulse.Actions.Interval
 			Elapsed += delta;
 			if (Elapsed >= Duration)
 			{
-				_action.End();
+				_runs.End();
 				return true;
 			}
-			var childDelta = delta * _action.Duration * _iterations / Duration;
-			while (true)
-			{
-				var remaining = _action.Remaining;
-				if (!_action.Step(childDelta))
-					return false;
-				if (++_count >= _iterations)
-					return true;
-				childDelta = Math.Max(childDelta - remaining, 0f);
-				_action.Begin();
-			}
+			return _runs.Step(delta * _runs.Duration / Duration);
 		}
 
 		protected override void OnEnd()
 		{
-			_action.End();
+			_runs.End();
 		}
 
 		protected override void Update(float progress)
