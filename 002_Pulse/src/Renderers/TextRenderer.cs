@@ -30,28 +30,12 @@ namespace Pulse.Renderers
                 return;
             bool boxed = Size.Width > 0 && Size.Height > 0;
 
-            float scaleX = 1f, scaleY = 1f;
-            if (boxed && StretchMode != StretchMode.None)
-            {
-                scaleX = (float)Size.Width / block.Bounds.Width;
-                scaleY = (float)Size.Height / block.Bounds.Height;
-                if (StretchMode == StretchMode.Fit)
-                    scaleX = scaleY = System.Math.Min(scaleX, scaleY);
-                if (StretchDirection == StretchDirection.DownOnly)
-                {
-                    scaleX = System.Math.Min(scaleX, 1f);
-                    scaleY = System.Math.Min(scaleY, 1f);
-                }
-                else if (StretchDirection == StretchDirection.UpOnly)
-                {
-                    scaleX = System.Math.Max(scaleX, 1f);
-                    scaleY = System.Math.Max(scaleY, 1f);
-                }
-            }
+            var scale = boxed ? StretchHelper.Scale(block.Bounds.Width, block.Bounds.Height, Size, StretchMode, StretchDirection) : Vector2D.One;
+            float scaleX = scale.X, scaleY = scale.Y;
 
             float y = 0f;
             if (boxed)
-                y = Align(block.Bounds.Height * scaleY, Size.Height, VerticalAlignment == VAlignment.Center, VerticalAlignment == VAlignment.Bottom);
+                y = StretchHelper.Align(block.Bounds.Height * scaleY, Size.Height, VerticalAlignment == VAlignment.Center, VerticalAlignment == VAlignment.Bottom);
 
             for (var l = 0; l < block.Lines.Length; l++)
             {
@@ -59,7 +43,7 @@ namespace Pulse.Renderers
                 if (line.Glyphs != null && line.Glyphs.Length > 0)
                 {
                     float lineWidth = line.Bounds.Width * scaleX;
-                    float x = boxed ? Align(lineWidth, Size.Width, HorizontalAlignment == HAlignment.Center, HorizontalAlignment == HAlignment.Right) : 0f;
+                    float x = boxed ? StretchHelper.Align(lineWidth, Size.Width, HorizontalAlignment == HAlignment.Center, HorizontalAlignment == HAlignment.Right) : 0f;
                     batcher.PrepareBatch(line.Texture, line.Glyphs.Length);
                     float pen = Direction == Direction.RightToLeft ? x + lineWidth : x;
                     for (var i = 0; i < line.Glyphs.Length; i++)
@@ -81,13 +65,6 @@ namespace Pulse.Renderers
                 }
                 y += (line.LineAdvance + block.VerticalJustify) * scaleY;
             }
-        }
-
-        private static float Align(float length, int room, bool center, bool end)
-        {
-            if (center)
-                return (room - length) * 0.5f;
-            return end ? room - length : 0f;
         }
     }
 }
