@@ -37,7 +37,7 @@ namespace Pulse.Actions
       if (!_started && _action != null)
       {
         _action.Begin();
-        _eventHandler = WeakEventHandler.Make (_pulse, this,
+        _eventHandler = WeakEventHandler.Make<IFramePulse, ActionActivator, float> (_pulse, this,
           (s, t) => s.OnUpdate (t),
           (s,e) => s.FramePulsate -= e);
 

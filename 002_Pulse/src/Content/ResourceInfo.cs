@@ -30,6 +30,14 @@ namespace Pulse.Content
 			_cachingAllowed = false;
 		}
 
+		/// <summary>
+		/// The same request under another name (a wrapper's path in front of it).
+		/// </summary>
+		public virtual ResourceInfo NewInstance(string name)
+		{
+			return new ResourceInfo(Type, name);
+		}
+
 		public override string ToString()
 		{
 			return Type.Name + ":" + Name;
@@ -66,6 +74,11 @@ namespace Pulse.Content
 		public TtfResourceInfo(Type type, string name, bool premultAlpha) : base(type, name)
 		{
 			PremultAlpha = premultAlpha;
+		}
+
+		public override ResourceInfo NewInstance(string name)
+		{
+			return new TtfResourceInfo(Type, name, PremultAlpha);
 		}
 	}
 }
