@@ -45,6 +45,22 @@ namespace Pulse
 				(byte)MathHelper.LinearInterpolation(value1.A, value2.A, amount));
 		}
 
+		/// <summary>
+		/// Sum per channel, kept at 255 at most.
+		/// </summary>
+		public static Color operator +(Color value1, Color value2)
+		{
+			return new Color((byte)Math.Min(value1.R + value2.R, 255), (byte)Math.Min(value1.G + value2.G, 255),
+				(byte)Math.Min(value1.B + value2.B, 255), (byte)Math.Min(value1.A + value2.A, 255));
+		}
+
+		public static Color operator *(Color value1, Color value2)
+		{
+			Color result;
+			Multiply(ref value1, ref value2, out result);
+			return result;
+		}
+
 		public static bool operator ==(Color value1, Color value2)
 		{
 			return value1.Equals(value2);

@@ -82,6 +82,20 @@ namespace Pulse
 				MathHelper.LinearInterpolation(value1.A, value2.A, amount));
 		}
 
+		public static ColorF operator +(ColorF value1, ColorF value2)
+		{
+			ColorF result;
+			Add(ref value1, ref value2, out result);
+			return result;
+		}
+
+		public static ColorF operator *(ColorF value1, ColorF value2)
+		{
+			ColorF result;
+			Multiply(ref value1, ref value2, out result);
+			return result;
+		}
+
 		public bool Equals(ColorF other)
 		{
 			return R == other.R && G == other.G && B == other.B && A == other.A;

@@ -66,6 +66,16 @@ namespace Pulse
             _all = new List<T>();
         }
 
+        public ComponentCollection(int capacity)
+        {
+            _all = new List<T>(capacity);
+        }
+
+        public ComponentCollection(int capacity)
+        {
+            _all = new List<T>(capacity);
+        }
+
         #endregion
 
         #region Methods

@@ -20,6 +20,14 @@ namespace Pulse
 		}
 
 		/// <summary>
+		/// Runs the action on the game thread and waits for it.
+		/// </summary>
+		public static void Marshal(Game game, Action action)
+		{
+			Marshal(game.Platform.GameThreadEnvironment, action);
+		}
+
+		/// <summary>
 		/// Queues the action on the game thread's synchronization context and returns at once.
 		/// </summary>
 		public static void MarshalAsync(this Game game, Action action)

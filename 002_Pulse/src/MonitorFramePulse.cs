@@ -3,27 +3,21 @@ using System;
 namespace Pulse
 {
 	/// <summary>
-	/// Manual frame pulse that also reports the game's pause and resume, for owners (sound players)
-	/// that must stop and go on with the game. Each frame is pulsed once, however often it is queued.
+	/// Manual frame pulse that, while monitoring, also reports the game's pause and resume, for
+	/// owners (sound players) that must stop and go on with the game. Each frame is pulsed once,
+	/// however often it is queued.
 	/// </summary>
 	public class MonitorFramePulse : IManualFramePulse
 	{
+		private readonly Game _game;
 		private uint _lastFrameUid;
 		private bool _pulsed;
+		private bool _monitoring;
 
 		public MonitorFramePulse(Game game)
 		{
+			_game = game;
 			TimeScale = 1f;
-			game.Paused += () =>
-			{
-				if (PausePulsate != null)
-					PausePulsate();
-			};
-			game.Resumed += () =>
-			{
-				if (ResumePulsate != null)
-					ResumePulsate();
-			};
 		}
 
 		public event Action<float> FramePulsate;
@@ -31,6 +25,24 @@ namespace Pulse
 		public event Action ResumePulsate;
 
 		public float TimeScale { get; set; }
+
+		public void StartMonitor()
+		{
+			if (_monitoring)
+				return;
+			_monitoring = true;
+			_game.Paused += OnGamePaused;
+			_game.Resumed += OnGameResumed;
+		}
+
+		public void StopMonitor()
+		{
+			if (!_monitoring)
+				return;
+			_monitoring = false;
+			_game.Paused -= OnGamePaused;
+			_game.Resumed -= OnGameResumed;
+		}
 
 		public void Pulsate(uint frameUid, float frameTime)
 		{
@@ -40,6 +52,18 @@ namespace Pulse
 			_lastFrameUid = frameUid;
 			if (FramePulsate != null)
 				FramePulsate(frameTime * TimeScale);
+		}
+
+		private void OnGamePaused()
+		{
+			if (PausePulsate != null)
+				PausePulsate();
+		}
+
+		private void OnGameResumed()
+		{
+			if (ResumePulsate != null)
+				ResumePulsate();
 		}
 	}
 }

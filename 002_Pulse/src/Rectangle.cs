@@ -32,6 +32,24 @@ namespace Pulse
 			}
 		}
 
+		public int Left
+		{
+			get { return X; }
+		}
+
+		public int Top
+		{
+			get { return Y; }
+		}
+
+		/// <summary>
+		/// True when all four values are 0.
+		/// </summary>
+		public bool IsZero
+		{
+			get { return X == 0 && Y == 0 && Width == 0 && Height == 0; }
+		}
+
 		/// <summary>
 		/// True when the rectangle has no area.
 		/// </summary>

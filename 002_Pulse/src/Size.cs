@@ -24,6 +24,11 @@ namespace Pulse
 			return new Size(MathHelper.LinearInterpolation(value1.Width, value2.Width, amount), MathHelper.LinearInterpolation(value1.Height, value2.Height, amount));
 		}
 
+		public static Size operator +(Size value1, Size value2)
+		{
+			return new Size(value1.Width + value2.Width, value1.Height + value2.Height);
+		}
+
 		public static bool operator ==(Size value1, Size value2)
 		{
 			return value1.Width == value2.Width && value1.Height == value2.Height;

@@ -16,6 +16,19 @@ namespace Pulse.Renderers
         public StretchMode StretchMode;
         public StretchDirection StretchDirection;
 
+        /// <summary>
+        /// SourceOffset and SourceDimension as one rectangle.
+        /// </summary>
+        public Rectangle SourceFrame
+        {
+            get { return new Rectangle((int)SourceOffset.X, (int)SourceOffset.Y, SourceDimension.Width, SourceDimension.Height); }
+            set
+            {
+                SourceOffset = new Vector2D(value.X, value.Y);
+                SourceDimension = value.Size;
+            }
+        }
+
         public void Draw(Vector2D position, Vector2D origin, Matrix2D transform, Color color, IQuadBatcher batcher)
         {
             if (Texture == null)
