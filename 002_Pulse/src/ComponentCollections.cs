@@ -71,11 +71,6 @@ namespace Pulse
             _all = new List<T>(capacity);
         }
 
-        public ComponentCollection(int capacity)
-        {
-            _all = new List<T>(capacity);
-        }
-
         #endregion
 
         #region Methods

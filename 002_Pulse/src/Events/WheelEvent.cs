@@ -9,10 +9,10 @@ namespace Pulse.Events
     {
         #region Public fields
         public readonly float WheelDelta;
-        public readonly Direction Direction;
+        public readonly Input.Direction Direction;
         #endregion
         #region Constructors
-        public WheelEvent(Touch touch, Direction direction, float wheelDelta)
+        public WheelEvent(Touch touch, Input.Direction direction, float wheelDelta)
             : base(touch)
         {
             WheelDelta = wheelDelta;

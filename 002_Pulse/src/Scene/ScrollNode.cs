@@ -275,7 +275,7 @@ namespace Pulse.Scene
                         // depending on which one can scroll.
                         float deltaX = deltaY;
 
-                        if(we.Direction == Direction.Vertical)
+                        if(we.Direction == Input.Direction.Vertical)
                         {
                             // When the content fits vertically, a vertical wheel scrolls
                             // horizontally instead.
@@ -288,7 +288,7 @@ namespace Pulse.Scene
                                 deltaX = 0;
                             }
                         }
-                        else if(we.Direction == Direction.Horizontal)
+                        else if(we.Direction == Input.Direction.Horizontal)
                         {
                             if(BoundingRect.Width >= ContentView.BoundingRect.Width)
                             {
