@@ -1,0 +1,43 @@
+using Pulse;
+using Xunit;
+
+namespace BelviRen.Tests.Pulse
+{
+	public class RectangleTests
+	{
+		[Fact]
+		public void ContainsTakesTheLeftAndTopEdgesOnly()
+		{
+			var r = new Rectangle(10, 20, 30, 40);
+
+			Assert.True(r.Contains(new Point(10, 20)));
+			Assert.False(r.Contains(new Point(40, 30)));
+			Assert.False(r.Contains(new Point(20, 60)));
+		}
+
+		[Fact]
+		public void TouchingRectanglesDoNotIntersect()
+		{
+			var a = new RectangleF(0f, 0f, 10f, 10f);
+			var touching = new RectangleF(10f, 0f, 5f, 5f);
+			var overlapping = new RectangleF(9f, 9f, 5f, 5f);
+
+			Assert.False(RectangleF.Intersecting(ref a, ref touching));
+			Assert.True(RectangleF.Intersecting(ref a, ref overlapping));
+		}
+
+		[Fact]
+		public void BoundingRectangleOfARotatedNodeCoversItsCorners()
+		{
+			RectangleF world;
+			RectangleF.BoundingRectangle(new Vector2D(100f, 100f), new Vector2D(5f, 0f), new Rectangle(0, 0, 10, 20),
+				Matrix2D.CreateRotation(MathHelper.PiOver2), out world);
+
+			// A quarter turn maps (x, y) to (-y, x) around the origin (5, 0).
+			Assert.Equal(80f, world.X, 3);
+			Assert.Equal(95f, world.Y, 3);
+			Assert.Equal(20f, world.Width, 3);
+			Assert.Equal(10f, world.Height, 3);
+		}
+	}
+}
