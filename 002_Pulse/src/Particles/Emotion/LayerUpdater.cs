@@ -198,26 +198,14 @@ namespace Pulse.Particles.Emotion
 				particle.Direction *= Math.Max(0f, 1f - e.Viscosity * seconds);
 			particle.Position += particle.Direction * seconds;
 
-			if (layer.Has(ParticlesFlags.LeftEdge) && e.LeftEdgeBounce >= 0f && particle.Position.X < e.LeftEdge)
-			{
-				particle.Position.X = e.LeftEdge;
-				particle.Direction.X = -particle.Direction.X * e.LeftEdgeBounce;
-			}
-			if (layer.Has(ParticlesFlags.RightEdge) && e.RightEdgeBounce >= 0f && particle.Position.X > e.RightEdge)
-			{
-				particle.Position.X = e.RightEdge;
-				particle.Direction.X = -particle.Direction.X * e.RightEdgeBounce;
-			}
-			if (layer.Has(ParticlesFlags.TopEdge) && e.TopEdgeBounce >= 0f && particle.Position.Y < e.TopEdge)
-			{
-				particle.Position.Y = e.TopEdge;
-				particle.Direction.Y = -particle.Direction.Y * e.TopEdgeBounce;
-			}
-			if (layer.Has(ParticlesFlags.BottomEdge) && e.BottomEdgeBounce >= 0f && particle.Position.Y > e.BottomEdge)
-			{
-				particle.Position.Y = e.BottomEdge;
-				particle.Direction.Y = -particle.Direction.Y * e.BottomEdgeBounce;
-			}
+			if (layer.Has(ParticlesFlags.LeftEdge))
+				Bounce(ref particle.Position.X, ref particle.Direction.X, e.LeftEdge, e.LeftEdgeBounce, true);
+			if (layer.Has(ParticlesFlags.RightEdge))
+				Bounce(ref particle.Position.X, ref particle.Direction.X, e.RightEdge, e.RightEdgeBounce, false);
+			if (layer.Has(ParticlesFlags.TopEdge))
+				Bounce(ref particle.Position.Y, ref particle.Direction.Y, e.TopEdge, e.TopEdgeBounce, true);
+			if (layer.Has(ParticlesFlags.BottomEdge))
+				Bounce(ref particle.Position.Y, ref particle.Direction.Y, e.BottomEdge, e.BottomEdgeBounce, false);
 
 			if (layer.Has(ParticlesFlags.Color))
 			{
@@ -234,6 +222,18 @@ namespace Pulse.Particles.Emotion
 			if (layer.Has(ParticlesFlags.Frame))
 				particle.Frame += particle.FrameSpeed * seconds;
 			return true;
+		}
+
+		/// <summary>
+		/// A particle past the edge (below it for a lower edge, above it for an upper one) is put
+		/// back on it and turned round with its speed times the bounce factor.
+		/// </summary>
+		private static void Bounce(ref float position, ref float direction, float edge, float bounce, bool lower)
+		{
+			if (bounce < 0f || (lower ? position >= edge : position <= edge))
+				return;
+			position = edge;
+			direction = -direction * bounce;
 		}
 	}
 }
