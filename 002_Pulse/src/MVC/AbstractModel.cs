@@ -3,12 +3,13 @@ using System;
 namespace Pulse.MVC
 {
 	/// <summary>
-	/// Data laid out in rows and columns for a view. DataChanged tells views to rebind; the row and
-	/// column events carry the first row or column and the count.
+	/// Data laid out in rows and columns for a view. DataChanged tells views to rebind the cells
+	/// from its first to its second index for a role; the row and column events carry the first
+	/// row or column and the count.
 	/// </summary>
 	public abstract class AbstractModel
 	{
-		public event Action DataChanged;
+		public event Action<Pulse.MVC.Index, Pulse.MVC.Index, int> DataChanged;
 		public event Action<int, int> RowsInserted;
 		public event Action<int, int> RowsRemoved;
 		public event Action<int, int> ColumnsInserted;
@@ -26,6 +27,15 @@ namespace Pulse.MVC
 		}
 
 		/// <summary>
+		/// The type of the data at index, which picks the kind of view; null for no data.
+		/// </summary>
+		public virtual Type TypeRole(Pulse.MVC.Index index)
+		{
+			object data = Data(index);
+			return data != null ? data.GetType() : null;
+		}
+
+		/// <summary>
 		/// The draw order of the item at index; 0 unless a model orders its items.
 		/// </summary>
 		public virtual int OrderRole(Pulse.MVC.Index index)
@@ -39,7 +49,7 @@ namespace Pulse.MVC
 		protected void OnDataChanged(Pulse.MVC.Index topLeft, Pulse.MVC.Index bottomRight, int role = 0)
 		{
 			if (DataChanged != null)
-				DataChanged();
+				DataChanged(topLeft, bottomRight, role);
 		}
 
 		protected void OnRowsInserted(int first, int count)

@@ -18,6 +18,21 @@ namespace Pulse.MVC
 			Column = column;
 		}
 
+		/// <summary>
+		/// A cell by position only, with no model (a key for views kept by position).
+		/// </summary>
+		public Index(int row, int column) : this(null, row, column)
+		{
+		}
+
+		/// <summary>
+		/// The cell lies in its model: row and column within the model's counts.
+		/// </summary>
+		public bool IsValid
+		{
+			get { return Model != null && Row >= 0 && Column >= 0 && Row < Model.RowsCount && Column < Model.ColumnsCount; }
+		}
+
 		public bool Equals(Index other)
 		{
 			return Model == other.Model && Row == other.Row && Column == other.Column;

@@ -229,13 +229,22 @@ namespace Pulse.Scene
 		/// </summary>
 		public bool IsInPoint(Point point, Rectangle area)
 		{
+			var local = TransformWorldToLocal(new Vector2D(point.X, point.Y));
+			return local.X >= area.X && local.X < area.X + area.Width && local.Y >= area.Y && local.Y < area.Y + area.Height;
+		}
+
+		/// <summary>
+		/// A point in world (screen) coordinates in this node's own coordinates, origin included.
+		/// </summary>
+		public Vector2D TransformWorldToLocal(Vector2D point)
+		{
 			var local = new Vector2D(point.X - TransformModel.worldPosition.X, point.Y - TransformModel.worldPosition.Y);
 			Matrix2D inverse;
 			Matrix2D.Invert(ref TransformModel.worldTransform, out inverse);
 			Matrix2D.Multiply(ref inverse, ref local, out local);
 			local.X += TransformModel.origin.X;
 			local.Y += TransformModel.origin.Y;
-			return local.X >= area.X && local.X < area.X + area.Width && local.Y >= area.Y && local.Y < area.Y + area.Height;
+			return local;
 		}
 
 		public void SendEvent(Event e)

@@ -79,7 +79,7 @@ namespace Pulse.Scene
 			}
 		}
 
-		private Vector2D CalculateAlignment(System.Drawing.RectangleF coordSystem,
+		private Vector2D CalculateAlignment(RectangleF coordSystem,
 			TransformModel parentModel)
 		{
 			var x = 0.0f;

@@ -85,13 +85,13 @@ namespace Pulse.Scene
 
 			if (isHorizontal)
 			{
-				TransformModel.Position = new Pulse.Scene.Vector2D(orientedContentPosition, 0);
-				BoundingRect = new System.Drawing.Rectangle(0, 0, sliderSize, BoundingRect.Height);
+				TransformModel.Position = new Vector2D(orientedContentPosition, 0);
+				BoundingRect = new Rectangle(0, 0, sliderSize, BoundingRect.Height);
 			}
 			else
 			{
-				TransformModel.Position = new Pulse.Scene.Vector2D(0, orientedContentPosition);
-				BoundingRect = new System.Drawing.Rectangle(0, 0, BoundingRect.Width, sliderSize);
+				TransformModel.Position = new Vector2D(0, orientedContentPosition);
+				BoundingRect = new Rectangle(0, 0, BoundingRect.Width, sliderSize);
 			}
 		}
 

@@ -35,8 +35,8 @@ namespace Pulse.Scene
 
 		public abstract void Up(Vector2D position, float dx, float dy, float dt);
 
-		public abstract void SetParams(System.Drawing.Size scrollSize,
-			System.Drawing.Size contentSize);
+		public abstract void SetParams(Size scrollSize,
+			Size contentSize);
 	}
 
 	/// <summary>
@@ -167,7 +167,7 @@ namespace Pulse.Scene
 			}
 		}
 
-		public override void SetParams(System.Drawing.Size scrollSize, System.Drawing.Size contentSize)
+		public override void SetParams(Size scrollSize, Size contentSize)
 		{
 			// Negative lower limit of the scroll range, e.g. view 300 and content 1000 give -700;
 			// zero when content fits.

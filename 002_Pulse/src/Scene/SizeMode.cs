@@ -3,6 +3,7 @@ namespace Pulse.Scene
 	public enum SizeMode
 	{
 		Keep,
-		Fit
+		Fit,
+		AutoSize
 	}
 }

@@ -102,7 +102,7 @@ namespace Pulse.Scene
 		{
 			// Only automatic mode starts monitoring in Play; in other modes monitoring is started
 			// elsewhere.
-			if (_mode == ComponentLifeMode.Automatic)
+			if (_mode == ComponentLifeMode.Auto)
 			{
 				_framePulse.StartMonitor();
 			}

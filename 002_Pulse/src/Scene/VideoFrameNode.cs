@@ -65,7 +65,7 @@ namespace Pulse.Scene
 						TextureRenderer.SourceFrame = new Rectangle(0, 0, (int)_videoDescription.FrameWidth, (int)_videoDescription.FrameHeight);
 
 						// Compose effect
-						_effect = EffectRegistrator.ComposeEffect(Effect, _effectTypeMask);
+						_effect = RenderSupport.EffectRegistrator.ComposeEffect(Effect, _effectTypeMask);
 					}
 				}
 			}
@@ -73,7 +73,7 @@ namespace Pulse.Scene
 
 		private void OnEffectChanged(Effect effect)
 		{
-			_effect = EffectRegistrator.ComposeEffect(effect, _effectTypeMask);
+			_effect = RenderSupport.EffectRegistrator.ComposeEffect(effect, _effectTypeMask);
 		}
 
 		/// <summary>
