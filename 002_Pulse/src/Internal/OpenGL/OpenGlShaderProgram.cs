@@ -130,9 +130,14 @@ namespace Pulse.Internal.OpenGL
             Id = 0;
         }
 
+        /// <summary>
+        /// Programs made while the device was still starting are built already; only a program
+        /// lost with its context is built again.
+        /// </summary>
         protected override void OnContextReady()
         {
-            Initialize(_defines);
+            if (Id == 0)
+                Initialize(_defines);
         }
 
         protected override void Dispose(bool disposing)
