@@ -9,15 +9,17 @@ namespace Pulse.Internal.NativeBindings
 	/// <summary>
 	/// Maps the Android library names that the bindings import to this machine's libraries, once,
 	/// when the engine's module loads: Tremor's name to Debian's libvorbisfile, whose ov_* entry
-	/// points have the signatures that OggVorbisFile declares, and each other name to the library of
-	/// that name beside this assembly (built from stubs/native), else to the system's.
+	/// points have the signatures that OggVorbisFile declares, libwebp to Debian's, and each other
+	/// name to the library of that name beside this assembly (built from stubs/native), else to the
+	/// system's.
 	/// </summary>
 	internal static class NativeLibraries
 	{
 		private static readonly string[][] Names =
 		{
 			new[] { "libtremor.so", "libvorbisfile.so.3" },
-			new[] { "BinkAndroid", "libBinkAndroid.so" }
+			new[] { "BinkAndroid", "libBinkAndroid.so" },
+			new[] { "libwebp", "libwebp.so.7" }
 		};
 
 #pragma warning disable CA2255

@@ -1,7 +1,8 @@
 using Pulse.Internal.NativeBindings.Bink;
-using Pulse.Internal.NativeBindings.Bink.BinkNativeWrapper;
+using static Pulse.Internal.NativeBindings.Bink.BinkNativeWrapper;
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Pulse.Video.Bink
 {
@@ -25,6 +26,72 @@ namespace Pulse.Video.Bink
         /// </summary>
         public BinkVideoDecoder(Stream stream) : this(stream, 5 * 1024)
         {
+        }
+
+        /// <summary>
+        /// Opens the video through the managed IO system, reads its header and takes the two plane
+        /// sets that Bink decodes into by turns.
+        /// </summary>
+        public unsafe BinkVideoDecoder(Stream stream, int bufferSize)
+        {
+            _stream = stream;
+            _stream.AddReference();
+            _ioBinding = new BinkIoSystemNativeBinding(new BinkIoSystem(stream, bufferSize));
+            _hBink = NativeMethods.BinkOpen(_ioBinding.HandleOfThis, (uint)(NativeConstants.BINKIOPROCESSOR | NativeConstants.BINKALPHA));
+            if (_hBink == IntPtr.Zero)
+            {
+                _ioBinding.Dispose();
+                _stream.Release();
+                throw new InvalidDataException(Marshal.PtrToStringAnsi(NativeMethods.BinkGetError()));
+            }
+
+            var bink = (BINK)Marshal.PtrToStructure(_hBink, typeof(BINK));
+            _fb = (BINKFRAMEBUFFERS*)bink.FrameBuffers;
+            // The alpha plane is there only when the file has one and it was asked for.
+            var alpha = _fb->Frame1.APlane.Buffer != IntPtr.Zero;
+            _videoDesc = new VideoDescriptionYuv
+            {
+                FrameFormat = VideoFrameFormat.Yuv,
+                FrameWidth = bink.Width,
+                FrameHeight = bink.Height,
+                TotalFrames = bink.Frames,
+                FrameRate = (float)bink.FrameRate / bink.FrameRateDiv,
+                Alpha = alpha,
+                PremultAlpha = alpha,
+                FrameBufferSize = new Size((int)_fb->YABufferWidth, (int)_fb->YABufferHeight),
+                ABufferSize = new Size((int)_fb->YABufferWidth, (int)_fb->YABufferHeight),
+                UBufferSize = new Size((int)_fb->cRcBBufferWidth, (int)_fb->cRcBBufferHeight),
+                VBufferSize = new Size((int)_fb->cRcBBufferWidth, (int)_fb->cRcBBufferHeight),
+                UvTexCoordScale = Vector2D.One
+            };
+
+            _frames = new[] { new VideoFrameYuvRaw(), new VideoFrameYuvRaw() };
+            SetFrameData(ref _fb->Frame1, _frames[0]);
+            SetFrameData(ref _fb->Frame2, _frames[1]);
+        }
+
+        /// <summary>
+        /// Frames count from 0 here and from 1 in Bink. The same frame asked again is not decoded
+        /// again; any frame but the next one is reached with BinkGoto first.
+        /// </summary>
+        public unsafe VideoFrameRaw DecodeFrame(int frameNumber)
+        {
+            if (frameNumber + 1 != _currentFrameNumber)
+            {
+                if (frameNumber != _currentFrameNumber)
+                {
+                    NativeMethods.BinkGoto(_hBink, (uint)frameNumber + 1, 0);
+                }
+                NativeMethods.BinkDoFrame(_hBink);
+                // FrameNum tells which of the two plane sets holds the frame just decoded.
+                _texturesIndex = (int)_fb->FrameNum;
+                NativeMethods.BinkNextFrame(_hBink);
+                _currentFrameNumber = frameNumber + 1;
+            }
+
+            var frame = _frames[_texturesIndex];
+            frame.FrameNumber = frameNumber;
+            return frame;
         }
 
         /// <summary>

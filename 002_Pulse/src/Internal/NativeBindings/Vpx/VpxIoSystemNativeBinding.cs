@@ -1,6 +1,6 @@
 using System;
 using Pulse.Video.VpxDecoder;
-using Vpx;
+using static Pulse.Internal.NativeBindings.Vpx.Vpx;
 
 namespace Pulse.Internal.NativeBindings.Vpx
 {
