@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using Pulse.Actions;
 using Pulse.Actions.Interval;
+using Pulse.Components;
 using Pulse.Events;
 using JetBrains.Annotations;
 using Pulse.Fsm;
 using Pulse.Resource.SceneJson;
 using Pulse.Scene.Output;
-using Pulse.Utility;
 
 namespace Pulse.Scene.Builders
 {
