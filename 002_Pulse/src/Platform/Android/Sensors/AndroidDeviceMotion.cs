@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Hardware;
-using Android.Opengl;
 using Android.Views;
 
 using Pulse.Sensors;
