@@ -99,6 +99,11 @@ namespace Android.Views
 			get { return _children.Count; }
 		}
 
+		public View GetChildAt(int index)
+		{
+			return index >= 0 && index < _children.Count ? _children[index] : null;
+		}
+
 		public void AddView(View child)
 		{
 			if (child.Parent != null)
