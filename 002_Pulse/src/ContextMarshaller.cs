@@ -8,11 +8,19 @@ namespace Pulse
 	public static class ContextMarshaller
 	{
 		/// <summary>
+		/// Set while no platform runs the game thread (the platform clears it when made and sets
+		/// it when disposed): work is then dropped, not handed on.
+		/// </summary>
+		public static bool Disabled;
+
+		/// <summary>
 		/// Runs the action on the environment's thread and waits for it: at once when called there,
 		/// else through its synchronization context.
 		/// </summary>
 		public static void Marshal(IThreadEnvironment environment, Action action)
 		{
+			if (Disabled)
+				return;
 			if (Environment.CurrentManagedThreadId == environment.ManagedThreadId)
 				action();
 			else
@@ -24,6 +32,8 @@ namespace Pulse
 		/// </summary>
 		public static void MarshalAsync(this Game game, Action action)
 		{
+			if (Disabled)
+				return;
 			game.Platform.GameThreadEnvironment.SynchronizationContext.Post(state => ((Action)state)(), action);
 		}
 	}

@@ -23,19 +23,28 @@ namespace Pulse.Video
 
 	/// <summary>
 	/// Decodes frames of a video on demand into textures that are made once and then refilled. The
-	/// last frame asked for is kept, so asking again costs nothing. With no decoder there are no
-	/// frames.
+	/// last frame asked for is kept, so asking again costs nothing. New frames go by turns into
+	/// DefaultVideoBufferLevel sets of textures, so a set is refilled only after the others, while
+	/// the GPU may still draw from it. With no decoder there are no frames.
 	/// </summary>
 	public class VideoFrameSource : IDisposable
 	{
 		readonly IGraphicsDevice _device;
 		readonly IVideoDecoder _decoder;
+		readonly VideoFrame[] _frames;
+		int _next;
 		VideoFrame _frame;
+
+		/// <summary>
+		/// Texture sets per source; a platform may raise it for devices that need it.
+		/// </summary>
+		public static int DefaultVideoBufferLevel = 2;
 
 		public VideoFrameSource(IGraphicsDevice device, IVideoDecoder decoder)
 		{
 			_device = device;
 			_decoder = decoder;
+			_frames = new VideoFrame[DefaultVideoBufferLevel];
 		}
 
 		/// <summary>
@@ -53,8 +62,10 @@ namespace Pulse.Video
 			var raw = _decoder.DecodeFrame(frameNumber);
 			if (raw == null)
 				return _frame;
-			if (_frame == null)
-				_frame = description.FrameFormat == VideoFrameFormat.Yuv ? (VideoFrame)new VideoFrameYuv() : new VideoFrameRgb();
+			if (_frames[_next] == null)
+				_frames[_next] = description.FrameFormat == VideoFrameFormat.Yuv ? (VideoFrame)new VideoFrameYuv() : new VideoFrameRgb();
+			_frame = _frames[_next];
+			_next = (_next + 1) % _frames.Length;
 			_frame.FrameNumber = frameNumber;
 			_frame.FrameTexture = Fill(_frame.FrameTexture, raw.FrameBuffer, description.FrameBufferSize,
 				description.FrameFormat == VideoFrameFormat.Yuv ? SurfaceFormat.Luminance : SurfaceFormat.Rgba8888, description.PremultAlpha);
@@ -82,18 +93,20 @@ namespace Pulse.Video
 
 		public void Dispose()
 		{
-			if (_frame != null)
+			foreach (var frame in _frames)
 			{
-				DisposeTexture(_frame.FrameTexture);
-				var yuv = _frame as VideoFrameYuv;
+				if (frame == null)
+					continue;
+				DisposeTexture(frame.FrameTexture);
+				var yuv = frame as VideoFrameYuv;
 				if (yuv != null)
 				{
 					DisposeTexture(yuv.UTexture);
 					DisposeTexture(yuv.VTexture);
 					DisposeTexture(yuv.ATexture);
 				}
-				_frame = null;
 			}
+			_frame = null;
 			if (_decoder != null)
 				_decoder.Dispose();
 		}

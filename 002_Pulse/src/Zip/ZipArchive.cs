@@ -37,6 +37,14 @@ namespace Pulse.Zip
 		}
 
 		/// <summary>
+		/// The entries the archive holds, files and folders.
+		/// </summary>
+		public ICollection<ZipArchiveEntry> Entries
+		{
+			get { return _entries.Values; }
+		}
+
+		/// <summary>
 		/// The decoded content of the entry, or null when the archive holds no such file.
 		/// </summary>
 		public Stream OpenStream(string name)
