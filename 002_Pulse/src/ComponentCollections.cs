@@ -66,6 +66,11 @@ namespace Pulse
             _all = new List<T>();
         }
 
+        public ComponentCollection(int capacity)
+        {
+            _all = new List<T>(capacity);
+        }
+
         #endregion
 
         #region Methods
