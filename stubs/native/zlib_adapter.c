@@ -100,6 +100,24 @@ static int close_stream(binding_stream *s, int result)
 	return result;
 }
 
+/* One deflate or inflate step on the real stream. */
+static int run(binding_stream *s, const char *name, int flush)
+{
+	if (s->state == NULL)
+		return Z_STREAM_ERROR;
+	copy_in(s);
+	int result = ((run_fn)real(name))(s->state, flush);
+	copy_out(s);
+	return result;
+}
+
+static int end(binding_stream *s, const char *name)
+{
+	if (s->state == NULL)
+		return Z_STREAM_ERROR;
+	return close_stream(s, ((end_fn)real(name))(s->state));
+}
+
 static int deflate_init2(binding_stream *s, int level, int method, int windowBits, int memLevel, int strategy,
 	const char *version, int stream_size)
 {
@@ -126,19 +144,12 @@ int deflateInit_(binding_stream *s, int level, const char *version, int stream_s
 
 int deflate(binding_stream *s, int flush)
 {
-	if (s->state == NULL)
-		return Z_STREAM_ERROR;
-	copy_in(s);
-	int result = ((run_fn)real("deflate"))(s->state, flush);
-	copy_out(s);
-	return result;
+	return run(s, "deflate", flush);
 }
 
 int deflateEnd(binding_stream *s)
 {
-	if (s->state == NULL)
-		return Z_STREAM_ERROR;
-	return close_stream(s, ((end_fn)real("deflateEnd"))(s->state));
+	return end(s, "deflateEnd");
 }
 
 int inflateInit2_(binding_stream *s, int windowBits, const char *version, int stream_size)
@@ -155,17 +166,10 @@ int inflateInit2_(binding_stream *s, int windowBits, const char *version, int st
 
 int inflate(binding_stream *s, int flush)
 {
-	if (s->state == NULL)
-		return Z_STREAM_ERROR;
-	copy_in(s);
-	int result = ((run_fn)real("inflate"))(s->state, flush);
-	copy_out(s);
-	return result;
+	return run(s, "inflate", flush);
 }
 
 int inflateEnd(binding_stream *s)
 {
-	if (s->state == NULL)
-		return Z_STREAM_ERROR;
-	return close_stream(s, ((end_fn)real("inflateEnd"))(s->state));
+	return end(s, "inflateEnd");
 }
