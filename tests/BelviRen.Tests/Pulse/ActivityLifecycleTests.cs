@@ -41,7 +41,9 @@ namespace BelviRen.Tests.Pulse
 			OnCreate(null);
 			OnStart();
 			OnResume();
+			// The system gives the view its surface; the stand-in keeps that setter to its host.
 			var view = (AndroidView)((ViewGroup)Window.DecorView).GetChildAt(0);
+			typeof(Surface).GetProperty("IsValid").SetValue(view.Holder.Surface, true);
 			view.SurfaceCreated(view.Holder);
 			OnWindowFocusChanged(true);
 		}
