@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using Android.OS;
 using Android.Views;
 using Pulse;
 using Pulse.Platform;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Android.Views;
-using Pulse.Input;
 using Xunit;
-using PulseKeyEvent = Pulse.Events.KeyEvent;
 
 namespace BelviRen.Tests.Pulse
 {

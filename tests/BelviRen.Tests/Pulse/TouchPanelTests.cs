@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Android.Views;
-using Pulse.Input;
 using Pulse.Platform.Android.Input;
 using Xunit;
 
