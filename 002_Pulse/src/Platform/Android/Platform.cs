@@ -150,12 +150,16 @@ namespace Pulse.Platform.Android
         }
 
         /// <summary>
-        /// Only image providers are supported. Any other type yields null.
+        /// Image, resource, audio and video decoder providers. Any other type (fonts) yields null.
         /// </summary>
         public object GetMediaProvider(Type type)
         {
             if(type == typeof(IImageProvider))
                 return _imageProvider;
+            if(type == typeof(IResourceProvider))
+                return new DefaultResourceProvider();
+            if(type == typeof(IAudioDecoderProvider) || type == typeof(IVideoDecoderProvider))
+                return new DefaultDecoderProvider();
 
             return null;
         }
