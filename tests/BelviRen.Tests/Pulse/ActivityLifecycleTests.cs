@@ -74,6 +74,7 @@ namespace BelviRen.Tests.Pulse
 		}
 	}
 
+	[Collection("One activity")]
 	public class ActivityLifecycleTests
 	{
 		[Fact]

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace BelviRen.Tests.Pulse
 {
+	[Collection("One activity")]
 	public class KeyboardTests
 	{
 		/// <summary>
