@@ -5,7 +5,6 @@ using MetroLog;
 using Pulse;
 using Pulse.Resource;
 using Pulse.Resource.Package;
-using Pulse.Services;
 using BelviRen.Common.Utils;
 using BelviRen.Social.Services;
 

@@ -3,7 +3,7 @@ using Pulse;
 using BelviRen.Challenge.Missions.Social;
 using BelviRen.Common;
 using BelviRen.Common.Portable.Social.Analytics;
-using BelviRen.Common.Profile;
+using static BelviRen.Common.Profile;
 using BelviRen.Common.Social.Exceptions;
 using BelviRen.Network.Utils;
 using BelviRen.Play;

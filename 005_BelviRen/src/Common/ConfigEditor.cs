@@ -2,8 +2,8 @@ namespace BelviRen.Common
 {
 	using System;
 	using Portable;
-	using Social.FileSystem;
-	using Social.Utils;
+	using BelviRen.Social.FileSystem;
+	using BelviRen.Social.Utils;
 
 	/// <summary>
 	/// Holds the file lock from construction until Dispose. Data is encrypted in memory and written

@@ -1,8 +1,8 @@
 namespace BelviRen.Common
 {
 	using Portable;
-	using Social.FileSystem;
-	using Social.Utils;
+	using BelviRen.Social.FileSystem;
+	using BelviRen.Social.Utils;
 
 	/// <summary>
 	/// Creating a ConfigFile also creates an empty file on disk if none exists.

@@ -5,7 +5,7 @@ namespace BelviRen.Common
 	using System.Collections.Generic;
 	using System.Linq;
 	using Portable;
-	using Social.FileSystem;
+	using BelviRen.Social.FileSystem;
 
 	public class ConfigFilesStore
 	{

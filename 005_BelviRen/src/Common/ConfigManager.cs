@@ -1,8 +1,8 @@
 namespace BelviRen.Common
 {
 	using Portable;
-	using Social.FileSystem;
-	using Social.Services;
+	using BelviRen.Social.FileSystem;
+	using BelviRen.Social.Services;
 
 	/// <summary>
 	/// Gives each named store its own directory under the settings root.

@@ -10,11 +10,11 @@ namespace BelviRen.Common
 	using Network;
 	using Pulse.Content;
 	using Play;
-	using Play.Configs;
-	using Lobby.Exchange;
+	using BelviRen.Play.Configs;
+	using BelviRen.Lobby.Exchange;
 	using Lobby.Shop;
-	using Social.Network.Api.Game.Dto;
-	using Social.Services;
+	using BelviRen.Social.Network.Api.Game.Dto;
+	using BelviRen.Social.Services;
 
 	/// <summary>
 	/// Loads configs by name, merges the stored copy over the bundled file, and caches the result

@@ -3,7 +3,7 @@ using Autofac;
 namespace BelviRen.Common
 {
 	using System.Collections.Generic;
-	using Social.Network.Api.Game.Dto;
+	using BelviRen.Social.Network.Api.Game.Dto;
 
 	/// <summary>
 	/// Stores configs as files under the "Configs" settings directory, one file per key.

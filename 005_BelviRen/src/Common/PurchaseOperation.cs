@@ -8,7 +8,6 @@ using BelviRen.Social.Network.Api.Payment.Dto;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Social.Utils;
-using ILogger = BelviRen.Network.Logs.ILogger;
 using ISocialService = BelviRen.Social.Services.ISocialService;
 
 namespace BelviRen.Common

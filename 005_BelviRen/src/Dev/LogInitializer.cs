@@ -3,7 +3,6 @@ using MetroLog;
 using MetroLog.Layouts;
 using MetroLog.Targets;
 using BelviRen.Social.Services;
-using IPath = BelviRen.Social.FileSystem.IPath;
 using IFile = BelviRen.Social.FileSystem.IFile;
 
 namespace BelviRen.Dev

@@ -11,7 +11,7 @@ using BelviRen.Common.Contests;
 using BelviRen.Common.MVC;
 using BelviRen.Common.Portable.Play.Hud.GasStation;
 using BelviRen.Common.Portable.Social.Services;
-using BelviRen.Common.Rival;
+using static BelviRen.Common.Rival;
 using BelviRen.Downloading;
 using BelviRen.Downloading.Icons;
 using BelviRen.Lobby.LeaderBoard;

@@ -4,7 +4,6 @@ using Pulse.Content;
 using Pulse.Platform;
 using Pulse.Resource.Package;
 using Pulse.Scene;
-using Pulse.Sound;
 using BelviRen.Common.Utils;
 using System.Threading.Tasks;
 using BelviRen.Network;

@@ -8,15 +8,11 @@ using Pulse.Input;
 using Pulse.Scene;
 using Pulse.Utils;
 using BelviRen.Common;
-using BelviRen.Common.Portable.Lobby;
 using BelviRen.Common.Portable.Social.Analytics;
 using BelviRen.Lobby;
-using BelviRen.Lobby.OnBoarding;
+using static BelviRen.Lobby.OnBoarding;
 using BelviRen.Payments;
 using Pulse.Renderers;
-using BelviRen.Common.Portable.Database;
-using BelviRen.Common.Dialogs;
-using BelviRen.Common.Dialogs.Spinner;
 
 namespace BelviRen.Menu {
     /// <summary>

@@ -1,4 +1,3 @@
-using BelviRen.Network.ApiClients;
 using BelviRen.Network.Utils;
 
 namespace BelviRen.Payments

@@ -5,7 +5,6 @@ using Pulse.Components;
 using Pulse.Events;
 using Pulse.Graphics.Batching;
 using Pulse.Scene;
-using Pulse.Util;
 using BelviRen.Play.PhysicsSystem;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 

@@ -5,17 +5,10 @@ using Pulse.Components;
 using Pulse.Graphics;
 using Pulse.Graphics.Batching;
 using Pulse.Scene;
-using Box2D.Common;
-using Pulse.Localization;
-using Pulse.Components.Controls;
-using Pulse.Graphics.Text;
-using Pulse.UI;
-using Pulse.Scene.Animations;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
 using Autofac;
 using Pulse.Events;
-using BelviRen.Play.Impl;
 using BelviRen.Play.Obstacles;
 
 namespace BelviRen.Play

@@ -4,7 +4,6 @@ using System.Globalization;
 using Autofac;
 using Box2D.XNA;
 using BelviRen.Advertising;
-using BelviRen.Analytics;
 using BelviRen.Challenge;
 using BelviRen.Common;
 using BelviRen.Common.Contests;

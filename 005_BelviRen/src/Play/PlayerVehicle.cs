@@ -3,22 +3,19 @@ using Pulse.Events;
 using Pulse;
 using BelviRen.Play.PhysicsSystem;
 using BelviRen.Play.Obstacles;
-using BelviRen.Profiles;
 
 using BelviRen.Common;
 using BelviRen.Common.Portable.Play.PhysicsSystem;
-using BelviRen.Common.Profiles;
 using Pulse.Scene;
 using BelviRen.Play.Boosters;
 using System.Linq;
 using BelviRen.Utils;
 using BelviRen.Play.Configs;
 using BelviRen.Challenge;
-using BelviRen.Challenge.Mission;
+using static BelviRen.Challenge.Mission;
 using System;
 using System.Collections.Generic;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
-using PlatformAgnostic.Content;
 
 namespace BelviRen.Play
 {

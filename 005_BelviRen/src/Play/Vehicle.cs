@@ -2,7 +2,6 @@ using System;
 using Pulse;
 using Pulse.Graphics.Batching;
 using Pulse.Scene;
-using BelviRen.Play.Probes;
 
 
 namespace BelviRen.Play

@@ -4,8 +4,6 @@ using Pulse;
 using Pulse.Events;
 using Pulse.Scene;
 using BelviRen.Common;
-using BelviRen.Events;
-using BelviRen.Gifting.Events;
 using BelviRen.Lobby;
 using BelviRen.Menu;
 using BelviRen.Network;
@@ -21,7 +19,6 @@ using Event = Pulse.Events.Event;
 using BelviRen.Common.Portable.Social.Analytics;
 using BelviRen.Common.Social.Analytics;
 using BelviRen.Common.Social.Analytics.Events;
-using BelviRen.Payment.Portable;
 using GenericEvent = BelviRen.Common.Social.Analytics.Events.GenericEvent;
 
 namespace BelviRen.Settings

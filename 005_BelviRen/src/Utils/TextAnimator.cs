@@ -1,6 +1,5 @@
 using Pulse;
 using Pulse.Scene;
-using BelviRen.Common.Extensions;
 
 namespace BelviRen.Utils
 {

@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Network.Http;
+using BelviRen.Network.Utils;
 
 namespace BelviRen.Network
 {

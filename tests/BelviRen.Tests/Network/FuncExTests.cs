@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using BelviRen.Network;
-using Utils = BelviRen.Network.Utils;
+using BelviRen.Network.Utils;
 using Xunit;
 
 namespace BelviRen.Tests.Network
@@ -35,9 +35,9 @@ namespace BelviRen.Tests.Network
 		[Fact]
 		public void DoMapsOnlyAPresentValue()
 		{
-			Assert.Equal(4, Utils.MaybeOperations.Do(Utils.MaybeOperations.AsMaybe(2), v => v * 2).Value);
-			Assert.False(Utils.MaybeOperations.Do(Utils.MaybeOperations.GetNothing<int>(), v => v * 2).HasValue);
-			Assert.True(Utils.MaybeOperations.AsMaybe<string>(null).HasValue);
+			Assert.Equal(4, MaybeOperations.Do(MaybeOperations.AsMaybe(2), v => v * 2).Value);
+			Assert.False(MaybeOperations.Do(MaybeOperations.GetNothing<int>(), v => v * 2).HasValue);
+			Assert.True(MaybeOperations.AsMaybe<string>(null).HasValue);
 		}
 	}
 }

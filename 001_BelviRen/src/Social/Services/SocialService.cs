@@ -11,6 +11,7 @@ namespace BelviRen.Social.Services
     using Network.Api.Game.Dto;
     using Pulse;
     using Utils;
+    using BelviRen.Network.Utils;
 
     /// <summary>
     /// Client-side service for profile sync, the leaderboard, its rewards and game settings. Every

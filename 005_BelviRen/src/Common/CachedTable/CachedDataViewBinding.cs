@@ -3,7 +3,6 @@ using Pulse.Collections;
 using Pulse.Scene;
 using Pulse.MVC;
 using Pulse;
-using Pulse.Bindings;
 using BelviRen.Common.MVC;
 
 namespace BelviRen.Common.CachedTable

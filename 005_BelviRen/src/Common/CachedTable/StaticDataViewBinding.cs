@@ -4,7 +4,6 @@ using Pulse;
 using Pulse.Components;
 using Pulse.MVC;
 using Pulse.Scene;
-using BelviRen.Common.Assets;
 using BelviRen.Common.MVC;
 
 namespace BelviRen.Common.CachedTable

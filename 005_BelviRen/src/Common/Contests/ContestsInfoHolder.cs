@@ -5,7 +5,7 @@ namespace BelviRen.Common.Contests
     using Network.Api.Contests.Dto;
     using Network.Utils;
     using Social;
-    using Social.Services;
+    using BelviRen.Social.Services;
 
     /// <summary>
     /// Tracks the running contest and the race state, and relays the tracker's events.

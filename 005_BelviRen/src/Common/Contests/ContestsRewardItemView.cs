@@ -2,17 +2,11 @@ using BelviRen.Lobby.LeaderBoard;
 using Pulse.MVC;
 using BelviRen.Common.MVC;
 using BelviRen.Social;
-using BelviRen.Social.Messages.Protocol;
-using BelviRen.Social.Operations.User;
-using BelviRen.Social.Operations.Worlds;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
-using BelviRen.Social.Messages.Protocol.Client;
 using Pulse;
 using Pulse.Scene;
-using BelviRen.Social.Data;
 using Pulse.Events;
-using Pulse.Rand;
 
 namespace BelviRen.Common.Contests
 {

@@ -2,22 +2,13 @@ using BelviRen.Downloading.Icons;
 using BelviRen.Lobby.LeaderBoard;
 using BelviRen.Lobby.WeeklyReward;
 using Pulse;
-using Pulse.Assets;
 using Pulse.Events;
-using Pulse.Network;
-using Pulse.Network.Http;
 using Pulse.Scene;
 using BelviRen.Common.MVC;
 using BelviRen.Social;
-using BelviRen.Social.Operations.User;
 using BelviRen.Social.Services;
 using BelviRen.Social.Utils;
 using BelviRen.Utils;
-using Pulse.Network.OnlineStatus;
-using BelviRen.Social.Data;
-using BelviRen.Social.Messages.Protocol;
-using BelviRen.Social.Messages.Protocol.Server;
-using Pulse.Async;
 using StringEx = BelviRen.Utils.StringEx;
 
 namespace BelviRen.Common.Contests

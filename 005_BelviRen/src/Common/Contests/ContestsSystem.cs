@@ -1,5 +1,4 @@
 using System;
-using BelviRen.Social.Data;
 using BelviRen.Social.Operations.Contests;
 using BelviRen.Play.Configs;
 using BelviRen.Play;
@@ -7,7 +6,6 @@ using Pulse;
 using BelviRen.Social.Operations;
 using BelviRen.Network.Api.Contests.Dto;
 using BelviRen.Social;
-using Pulse.Async;
 using BelviRen.Utils;
 
 namespace BelviRen.Common.Contests

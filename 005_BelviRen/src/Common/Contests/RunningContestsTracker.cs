@@ -2,19 +2,13 @@ using System;
 using System.Threading.Tasks;
 using BelviRen.Network;
 using BelviRen.Network.Api.Contests.Dto;
-using BelviRen.Network.Api.OperationParams;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Operations.Contests;
-using BelviRen.Social.Operations.User;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
-using BelviRen.Api.Developer;
 using Pulse;
 using BelviRen.Play.Configs;
-using BelviRen.Play.Settings;
 using BelviRen.Network.Utils;
-using BelviRen.Social.Data.Settings;
-using BelviRen.Api;
 
 namespace BelviRen.Common.Contests
 {

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using BelviRen.Utils.Logger;
 using BelviRen.Social.Operations;
 
 namespace BelviRen.Common.InApp

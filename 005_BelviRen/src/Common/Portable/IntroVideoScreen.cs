@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BelviRen.Utils.Logger;
 using BelviRen.Menu;
 using Pulse;
 using Pulse.Events;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using BelviRen.Downloading.Loaders;
-using BelviRen.Network.Api.Common.Dto;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Services;
 using BelviRen.Common.Portable.Social.Analytics;

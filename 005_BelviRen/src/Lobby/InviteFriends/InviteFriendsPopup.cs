@@ -7,18 +7,14 @@ using Pulse.Events;
 using Pulse.MVC;
 using Pulse.Renderers;
 using Pulse.Scene;
-using Belviren.Menu;
 using BelviRen.Common;
 using BelviRen.Common.CachedTable;
 using BelviRen.Common.MVC;
 using BelviRen.Common.Portable.Play.Hud.GasStation;
-using BelviRen.Context;
 using BelviRen.Downloading;
 using BelviRen.Downloading.Icons;
 using BelviRen.Menu;
-using BelviRen.Menu.Factories;
 using BelviRen.Network;
-using BelviRen.Self;
 using BelviRen.Social.Utils;
 using BelviRen.Utils;
 

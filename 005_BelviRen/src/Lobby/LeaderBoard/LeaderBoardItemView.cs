@@ -1,14 +1,12 @@
 using System;
 using Pulse;
-using Pulse.Components.Resource;
 using Pulse.Events;
 using Pulse.MVC;
 using Pulse.Scene;
 using Pulse.Utils;
 using BelviRen.Common;
-using BelviRen.Common.Assets;
 using BelviRen.Common.MVC;
-using BelviRen.Common.Profile;
+using static BelviRen.Common.Profile;
 using BelviRen.Lobby.Exchange;
 using BelviRen.Play;
 using BelviRen.Social.Analytics;

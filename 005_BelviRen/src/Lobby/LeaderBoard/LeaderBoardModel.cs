@@ -1,8 +1,7 @@
 using System;
 using BelviRen.Common;
-using BelviRen.Common.Assets;
 using BelviRen.Common.MVC;
-using BelviRen.Common.Profile;
+using static BelviRen.Common.Profile;
 using BelviRen.Social.Network.Api.Common.Dto;
 
 namespace BelviRen.Lobby.LeaderBoard

@@ -1,8 +1,6 @@
 using BelviRen.Common.CachedTable;
-using BelviRen.Common.Assets;
 using Pulse.MVC;
 using BelviRen.Common.MVC;
-using BelviRen.Play.Assets;
 
 namespace BelviRen.Lobby.LeaderBoard
 {

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Pulse.Utils;
 using Pulse.MVC;
-using BelviRen.Common.Assets;
 using BelviRen.Common.MVC;
-using BelviRen.Play.Assets;
-using BelviRen.Play.Achievements;
 using BelviRen.Social.Network.Api.Common.Dto;
 
 namespace BelviRen.Lobby.LeaderBoard

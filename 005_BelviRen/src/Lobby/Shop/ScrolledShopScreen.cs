@@ -6,7 +6,6 @@ using Pulse.Components;
 using Pulse.Events;
 using Pulse.Graphics.Batching;
 using Pulse.MVC;
-using Pulse.Resources;
 using Pulse.Scene;
 using BelviRen.Common;
 using BelviRen.Common.Lobby.Shop;

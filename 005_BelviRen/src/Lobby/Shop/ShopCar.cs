@@ -4,11 +4,10 @@ using Pulse;
 using Pulse.Components;
 using Pulse.Content;
 using Pulse.Events;
-using Pulse.FI;
 using Pulse.Scene;
 using BelviRen.Common;
 using BelviRen.Common.Lobby.Shop.Enums;
-using BelviRen.Common.Profile;
+using static BelviRen.Common.Profile;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
 

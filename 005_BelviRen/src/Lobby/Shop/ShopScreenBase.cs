@@ -1,13 +1,10 @@
 using Pulse.Events;
 using Pulse.Fsm;
-using Pulse.Lifecycle;
-using Pulse.Rendering;
 using Pulse.Scene;
-using Pulse.Scene.Components;
 using System;
 using BelviRen.Menu;
 using BelviRen.Play.Configs;
-using Rectangle = Pulse.Math.Rectangle;
+using Rectangle = Pulse.Rectangle;
 
 namespace BelviRen.Lobby.Shop
 {

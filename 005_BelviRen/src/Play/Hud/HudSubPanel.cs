@@ -1,22 +1,17 @@
 using Pulse.Scene;
 using Pulse.Events;
-using Pulse.Game;
+using static Pulse.Game;
 using Pulse.Fsm;
 using BelviRen.Menu;
 using BelviRen.Utils;
 using BelviRen.Network;
-using BelviRen.Network.Higgs;
 using BelviRen.Network.Utils;
-using BelviRen.Menu.OptionsNode;
 using BelviRen.Lobby;
 using BelviRen.Lobby.Exchange;
 using BelviRen.Common;
 using BelviRen.Social;
 using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Common.Social;
-using BelviRen.Menu.Stack;
-using BelviRen.Menu.NewScreens;
-using BelviRen.Lobby.Screens;
 using BelviRen.Play.Rivals;
 using BelviRen.Challenge;
 

@@ -1,7 +1,7 @@
 using System;
 using Pulse.Scene;
 using Pulse.Events;
-using Pulse.Game;
+using static Pulse.Game;
 using Pulse.Fsm;
 using BelviRen.Challenge;
 using BelviRen.Common;

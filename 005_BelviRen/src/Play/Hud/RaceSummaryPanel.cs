@@ -8,7 +8,6 @@ using Pulse.Scene;
 using BelviRen.Common;
 using BelviRen.Common.Contests;
 using BelviRen.Common.Lobby.Shop.Enums;
-using BelviRen.Common.Race;
 using BelviRen.Lobby;
 using BelviRen.Lobby.Exchange;
 using BelviRen.Lobby.Shop;

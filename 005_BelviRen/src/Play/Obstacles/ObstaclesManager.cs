@@ -11,7 +11,7 @@ using BelviRen.Play.Configs;
 using BelviRen.Play.PhysicsSystem;
 using BelviRen.Play.Rivals;
 using BelviRen.Utils;
-using EnumEx = BelviRen.Utils.EnumEx;
+using EnumEx = BelviRen.Network.Utils.EnumEx;
 using BelviRen.Common;
 using BelviRen.Challenge;
 using BelviRen.Social.Services;

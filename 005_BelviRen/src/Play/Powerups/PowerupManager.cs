@@ -6,7 +6,6 @@ using Pulse.Events;
 using Pulse.Graphics.Batching;
 using Pulse.Scene;
 using BelviRen.Challenge;
-using BelviRen.Lobby.Contests;
 using BelviRen.Play.Boosters;
 using BelviRen.Play.Configs;
 using BelviRen.Play.Obstacles;

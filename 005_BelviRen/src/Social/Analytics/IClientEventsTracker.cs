@@ -1,4 +1,3 @@
-using BelviRen.Network.Api.Stats.Dto;
 using BelviRen.Social.Analytics.Events;
 
 namespace BelviRen.Social.Analytics

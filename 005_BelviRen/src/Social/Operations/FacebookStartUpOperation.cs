@@ -6,7 +6,6 @@ using BelviRen.Common.Android.Social.Operations;
 using BelviRen.Common.Social.Operations.Contests;
 using BelviRen.Common.Social.Operations.InApps;
 using BelviRen.Common.Social.Operations.PersonalOffers;
-using BelviRen.Network.Dto;
 
 namespace BelviRen.Social.Operations
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using BelviRen.Common.Social.Analytics.Events.GenericEvent;
+using static BelviRen.Common.Social.Analytics.Events.GenericEvent;
 using BelviRen.Common.Social.Operations.PersonalOffers;
 using BelviRen.Network;
 using BelviRen.Network.Utils;
@@ -9,7 +9,6 @@ using BelviRen.Social.Analytics;
 using BelviRen.Social.Services;
 using BelviRen.Common.Social.Analytics;
 using BelviRen.Social.Operations;
-using BelviRen.Social.Operations.Popups;
 
 namespace BelviRen.Social.Operations
 {

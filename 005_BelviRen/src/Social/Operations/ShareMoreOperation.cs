@@ -4,7 +4,6 @@ using BelviRen.Common;
 using BelviRen.Network.Utils;
 using BelviRen.Play.Configs;
 using BelviRen.Social.Services;
-using ILogger = BelviRen.Network.Logs.ILogger;
 
 namespace BelviRen.Social.Operations
 {

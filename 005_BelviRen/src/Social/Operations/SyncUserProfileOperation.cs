@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Common;
-using BelviRen.Common.Rival;
+using static BelviRen.Common.Rival;
 using BelviRen.Common.Utils;
-using BelviRen.Network.RestApi;
 using BelviRen.Network.Utils;
 using BelviRen.Social.Network.Api.Game.Dto;
 using BelviRen.Social.Services;
-using BelviRen.Social.Services.Exceptions;
 
 namespace BelviRen.Social.Operations
 {

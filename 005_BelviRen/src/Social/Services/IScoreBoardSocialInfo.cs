@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using BelviRen.Network.Utils;
 using BelviRen.Common;
-using BelviRen.Common.Rival;
+using static BelviRen.Common.Rival;
 
 namespace BelviRen.Social.Services
 {

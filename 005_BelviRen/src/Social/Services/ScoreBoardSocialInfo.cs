@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using BelviRen.Common.Portable.Social.Analytics;
-using BelviRen.Common.Rival;
+using static BelviRen.Common.Rival;
 using BelviRen.Social.Network.Api.Game.Dto;
 using BelviRen.Social.Settings;
 using BelviRen.Social.Utils;

@@ -2,6 +2,7 @@
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using BelviRen.Social.Network.Api.Inapp.Dto;
+using BelviRen.Network.Utils;
 #endregion
 
 namespace BelviRen.Network.Inapp

@@ -1,7 +1,7 @@
 namespace BelviRen.Challenge.Missions.Social
 {
 	using Pulse;
-	using Social.Services;
+	using BelviRen.Social.Services;
 
 	/// <summary>
 	/// Checked on every update; completes as soon as social mode is on.

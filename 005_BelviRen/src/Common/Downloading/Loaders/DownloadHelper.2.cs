@@ -1,5 +1,4 @@
 using Pulse;
-using Pulse.Assets.Storage;
 using Pulse.Content;
 using Pulse.Graphics;
 using Pulse.Scene;

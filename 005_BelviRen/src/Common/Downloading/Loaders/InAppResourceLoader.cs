@@ -5,7 +5,6 @@ namespace BelviRen.Common.Downloading.Loaders
 {
     using BelviRen.Downloading;
     using BelviRen.Downloading.Icons;
-    using BelviRen.Downloading.Loaders;
     using BelviRen.Network.Api.InApp.Dto;
 
     public class InAppResourceLoader : PopupResourceLoader<InAppMessage>, IInAppResourceLoader

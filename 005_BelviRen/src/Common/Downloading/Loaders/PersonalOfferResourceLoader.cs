@@ -4,7 +4,6 @@ namespace BelviRen.Common.Downloading.Loaders
     using System.IO;
     using BelviRen.Downloading;
     using BelviRen.Downloading.Icons;
-    using BelviRen.Downloading.Loaders;
     using BelviRen.Social.Network.Api.Payment.Dto;
 
     public class PersonalOfferResourceLoader : PopupResourceLoader<PersonalOffer>, IPersonalOfferResourceLoader

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using BelviRen.Common.PersonalOffers;
 using BelviRen.Common.Social.Analytics;
-using BelviRen.Common.Social.Analytics.Events.GenericEvent;
+using static BelviRen.Common.Social.Analytics.Events.GenericEvent;
 using BelviRen.Menu;
 using BelviRen.Payments;
 using BelviRen.Social.Analytics;

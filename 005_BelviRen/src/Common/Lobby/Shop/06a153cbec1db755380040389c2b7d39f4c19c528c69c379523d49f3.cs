@@ -6,7 +6,6 @@ using Pulse.Scene;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BelviRen.Common.Lobby.Controllers;
 using BelviRen.Common.MVC;
 using System.Resources;
 using BelviRen.Utils;

@@ -15,7 +15,7 @@ namespace BelviRen.Lobby.Shop.Cars
     using Social.Services;
     using Common.Portable.Play.Hud.GasStation;
     using Common;
-    using Common.Profile;
+    using static Common.Profile;
 
     /// <summary>
     /// One tile of the car shop: shows price, lock, purchase and selection state and perks for a

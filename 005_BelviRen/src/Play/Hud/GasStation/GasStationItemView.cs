@@ -7,7 +7,6 @@ using Pulse.Fsm;
 using Pulse.MVC;
 using Pulse.Scene;
 using BelviRen.Common.MVC;
-using BelviRen.Play.Config;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
 

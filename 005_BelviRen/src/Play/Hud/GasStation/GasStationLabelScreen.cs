@@ -1,5 +1,4 @@
 using BelviRen.Menu;
-using BelviRen.Play.Config;
 using Pulse;
 using Pulse.Events;
 using Pulse.Fsm;

@@ -3,7 +3,6 @@ using System.Linq;
 using Pulse;
 using Pulse.Components;
 using Pulse.Scene;
-using Pulse.Scene.Handlers;
 using BelviRen.Common.Portable.Play.Hud.GasStation;
 using BelviRen.Common.CachedTable;
 using BelviRen.Lobby.Exchange;

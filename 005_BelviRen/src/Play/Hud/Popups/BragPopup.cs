@@ -1,14 +1,12 @@
 using System;
 using Pulse.Scene;
 using Pulse.Events;
-using Pulse.Game;
+using static Pulse.Game;
 using Pulse.Fsm;
 using BelviRen.Menu;
 using BelviRen.Utils;
 using BelviRen.Network;
-using BelviRen.Network.Higgs;
 using BelviRen.Network.Utils;
-using BelviRen.Menu.OptionsNode;
 using BelviRen.Lobby;
 using BelviRen.Lobby.Exchange;
 using BelviRen.Common;
@@ -17,7 +15,6 @@ using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Common.Social;
 using BelviRen.Play.Rivals;
 using BelviRen.Play.Configs;
-using BelviRen.Menu.Stack;
 
 namespace BelviRen.Play.Hud.Popups
 {

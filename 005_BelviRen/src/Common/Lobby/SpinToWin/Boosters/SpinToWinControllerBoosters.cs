@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BelviRen.Common.Social.Analytics;
 using BelviRen.Lobby;
 using BelviRen.Menu;
-using BelviRen.Play.General;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Services;
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using BelviRen.Common.Portable.Social.Analytics.Models;
 using BelviRen.Network;
 using BelviRen.Network.Http;
+using BelviRen.Network.Utils;
 
 namespace BelviRen.Common.Portable.Social.Analytics
 {

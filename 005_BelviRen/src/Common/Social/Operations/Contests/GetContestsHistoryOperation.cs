@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Common.Contests;
 using BelviRen.Network;
+using BelviRen.Network.Utils;
 using BelviRen.Social.Operations;
 using BelviRen.Network.Api.Contests;
 using BelviRen.Network.Api.Contests.Dto;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace BelviRen.Utils
+namespace BelviRen.Network.Utils
 {
 	public static class EnumEx
 	{
@@ -30,7 +30,7 @@ namespace BelviRen.Utils
 		/// <summary>
 		/// A field with a description matches only that description, never its own name.
 		/// </summary>
-		public static T GetValueFromDescription<T>(string description)
+		public static T GetValueFromDescription<T>(this string description)
 		{
 			var type = typeof (T);
 			var typeInfo = type.GetTypeInfo();

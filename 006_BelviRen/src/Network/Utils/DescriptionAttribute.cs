@@ -1,6 +1,6 @@
 using System;
 
-namespace BelviRen.Utils
+namespace BelviRen.Network.Utils
 {
 	/// <summary>
 	/// The constructor sets Description, and afterwards it can be read only.
