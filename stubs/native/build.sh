@@ -3,6 +3,7 @@
 set -e
 cd "$(dirname "$0")"
 mkdir -p lib
+gcc -shared -fPIC -O2 -I/usr/include/freetype2 -o lib/libfreetype_ex.so freetype_ex.c -lfreetype
 gcc -shared -fPIC -O2 -o lib/libzlib.so zlib_adapter.c -ldl
 gcc -shared -fPIC -O2 -o lib/libOpenSLAndroid.so opensl_android.c -lpthread
 gcc -shared -fPIC -O2 -o lib/libBinkAndroid.so bink_android.c

@@ -18,6 +18,7 @@ namespace Pulse.Internal.NativeBindings
 		private static readonly string[][] Names =
 		{
 			new[] { "libtremor.so", "libvorbisfile.so.3" },
+			new[] { "libfreetype.so", "libfreetype.so.6" },
 			new[] { "BinkAndroid", "libBinkAndroid.so" },
 			new[] { "libwebp", "libwebp.so.7" }
 		};

@@ -4,22 +4,23 @@ using Pulse.TtfFont;
 namespace Pulse.Internal.NativeBindings.FreeType
 {
     /// <summary>
-    /// A simple structure used to store a 2D vector.
+    /// A simple structure used to store a 2D vector: FreeType's FT_Vector, two FT_Pos values, each
+    /// a C long and so pointer-sized, as in BBoxRec.
     /// </summary>
     public struct Vector
     {
         /// <summary>
         /// The horizontal coordinate.
         /// </summary>
-        public int x;
+        public System.IntPtr x;
 
         /// <summary>
         /// The vertical coordinate.
         /// </summary>
-        public int y;
+        public System.IntPtr y;
 
         /// <summary>
-        /// Two 32-bit ints, 8 bytes in total.
+        /// Two pointer-sized values: 16 bytes on a 64-bit platform.
         /// </summary>
         internal static int SizeInBytes
         {
