@@ -37,7 +37,7 @@ namespace Pulse.Media
 		/// Each format check reads the header from the start, so the stream is rewound before the
 		/// check and again after it, for the next check or the decoder.
 		/// </summary>
-		private static bool IsFormat(Stream stream, Func<Stream, bool> isCompatible)
+		internal static bool IsFormat(Stream stream, Func<Stream, bool> isCompatible)
 		{
 			stream.Seek(0, SeekOrigin.Begin);
 			var result = isCompatible(stream);

@@ -19,6 +19,7 @@ namespace Pulse.Text
 		private readonly IGraphicsDevice _device;
 		private readonly bool _premultAlpha;
 		private readonly Dictionary<char, Glyph> _glyphs = new Dictionary<char, Glyph>();
+		private readonly Dictionary<char, int> _glyphIndices = new Dictionary<char, int>();
 		private Texture2D _texture;
 		private KdTree _atlas;
 
@@ -85,6 +86,7 @@ namespace Pulse.Text
 			var texture = Texture;
 			var rendered = _font.RenderGlyph(character);
 			var description = rendered.Description;
+			_glyphIndices[character] = description.CharIndex;
 			var area = new Rectangle();
 			if (description.GlyphSizeWidth > 0 && description.GlyphSizeHeight > 0)
 			{
@@ -119,9 +121,14 @@ namespace Pulse.Text
 			}
 		}
 
+		/// <summary>
+		/// The font takes glyph indices, which rendering a glyph gives, so both are rendered first.
+		/// </summary>
 		public override int GetKerning(char first, char second)
 		{
-			return _font.GetKerningValue(first, second);
+			GetGlyph(first);
+			GetGlyph(second);
+			return _font.GetKerningValue(_glyphIndices[first], _glyphIndices[second]);
 		}
 
 		private void Reset()

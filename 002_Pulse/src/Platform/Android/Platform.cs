@@ -150,7 +150,7 @@ namespace Pulse.Platform.Android
         }
 
         /// <summary>
-        /// Image, resource, audio and video decoder providers. Any other type (fonts) yields null.
+        /// Image, resource, font, audio and video decoder providers. Any other type yields null.
         /// </summary>
         public object GetMediaProvider(Type type)
         {
@@ -158,6 +158,8 @@ namespace Pulse.Platform.Android
                 return _imageProvider;
             if(type == typeof(IResourceProvider))
                 return new DefaultResourceProvider();
+            if(type == typeof(IFontProvider))
+                return new DefaultFontProvider();
             if(type == typeof(IAudioDecoderProvider) || type == typeof(IVideoDecoderProvider))
                 return new DefaultDecoderProvider();
 
