@@ -23,7 +23,12 @@ namespace Pulse.Zip
 				case CompressionMethod.Store:
 					return input;
 				case CompressionMethod.Deflate:
-					return new DeflateStream(input, CompressionMode.Decompress);
+					// Inflated whole, so the entry can seek like a stored one.
+					var inflated = new MemoryStream();
+					using (var deflate = new DeflateStream(input, CompressionMode.Decompress))
+						deflate.CopyTo(inflated);
+					inflated.Position = 0;
+					return inflated;
 				default:
 					throw new NotSupportedException("Zip compression method " + method);
 			}

@@ -30,7 +30,8 @@ namespace BelviRen.Tests.Pulse
 		{
 			var dir = NativeTools.TempFile("");
 			Directory.CreateDirectory(dir);
-			WriteTone(Path.Combine(dir, "click.wav"), 11025);
+			using (var wav = File.Create(Path.Combine(dir, "click.wav")))
+				WriteTone(wav, 11025);
 			NativeTools.Run("oggenc", "-Q", "--resample", "22050", "-o", Path.Combine(dir, "tone.ogg"), Path.Combine(dir, "click.wav"));
 			File.WriteAllText(Path.Combine(dir, "menu.scene"),
 				"{\"nodes\":[{\"type\":\"sound\",\"properties\":{\"SoundName\":\"tone.ogg\"}}," +
@@ -54,10 +55,10 @@ namespace BelviRen.Tests.Pulse
 			Directory.Delete(dir, true);
 		}
 
-		private static void WriteTone(string path, int rate)
+		internal static void WriteTone(Stream stream, int rate)
 		{
 			int samples = rate / 4;
-			using (var writer = new BinaryWriter(File.Create(path)))
+			using (var writer = new BinaryWriter(stream))
 			{
 				writer.Write("RIFF".ToCharArray()); writer.Write(36 + samples * 2); writer.Write("WAVEfmt ".ToCharArray());
 				writer.Write(16); writer.Write((short)1); writer.Write((short)1); writer.Write(rate); writer.Write(rate * 2);
