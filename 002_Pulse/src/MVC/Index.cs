@@ -3,7 +3,8 @@ using System;
 namespace Pulse.MVC
 {
 	/// <summary>
-	/// A cell of a model: its row and column. Indices are equal when model, row and column are.
+	/// A cell of a model: its row and column. Indices are equal when row and column are, whatever
+	/// model they carry (views key their items by position).
 	/// </summary>
 	public struct Index : IEquatable<Index>
 	{
@@ -35,7 +36,7 @@ namespace Pulse.MVC
 
 		public bool Equals(Index other)
 		{
-			return Model == other.Model && Row == other.Row && Column == other.Column;
+			return Row == other.Row && Column == other.Column;
 		}
 
 		public override bool Equals(object obj)

@@ -33,7 +33,7 @@ namespace Pulse.Renderers
             for (var i = 0; i < count; i++)
             {
                 var particle = particles[i];
-                var frame = SpriteFrameSheet.FrameArray[(int)particle.Frame % SpriteFrameSheet.FrameCount];
+                var frame = SpriteFrameSheet.FrameArray[((int)particle.Frame % SpriteFrameSheet.FrameCount + SpriteFrameSheet.FrameCount) % SpriteFrameSheet.FrameCount];
                 ColorF tint;
                 ColorF.Multiply(ref particle.Color, ref color, out tint);
                 var transform = Matrix2D.CreateRotation(MathHelper.ToRadians(particle.Rotate));

@@ -11,7 +11,7 @@ namespace Pulse.Particles.Emotion
 	{
 		private readonly Random _random;
 		private Vector2D _position;
-		private Matrix2D _transform = Matrix2D.Identity;
+		private bool _beginning;
 
 		public EmotionParticleSystem(Random random)
 		{
@@ -21,12 +21,13 @@ namespace Pulse.Particles.Emotion
 		public Layer RootLayer { get; set; }
 
 		/// <summary>
-		/// Starts the effect again from nothing.
+		/// Starts the effect again from nothing; its first burst comes with the next Update, where
+		/// the emitter's position is known.
 		/// </summary>
 		public void Begin()
 		{
-			if (RootLayer != null)
-				RootLayer.Updater.Begin(RootLayer, _random, _position, _transform);
+			Clear();
+			_beginning = true;
 		}
 
 		/// <summary>
@@ -44,7 +45,11 @@ namespace Pulse.Particles.Emotion
 		{
 			Matrix2D.Multiply(ref transform, ref origin, out origin);
 			_position = position - origin;
-			_transform = transform;
+			if (RootLayer != null && _beginning)
+			{
+				_beginning = false;
+				RootLayer.Updater.Begin(RootLayer, _random, _position, transform);
+			}
 			if (RootLayer != null)
 				RootLayer.Updater.Update(RootLayer, _random, _position, transform, frameTime * 0.001f, true);
 		}

@@ -111,8 +111,9 @@ namespace Pulse.Particles.Emotion
 			var angle = MathHelper.ToRadians(e.Angle + e.AngleVariance * Spread(random));
 			var direction = new Vector2D(MathHelper.Cos(angle), MathHelper.Sin(angle));
 			// A direction origin sends particles away from that point instead of along the angle.
-			if (e.DirectionOrigin != Vector2D.Zero && spawn != e.DirectionOrigin)
-				Vector2D.Normalize(ref spawn, out direction);
+			var away = spawn - e.DirectionOrigin;
+			if (e.DirectionOrigin != Vector2D.Zero && away != Vector2D.Zero)
+				Vector2D.Normalize(ref away, out direction);
 			Matrix2D.Multiply(ref transform, ref direction, out direction);
 			particle.Direction = direction * (e.Speed + e.SpeedVariance * Spread(random));
 
