@@ -48,7 +48,7 @@ namespace Pulse.Actions
 		}
 
 		/// <summary>
-		/// Wraps the action as an interval action of no length of its own, so it can stand among
+		/// Wraps the action as an interval action of the action's own length, so it can stand among
 		/// interval actions.
 		/// </summary>
 		public IntervalAction AsInterval()

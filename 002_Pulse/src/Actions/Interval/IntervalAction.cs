@@ -2,7 +2,8 @@ namespace Pulse.Actions.Interval
 {
 	/// <summary>
 	/// Lets a plain action stand among interval actions: it begins, steps and ends the wrapped
-	/// Action and is done when that action is.
+	/// Action and is done when that action is. Its Duration is the wrapped action's, where that
+	/// has one (an interval action, or a repeat of one).
 	/// </summary>
 	public class IntervalAction : AbstractIntervalAction
 	{
@@ -11,6 +12,9 @@ namespace Pulse.Actions.Interval
 		public IntervalAction(AbstractAction action)
 		{
 			Action = action;
+			var interval = action as AbstractIntervalAction;
+			var repeat = action as RepeatAction;
+			Duration = interval != null ? interval.Duration : repeat != null ? repeat.Duration : 0;
 		}
 
 		protected override void OnBegin()
