@@ -6,4 +6,4 @@ mkdir -p lib
 gcc -shared -fPIC -O2 -o lib/libzlib.so zlib_adapter.c -ldl
 gcc -shared -fPIC -O2 -o lib/libOpenSLAndroid.so opensl_android.c -lpthread
 gcc -shared -fPIC -O2 -o lib/libBinkAndroid.so bink_android.c
-gcc -shared -fPIC -O2 -o lib/libvpxdecoder.so vpx_decoder.c
+gcc -shared -fPIC -O2 -o lib/libvpxdecoder.so vpx_decoder.c -lvpx

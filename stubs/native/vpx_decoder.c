@@ -1,10 +1,15 @@
 /* Stands in for libvpxdecoder.so, the engine's own native helper that reads WebM video through managed IO
- * callbacks (Pulse's Vpx binding). No VP8/VP9 decoder is here: CreateDecoder walks the WebM (EBML) elements to
- * learn the frame size, frame count, frame rate and alpha, and DecodeFrame hands out a blank (black, opaque)
- * I420 image of that size. The structs mirror the binding's declarations. */
+ * callbacks (Pulse's Vpx binding). CreateDecoder walks the WebM (EBML) elements for the video track: its size,
+ * frame rate and alpha, and where each of its blocks lies (with the alpha frame that a block carries as
+ * BlockAdditional). DecodeFrame decodes the frame asked for by index with Debian's libvpx (VP8 or VP9), from the
+ * key frame before it unless it follows the one decoded last, into I420 planes of the described sizes (rows
+ * packed; plane 1 is V and plane 2 is U, as the binding reads them; alpha is the alpha frame's Y plane, opaque
+ * where the file has none). The structs mirror the binding's declarations. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <vpx/vp8dx.h>
+#include <vpx/vpx_decoder.h>
 
 typedef int (*read_fn)(void *context, void *buffer, int offset, int count);
 typedef int (*seek_fn)(void *context, int offset, int whence);
@@ -32,6 +37,21 @@ typedef struct
 	int32_t stride[4];
 } Image;
 
+/* A block of the video track: where its frame and its alpha frame (size 0 for none) lie in the file. */
+typedef struct
+{
+	int64_t offset, alpha_offset;
+	int32_t size, alpha_size;
+	int key;
+} block;
+
+/* The TrackEntry being read. */
+typedef struct
+{
+	uint64_t number, type, duration;
+	char codec[16];
+} track;
+
 typedef struct
 {
 	WebMIO io;
@@ -39,6 +59,12 @@ typedef struct
 	int64_t length;
 	VideoDescription description;
 	Image image;
+	track entry, video;
+	block *blocks;
+	int in_video_block;
+	vpx_codec_ctx_t codecs[2]; /* the picture's and the alpha's */
+	int open;
+	int decoded;
 } decoder;
 
 #define VPX_IMG_FMT_I420 0x102
@@ -46,9 +72,10 @@ typedef struct
 
 static int read_bytes(decoder *d, uint8_t *buffer, int count)
 {
-	int done = d->io.read(d->io.context, buffer, 0, count);
-	if (done > 0)
-		d->position += done;
+	int done = 0, last = 1;
+	while (done < count && (last = d->io.read(d->io.context, buffer + done, 0, count - done)) > 0)
+		done += last;
+	d->position += done;
 	return done == count;
 }
 
@@ -84,25 +111,57 @@ static uint64_t read_uint(decoder *d, int64_t size)
 	return v;
 }
 
-static void skip(decoder *d, int64_t size)
+static void seek_to(decoder *d, int64_t position)
 {
-	d->position = d->io.seek(d->io.context, (int)(d->position + size), 0);
+	d->position = d->io.seek(d->io.context, (int)position, 0);
 }
 
-static void walk(decoder *d, int64_t end, uint64_t *frame_duration)
+/* A SimpleBlock or Block: track number, timecode and flags, then the frame (video blocks are not laced). */
+static void read_block(decoder *d, int64_t size, int simple)
+{
+	int64_t start = d->position, number;
+	uint8_t head[3];
+	d->in_video_block = read_vint(d, 0, &number) && read_bytes(d, head, 3) && (uint64_t)number == d->video.number;
+	if (d->in_video_block)
+	{
+		uint32_t n = d->description.TotalFrames++;
+		d->blocks = realloc(d->blocks, (n + 1) * sizeof(block));
+		d->blocks[n] = (block){ d->position, 0, (int32_t)(start + size - d->position), 0, !simple || (head[2] & 0x80) };
+	}
+	seek_to(d, start + size);
+}
+
+static void walk(decoder *d, int64_t end)
 {
 	int64_t id, size;
 	while (d->position < end && read_vint(d, 1, &id) && read_vint(d, 0, &size))
 	{
 		switch (id)
 		{
+		case 0xAE: /* TrackEntry: the first video track is the one decoded */
+			memset(&d->entry, 0, sizeof d->entry);
+			walk(d, d->position + size);
+			if (d->entry.type == 1 && d->video.number == 0)
+				d->video = d->entry;
+			break;
 		case 0x18538067: /* Segment */
 		case 0x1654AE6B: /* Tracks */
-		case 0xAE:       /* TrackEntry */
 		case 0xE0:       /* Video */
 		case 0x1F43B675: /* Cluster */
 		case 0xA0:       /* BlockGroup */
-			walk(d, size == UNKNOWN_SIZE ? end : d->position + size, frame_duration);
+		case 0x75A1:     /* BlockAdditions */
+		case 0xA6:       /* BlockMore */
+			walk(d, size == UNKNOWN_SIZE ? end : d->position + size);
+			break;
+		case 0xD7: /* TrackNumber */
+			d->entry.number = read_uint(d, size);
+			break;
+		case 0x83: /* TrackType, 1 for video */
+			d->entry.type = read_uint(d, size);
+			break;
+		case 0x86: /* CodecID */
+			read_bytes(d, (uint8_t *)d->entry.codec, size < 15 ? (int)size : 15);
+			seek_to(d, d->position + (size < 15 ? 0 : size - 15));
 			break;
 		case 0xB0: /* PixelWidth */
 			d->description.FrameWidth = (uint32_t)read_uint(d, size);
@@ -114,17 +173,29 @@ static void walk(decoder *d, int64_t end, uint64_t *frame_duration)
 			d->description.Alpha = read_uint(d, size) != 0;
 			break;
 		case 0x23E383: /* DefaultDuration, in nanoseconds */
-			*frame_duration = read_uint(d, size);
+			d->entry.duration = read_uint(d, size);
 			break;
 		case 0xA3: /* SimpleBlock */
 		case 0xA1: /* Block */
-			d->description.TotalFrames++;
-			skip(d, size);
+			read_block(d, size, id == 0xA3);
+			break;
+		case 0xFB: /* ReferenceBlock: the group's block is no key frame */
+			if (d->in_video_block)
+				d->blocks[d->description.TotalFrames - 1].key = 0;
+			seek_to(d, d->position + size);
+			break;
+		case 0xA5: /* BlockAdditional: the alpha frame of the group's block */
+			if (d->in_video_block)
+			{
+				d->blocks[d->description.TotalFrames - 1].alpha_offset = d->position;
+				d->blocks[d->description.TotalFrames - 1].alpha_size = (int32_t)size;
+			}
+			seek_to(d, d->position + size);
 			break;
 		default:
 			if (size == UNKNOWN_SIZE)
 				return;
-			skip(d, size);
+			seek_to(d, d->position + size);
 			break;
 		}
 	}
@@ -140,14 +211,14 @@ static uint8_t *blank_plane(int width, int height, uint8_t value)
 decoder *CreateDecoder(WebMIO io)
 {
 	decoder *d = calloc(1, sizeof(decoder));
-	uint64_t frame_duration = 0;
 	d->io = io;
+	d->decoded = -1;
 	d->length = io.seek(io.context, 0, 2);
 	d->position = io.seek(io.context, 0, 0);
-	walk(d, d->length, &frame_duration);
+	walk(d, d->length);
 
 	VideoDescription *v = &d->description;
-	v->FrameRate = frame_duration ? 1e9f / frame_duration : 0;
+	v->FrameRate = d->video.duration ? 1e9f / d->video.duration : 0;
 	v->YAFrameWidth = (int32_t)((v->FrameWidth + 15) & ~15u);
 	v->YAFrameHeight = (int32_t)((v->FrameHeight + 15) & ~15u);
 	v->UVFrameWidth = v->YAFrameWidth / 2;
@@ -167,6 +238,11 @@ decoder *CreateDecoder(WebMIO io)
 	image->planes[3] = v->Alpha ? blank_plane(v->YAFrameWidth, v->YAFrameHeight, 255) : NULL;
 	image->stride[0] = image->stride[3] = v->YAFrameWidth;
 	image->stride[1] = image->stride[2] = v->UVFrameWidth;
+
+	vpx_codec_iface_t *iface = !strcmp(d->video.codec, "V_VP8") ? vpx_codec_vp8_dx()
+		: !strcmp(d->video.codec, "V_VP9") ? vpx_codec_vp9_dx() : NULL;
+	while (iface && d->open < 2 && !vpx_codec_dec_init(&d->codecs[d->open], iface, NULL, 0))
+		d->open++;
 	return d;
 }
 
@@ -175,16 +251,66 @@ void GetVideoDescription(decoder *d, VideoDescription *description)
 	*description = d->description;
 }
 
+static void decode(decoder *d, int which, int64_t offset, int32_t size)
+{
+	uint8_t *data = malloc(size);
+	seek_to(d, offset);
+	if (read_bytes(d, data, size))
+		vpx_codec_decode(&d->codecs[which], data, (unsigned int)size, NULL, 0);
+	free(data);
+}
+
+/* Copies the decoder's last shown picture into the image's planes (its Y plane only, for the alpha). */
+static void copy_frame(decoder *d, int which)
+{
+	vpx_codec_iter_t iter = NULL;
+	vpx_image_t *frame = vpx_codec_get_frame(&d->codecs[which], &iter);
+	if (frame == NULL)
+		return;
+	Image *image = &d->image;
+	int width = frame->d_w < (unsigned)image->d_w ? (int)frame->d_w : image->d_w;
+	int height = frame->d_h < (unsigned)image->d_h ? (int)frame->d_h : image->d_h;
+	uint8_t *luma = which ? image->planes[3] : image->planes[0];
+	for (int y = 0; y < height; y++)
+		memcpy(luma + y * image->stride[0], frame->planes[VPX_PLANE_Y] + y * frame->stride[VPX_PLANE_Y], width);
+	for (int y = 0; !which && y < (height + 1) / 2; y++)
+	{
+		for (int x = 0; x < (width + 1) / 2; x++)
+		{
+			int row = (y * 2) >> frame->y_chroma_shift, column = (x * 2) >> frame->x_chroma_shift;
+			image->planes[1][y * image->stride[1] + x] = frame->planes[VPX_PLANE_V][row * frame->stride[VPX_PLANE_V] + column];
+			image->planes[2][y * image->stride[2] + x] = frame->planes[VPX_PLANE_U][row * frame->stride[VPX_PLANE_U] + column];
+		}
+	}
+}
+
 Image *DecodeFrame(decoder *d, int frameIndex)
 {
-	(void)frameIndex;
+	if (d->open < 2 || frameIndex < 0 || (uint32_t)frameIndex >= d->description.TotalFrames)
+		return &d->image;
+	int start = frameIndex;
+	while (start > 0 && !d->blocks[start].key && start != d->decoded + 1)
+		start--;
+	for (int i = start; i <= frameIndex; i++)
+	{
+		decode(d, 0, d->blocks[i].offset, d->blocks[i].size);
+		if (d->description.Alpha && d->blocks[i].alpha_size > 0)
+			decode(d, 1, d->blocks[i].alpha_offset, d->blocks[i].alpha_size);
+	}
+	d->decoded = frameIndex;
+	copy_frame(d, 0);
+	if (d->description.Alpha)
+		copy_frame(d, 1);
 	return &d->image;
 }
 
 void *DeleteDecoder(decoder *d)
 {
+	for (int i = 0; i < d->open; i++)
+		vpx_codec_destroy(&d->codecs[i]);
 	for (int i = 0; i < 4; i++)
 		free(d->image.planes[i]);
+	free(d->blocks);
 	free(d);
 	return NULL;
 }
