@@ -1,7 +1,5 @@
 using System;
 using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using BelviRen.Network;
@@ -10,15 +8,17 @@ using Xunit;
 
 namespace BelviRen.Tests.Network
 {
-	public class BaseApiServiceTests : IHttpClientFactory, IExceptionHandlerFacade
+	[Collection(PassThroughFacade.NetworkConfigCollection)]
+	public class BaseApiServiceTests
 	{
 		[Fact]
 		public async Task ReplyIsUnwrappedOrTurnedIntoTheExceptionForIt()
 		{
-			var port = FreePort();
+			var port = PassThroughFacade.FreePort();
 			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, "http://127.0.0.1:" + port);
 			NetworkConfig.SetStage("test");
-			var service = new GameApiService(this, new JsonSerializer(), this, new BelviRen.Network.Http.RequestSettings());
+			var facade = new PassThroughFacade();
+			var service = new GameApiService(facade, new JsonSerializer(), facade, new BelviRen.Network.Http.RequestSettings());
 			using (var listener = new HttpListener())
 			{
 				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -50,26 +50,5 @@ namespace BelviRen.Tests.Network
 			context.Response.Close();
 			return context.Request.Url.AbsolutePath;
 		}
-
-		private static int FreePort()
-		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
-		}
-
-		public HttpClient CreateHttpClient() => new HttpClient();
-
-		// The handlers of the facade pass every call through unchanged.
-		public Task<TResponse> ServerError<TRequest, TResponse>(Func<TRequest, Task<TResponse>> taskFactory, TRequest request) => taskFactory(request);
-		public Task<TResponse> SesionExpired<TRequest, TResponse>(Func<TRequest, Task<TResponse>> taskFactory, TRequest request) => taskFactory(request);
-		public Task<TResponse> SocialNotAuthorized<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> NoInternet<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenNoInternet<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenServerError<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> ParseResponseError<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenAuthError<TResponse>(Func<Task<TResponse>> taskFactory, int triesRemaining) => taskFactory();
 	}
 }
