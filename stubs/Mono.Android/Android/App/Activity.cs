@@ -82,6 +82,16 @@ namespace Android.App
 		protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 		public virtual void OnWindowFocusChanged(bool hasFocus) { }
 
+		// The system's calls into the lifecycle (Android's performCreate and the like), made by the host.
+		internal void PerformCreate(Bundle savedInstanceState) { OnCreate(savedInstanceState); }
+		internal void PerformStart() { OnStart(); }
+		internal void PerformResume() { OnResume(); OnPostResume(); }
+		internal void PerformNewIntent(Intent intent) { OnNewIntent(intent); }
+		internal void PerformPause() { OnPause(); }
+		internal void PerformSaveInstanceState(Bundle outState) { OnSaveInstanceState(outState); }
+		internal void PerformStop() { OnStop(); }
+		internal void PerformDestroy() { OnDestroy(); }
+
 		/// <summary>
 		/// By default the back key finishes the activity.
 		/// </summary>
@@ -93,6 +103,15 @@ namespace Android.App
 		public virtual bool OnTouchEvent(MotionEvent e)
 		{
 			return false;
+		}
+
+		/// <summary>
+		/// A touch goes to the window's views first; none of the views here takes touches (none is
+		/// clickable), so it goes on to OnTouchEvent.
+		/// </summary>
+		public virtual bool DispatchTouchEvent(MotionEvent ev)
+		{
+			return OnTouchEvent(ev);
 		}
 
 		/// <summary>

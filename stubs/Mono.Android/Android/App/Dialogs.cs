@@ -1,6 +1,7 @@
 // Stands in for android.app.Dialog and AlertDialog of Xamarin's Mono.Android: the dialog keeps its
 // title, message and buttons; with no screen here, showing it marks it shown, and a click on one
-// of its buttons reaches the listener given for it.
+// of its buttons reaches the listener given for it. The shown dialogs are kept, the last on top,
+// for the host that plays the user; showing one is logged.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -11,16 +12,30 @@ namespace Android.App
 	[Register("android/app/Dialog")]
 	public class Dialog : Java.Lang.Object, IDialogInterface
 	{
+		private static readonly List<Dialog> ShownDialogs = new List<Dialog>();
+
 		public bool IsShowing { get; private set; }
+
+		/// <summary>
+		/// The dialog on top of the screen: the last shown that still shows; null when none does.
+		/// </summary>
+		internal static Dialog Shown
+		{
+			get { return ShownDialogs.Count == 0 ? null : ShownDialogs[ShownDialogs.Count - 1]; }
+		}
 
 		public void Show()
 		{
 			IsShowing = true;
+			ShownDialogs.Remove(this);
+			ShownDialogs.Add(this);
+			Console.Error.WriteLine("Android: dialog shown: " + this);
 		}
 
 		public void Dismiss()
 		{
 			IsShowing = false;
+			ShownDialogs.Remove(this);
 		}
 	}
 
@@ -37,6 +52,11 @@ namespace Android.App
 		public string Message { get; private set; }
 		public bool Cancelable { get; private set; }
 
+		internal bool HasButton(int which)
+		{
+			return _buttons.ContainsKey(which);
+		}
+
 		/// <summary>
 		/// A click on a button dismisses the dialog, then calls its listener.
 		/// </summary>
@@ -48,6 +68,16 @@ namespace Android.App
 			{
 				button.Item2(this, new DialogClickEventArgs(which));
 			}
+		}
+
+		public override string ToString()
+		{
+			var texts = new List<string>();
+			foreach (var button in _buttons.Values)
+			{
+				texts.Add(button.Item1);
+			}
+			return Title + ": " + Message + " [" + string.Join(" | ", texts) + "]";
 		}
 
 		public class Builder : Java.Lang.Object

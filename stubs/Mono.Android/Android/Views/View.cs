@@ -173,6 +173,19 @@ namespace Android.Views
 			get { return _holder; }
 		}
 
+		/// <summary>
+		/// The size of the surface's buffer: the holder's fixed size, or the screen's where none is set.
+		/// </summary>
+		internal Android.Graphics.Point SurfaceSize
+		{
+			get
+			{
+				var size = new Android.Graphics.Point();
+				Display.Default.GetRealSize(size);
+				return _holder.FixedWidth > 0 ? new Android.Graphics.Point(_holder.FixedWidth, _holder.FixedHeight) : size;
+			}
+		}
+
 		private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
 		{
 			private readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();

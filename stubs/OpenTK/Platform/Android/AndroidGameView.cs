@@ -110,6 +110,22 @@ namespace OpenTK.Platform.Android
 			IsRunning = true;
 		}
 
+		/// <summary>
+		/// One frame of the loop, when the host plays it: UpdateFrame, then RenderFrame, while the view
+		/// runs and is not paused. False when no frame ran.
+		/// </summary>
+		internal bool RunFrame(double elapsed)
+		{
+			if (!IsRunning || IsPaused)
+			{
+				return false;
+			}
+			var e = new FrameEventArgs(elapsed);
+			OnUpdateFrame(e);
+			OnRenderFrame(e);
+			return true;
+		}
+
 		public virtual void Pause()
 		{
 			IsPaused = true;
