@@ -1,7 +1,8 @@
 // Stands in for Android.Runtime.JNIEnv of Xamarin's Mono.Android. There is no Java VM here:
 // classes, methods and fields are named by handles that this table hands out, objects are the
 // managed peers of Java.Lang.Object, a field keeps what was set in it, and a Java method call has
-// nothing to run, so it answers its type's default.
+// nothing to run, so it answers its type's default; a class's static accessor of its own one
+// instance answers that one object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace Android.Runtime
 		private static readonly Dictionary<string, IntPtr> Ids = new Dictionary<string, IntPtr>();
 		private static readonly Dictionary<IntPtr, string> ClassNames = new Dictionary<IntPtr, string>();
 		private static readonly Dictionary<Tuple<IntPtr, IntPtr>, IntPtr> Fields = new Dictionary<Tuple<IntPtr, IntPtr>, IntPtr>();
+		private static readonly Dictionary<IntPtr, IntPtr> SingleInstances = new Dictionary<IntPtr, IntPtr>();
 
 		private static IntPtr Id(string key)
 		{
@@ -50,6 +52,45 @@ namespace Android.Runtime
 		public static IntPtr GetMethodID(IntPtr kls, string name, string signature)
 		{
 			return Id("method:" + kls + ":" + name + signature);
+		}
+
+		/// <summary>
+		/// A static method that takes nothing and returns its own class (getInstance) is marked as the
+		/// accessor of the class's one instance.
+		/// </summary>
+		public static IntPtr GetStaticMethodID(IntPtr kls, string name, string signature)
+		{
+			var id = Id("static method:" + kls + ":" + name + signature);
+			lock (Ids)
+			{
+				string className;
+				if (ClassNames.TryGetValue(kls, out className) && signature == "()L" + className + ";" && !SingleInstances.ContainsKey(id))
+				{
+					SingleInstances[id] = IntPtr.Zero;
+				}
+			}
+			return id;
+		}
+
+		/// <summary>
+		/// The accessor of a class's one instance answers it, made on the first call; any other static
+		/// method answers null.
+		/// </summary>
+		public static IntPtr CallStaticObjectMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms)
+		{
+			lock (Ids)
+			{
+				IntPtr instance;
+				if (!SingleInstances.TryGetValue(jmethod, out instance))
+				{
+					return IntPtr.Zero;
+				}
+				if (instance == IntPtr.Zero)
+				{
+					SingleInstances[jmethod] = instance = PeerTable.NewHandle();
+				}
+				return instance;
+			}
 		}
 
 		public static IntPtr GetFieldID(IntPtr kls, string name, string signature)
