@@ -14,6 +14,7 @@ namespace BelviRen.Common
 	using BelviRen.Lobby.Exchange;
 	using Lobby.Shop;
 	using BelviRen.Social.Network.Api.Game.Dto;
+	using GameConfig = BelviRen.Social.Network.Api.Game.Dto.GameConfig;
 	using BelviRen.Social.Services;
 
 	/// <summary>

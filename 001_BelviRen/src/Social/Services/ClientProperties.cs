@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelviRen.Network;
+using BelviRen.Network.Utils;
 using BelviRen.Social.Utils;
 using BelviRen.Utils;
 
@@ -209,12 +210,18 @@ namespace BelviRen.Social.Services {
             // finished set.
             foreach (var tuple in changes)
                 PropertyChanged(tuple.Item1, tuple.Item2, tuple.Item3);
+            PropertiesUpdated();
         }
 
         /// <summary>
         /// The empty default handler means invoking the event never needs a null check.
         /// </summary>
         public event Action<string, string, string> PropertyChanged = delegate { };
+
+        /// <summary>
+        /// Raised after each update of the whole set, once the changes are reported.
+        /// </summary>
+        public event Action PropertiesUpdated = delegate { };
 
         /// <summary>
         /// Missing keys and values that fail conversion both return the default instead of

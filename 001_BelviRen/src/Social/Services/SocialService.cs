@@ -45,11 +45,23 @@ namespace BelviRen.Social.Services
             return response.Value;
         }
 
-        public async Task SyncProfile(RewardData rewardData, String[] overtakenUsers = null)
+        /// <summary>
+        /// The profile as the server keeps it: the important fields decrypted and read into User,
+        /// the profile JSON, and the rewards. Exists is false when the server has no profile.
+        /// </summary>
+        public class DecryptedProfileInfo
+        {
+            public bool Exists { get; set; }
+            public string ProfileData { get; set; }
+            public User User { get; set; }
+            public string RewardData { get; set; }
+        }
+
+        public async Task<Maybe<DecryptedProfileInfo>> SyncProfile(RewardData rewardData, String[] overtakenUsers = null)
         {
             // If the request fails the option is empty and the local profile is left unchanged.
             var stateOption = await SendProfileInternal(rewardData, overtakenUsers);
-            stateOption.Do(state =>
+            return stateOption.Do(state =>
             {
                 // The decrypted reply is the important-fields prefix followed directly by the
                 // profile JSON, which starts at the first "{".
@@ -61,32 +73,27 @@ namespace BelviRen.Social.Services
                 var profileData = deviceUid.Substring(stateIndex);
                 var user = UpdateImportantFields(state.User, impFields);
 
-                // Rewards are applied before the profile, which is the reverse of the order in
-                // GetProfile.
-                _scoreBoardSocialInfo.UpdateRewards(state.Reward);
-                _userInfoHolder.UpdateProfile(profileData, user);
+                return new DecryptedProfileInfo { Exists = true, ProfileData = profileData, User = user, RewardData = state.Reward };
             });
         }
 
-        public async Task GetProfile()
+        public async Task<Maybe<DecryptedProfileInfo>> GetProfile()
         {
             var stateOption = await GetProfileInternal();
-            stateOption.Do(state =>
+            return stateOption.Do(state =>
             {
                 var deviceUid = _cryptoManager.Decrypt(state.DeviceUid, _sessionHolder.SessionToken);
                 var stateIndex = deviceUid.IndexOf("{", StringComparison.OrdinalIgnoreCase);
-                // The reply is applied only when there is a non-empty prefix before the JSON.
-                // Otherwise the local profile and rewards are left as they are.
+                // The profile exists only when there is a non-empty prefix before the JSON.
                 if (stateIndex > 0)
                 {
                     var impFields = deviceUid.Substring(0, stateIndex);
                     var profileData = deviceUid.Substring(stateIndex);
                     var user = UpdateImportantFields(state.User, impFields);
 
-                    _userInfoHolder.SetProfile(profileData, user);
-
-                    _scoreBoardSocialInfo.UpdateRewards(state.Reward);
+                    return new DecryptedProfileInfo { Exists = true, ProfileData = profileData, User = user, RewardData = state.Reward };
                 }
+                return new DecryptedProfileInfo { Exists = false, User = state.User };
             });
         }
 
@@ -95,13 +102,13 @@ namespace BelviRen.Social.Services
             return SendProfileInternal(null, overtakenUsers);
         }
 
-        public async Task<List<GameConfig>> LoadConfigs(List<string> keys)
+        public async Task<List<GameConfig>> LoadConfigs(List<GameConfigDto> configsList)
         {
             var response =
                 await
                     FuncEx.Do(
                         MaybeEx.Try(
-                            FuncEx.Make<GetGameConfigResponse>(() => _gameApiService.GetGameConfig(new GetGameConfigRequest { Session = _sessionHolder.SessionToken, ConfigKeys = keys }))));
+                            FuncEx.Make<GetGameConfigResponse>(() => _gameApiService.GetGameConfig(new GetGameConfigRequest { Session = _sessionHolder.SessionToken, Config = configsList }))));
 
             // A failed request or a null config list both give an empty list, never null.
             if (response.HasValue && response.Value.Configs != null)

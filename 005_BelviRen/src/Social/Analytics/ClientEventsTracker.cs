@@ -66,7 +66,7 @@ namespace BelviRen.Social.Analytics
 
         private async Task ProcessEvent(IClientEvent clientEvent)
         {
-            AddToCache(_clientEventFormatter.FormatToAnalyticsString(clientEvent.GetModel()));
+            AddToCache(_clientEventFormatter.Format(clientEvent));
         }
 
         private void AddToCache(string data)

@@ -6,6 +6,7 @@ using BelviRen.Network;
 using BelviRen.Play;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Network.Api.Game.Dto;
+using GameConfig = BelviRen.Play.GameConfig;
 
 namespace BelviRen.Social.Services
 {

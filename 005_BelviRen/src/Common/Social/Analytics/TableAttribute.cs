@@ -3,9 +3,9 @@ using System;
 namespace BelviRen.Common.Social.Analytics
 {
     /// <summary>
-    /// Applies only to properties; the constructor sets Name once.
+    /// Names the table of a model class; the constructor sets Name once.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Class)]
     class TableAttribute : Attribute
     {
         public TableAttribute(string name)

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using BelviRen.Common.PersonalOffers;
+using BelviRen.Social.Operations;
 
 using System.Threading.Tasks;
 
