@@ -13,9 +13,11 @@ namespace BelviRen.Common
 	using BelviRen.Play.Configs;
 	using BelviRen.Lobby.Exchange;
 	using Lobby.Shop;
+	using BelviRen.Lobby.Shop;
 	using BelviRen.Social.Network.Api.Game.Dto;
 	using GameConfig = BelviRen.Social.Network.Api.Game.Dto.GameConfig;
 	using BelviRen.Social.Services;
+	using BelviRen.Network.Utils;
 
 	/// <summary>
 	/// Loads configs by name, merges the stored copy over the bundled file, and caches the result

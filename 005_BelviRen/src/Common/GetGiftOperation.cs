@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Network.Utils;
 using BelviRen.Social.Analytics;
+using BelviRen.Social.Analytics.Events;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Network.Api.Gift.Dto;
 using BelviRen.Social.Operations;
@@ -54,6 +55,33 @@ namespace BelviRen.Common
                     // throws a NullReferenceException.
                     await RequestRecived(giftListResponse.Value.AskingList);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Collects each listed gift that has an id, one at a time; the lives, the event and
+        /// GiftReceived follow only when at least one gift was collected.
+        /// </summary>
+        private async void ListGiftReceive(GiftListResponse response)
+        {
+            int count = 0;
+            if (response.Gifts != null)
+            {
+                foreach (var gift in response.Gifts)
+                {
+                    if (gift.Id == null)
+                        continue;
+                    count += 1;
+                    await _giftService.CollectGift((long)gift.Id);
+                }
+            }
+
+            if (count > 0)
+            {
+                _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.Gift,
+                                                            BonusEvent.Type.Lifes.ToString(), count, 0, null, null));
+                _userInfo.Profile.AddLives(count);
+                GiftReceived(count);
             }
         }
     }

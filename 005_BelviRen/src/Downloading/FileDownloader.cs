@@ -123,8 +123,8 @@ namespace BelviRen.Downloading
 
 		private async Task DownloadNextChunk(IDownloadTask task, Stream targetStream, int contentLength, byte[] innerBuffer, CancellationToken token)
 		{
-			using (var request = new HttpRequestMessage(HttpMethod.Get, task.Source))
-			using (HttpClient currentClient = _httpFactory.CreateHttp())
+			using (var request = new HttpRequestMessage(HttpMethod.Get, task.Uri))
+			using (HttpClient currentClient = _httpFactory.CreateHttpClient())
 			using (var responseMessage = await currentClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token))
 			{
 				using (var httpStream = await responseMessage.Content.ReadAsStreamAsync())
@@ -170,8 +170,8 @@ namespace BelviRen.Downloading
 
 		private async Task<int> GetContentLength(IDownloadTask task, CancellationToken token)
 		{
-			using (var requestMessage = new HttpRequestMessage(HttpMethod.Head, task.Source))
-			using (HttpClient currentClient = _httpFactory.CreateHttp())
+			using (var requestMessage = new HttpRequestMessage(HttpMethod.Head, task.Uri))
+			using (HttpClient currentClient = _httpFactory.CreateHttpClient())
 			using (var response = await currentClient.SendAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead, token))
 			{
 				return (int)response.Content.Headers.ContentLength;

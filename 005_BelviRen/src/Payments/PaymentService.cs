@@ -130,7 +130,7 @@ namespace BelviRen.Payments
 			{
 				await CancelPurchase(maybeServerTransaction.Value.TransactionId);
 				_analyticsService.TrackEvent(purchaseEvent.CreatePurchaseEvent(GenericEvent.EventValue.Cancelled));
-				return userCanceledTransaction ? PaymentStatus.Cancelled : PaymentStatus.Failed;
+				return userCanceledTransaction ? PaymentStatus.Canceled : PaymentStatus.Failed;
 			}
 
 			IPaymentTransaction transaction = maybeTransaction.Value;
@@ -224,7 +224,7 @@ namespace BelviRen.Payments
 				PurchaseValidationInfo = transaction.ValidationInfo
 			};
 
-			Maybe<FinishedPurchase> response = Maybe<FinishedPurchase>.Nothing;
+			Maybe<FinishedPurchase> response = MaybeOperations.GetNothing<FinishedPurchase>();
 
 			try
 			{

@@ -1,10 +1,20 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace BelviRen.Utils
 {
     public static class StringEx
     {
+        /// <summary>
+        /// The string's UTF-8 bytes in a stream positioned at the start.
+        /// </summary>
+        public static MemoryStream AsMemoryStream(this string value)
+        {
+            return new MemoryStream(Encoding.UTF8.GetBytes(value));
+        }
+
         /// <summary>
         /// Only the first and last characters are tested. A null string throws.
         /// </summary>

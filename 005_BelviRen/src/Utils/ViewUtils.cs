@@ -22,8 +22,8 @@ namespace BelviRen.Utils
             // Screen height in projection units. The panel fills it minus the two border nodes.
             k = (int) projectionDescription.ParallelProjection.Height;
 
-            Node topWidthNode = node.FindById("top_width");
-            Node bottomWidthNode = node.FindById("bottom_width");
+            Node topWidthNode = node.FindById<Node>("top_width");
+            Node bottomWidthNode = node.FindById<Node>("bottom_width");
             if (topWidthNode == null)
             {
                 // Without a top border node, the bottom border height counts twice.
@@ -66,7 +66,7 @@ namespace BelviRen.Utils
             // group.
             advGroup.RemoveChild(node);
             BaseNode newGroup = advGroup.Parent;
-            newGroup.RemoveChild(advGroup, ComponentRemoveMode.DontNotify); //DontNotify not to break advGroup
+            newGroup.RemoveChild(advGroup, ComponentRemoveMode.Remove); //Remove only, not to break advGroup
             newGroup.AddChild(node);
         }
 

@@ -3,20 +3,26 @@ namespace BelviRen.Social.Services
     using Analytics;
     using Analytics.Events;
     using System;
+    using System.Collections.Generic;
+    using System.Reflection;
+    using Autofac;
+    using BelviRen.Common.Social.Analytics;
 
     public class BelviRenAnalyticsService : IAnalyticsService
     {
         #region Fields
 
         /// <summary>
-        /// The tracker is lazy, so it is created only on the first client event.
+        /// One tracker per event descriptor, each created only on the first event of its
+        /// descriptor.
         /// </summary>
-        private readonly Lazy<IClientEventsTracker> _clientEventTracker;
+        private readonly Dictionary<EventDescriptor, IClientEventsTracker> _clientEventTrackers = new Dictionary<EventDescriptor, IClientEventsTracker>();
+        private readonly ILifetimeScope _scope;
         #endregion
 
-        public BelviRenAnalyticsService(Lazy<IClientEventsTracker> clientEventTracker)
+        public BelviRenAnalyticsService(ILifetimeScope scope)
         {
-            _clientEventTracker = clientEventTracker;
+            _scope = scope;
         }
 
         /// <summary>
@@ -44,7 +50,37 @@ namespace BelviRen.Social.Services
 
         public void TrackEvent(IClientEvent clientEvent)
         {
-            _clientEventTracker.Value.TrackEvent(clientEvent);
+            GetTracker(clientEvent.GetEventDescriptor()).TrackEvent(clientEvent);
+        }
+
+        public void SendOutCache(string sessionToken)
+        {
+            foreach (EventDescriptor descriptor in Enum.GetValues(typeof(EventDescriptor)))
+            {
+                GetTracker(descriptor).SendOutCache(sessionToken);
+            }
+        }
+
+        /// <summary>
+        /// The descriptor's EventDescription names the tracker's cache folder and the sender and
+        /// formatter that the tracker is given.
+        /// </summary>
+        private IClientEventsTracker GetTracker(EventDescriptor descriptor)
+        {
+            lock (_clientEventTrackers)
+            {
+                IClientEventsTracker tracker;
+                if (!_clientEventTrackers.TryGetValue(descriptor, out tracker))
+                {
+                    var description = typeof(EventDescriptor).GetRuntimeField(descriptor.ToString()).GetCustomAttribute<EventDescriptionAttribute>();
+                    tracker = _scope.Resolve<IClientEventsTracker>(
+                        new TypedParameter(typeof(string), description.CacheName),
+                        new TypedParameter(typeof(IClientEventsSender), _scope.Resolve(description.SenderType)),
+                        new TypedParameter(typeof(IClientEventFormatter), _scope.Resolve(description.FormatterType)));
+                    _clientEventTrackers[descriptor] = tracker;
+                }
+                return tracker;
+            }
         }
     }
 }

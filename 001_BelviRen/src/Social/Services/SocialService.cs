@@ -12,6 +12,7 @@ namespace BelviRen.Social.Services
     using Pulse;
     using Utils;
     using BelviRen.Network.Utils;
+    using BelviRen.Utils;
 
     /// <summary>
     /// Client-side service for profile sync, the leaderboard, its rewards and game settings. Every

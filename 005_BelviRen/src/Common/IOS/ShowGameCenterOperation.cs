@@ -20,7 +20,7 @@ namespace BelviRen.Common.IOS
         {
             using(_loadingScreen.StartShowing())
             {
-                await _gameCenter.ShowInternal();
+                await _gameCenter.ShowLeaderboard();
             }
         }
     }

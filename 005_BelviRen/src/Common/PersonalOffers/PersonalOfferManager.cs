@@ -413,7 +413,7 @@ namespace BelviRen.Common.PersonalOffers
                 var activated = await ActivateOffer(po, ignoreSuspendedState).ConfigureAwait(false);
                 if (activated)
                 {
-                    _triggerCounters.CountTriggerSession(trigger);
+                    _triggerCounters.Increment(trigger);
                     return true;
                 }
             }
@@ -486,7 +486,7 @@ namespace BelviRen.Common.PersonalOffers
         {
             // Activation depends on the service reply; the validated copy, not the argument,
             // becomes the active offer.
-            var valid = await _paymentPageService.ValidateOffer(personalOffer).ConfigureAwait(false);
+            var valid = await _paymentPageService.TrackPersonalOfferSafe(personalOffer).ConfigureAwait(false);
             ValidatedOffer = valid.ValidatedOffer;
 
             return await TryActivateValidatedOffer(ignoreSuspendedState).ConfigureAwait(false);

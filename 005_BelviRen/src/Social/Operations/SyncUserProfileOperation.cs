@@ -57,7 +57,7 @@ namespace BelviRen.Social.Operations
                         var rivalPrizesCount = _scoreBoardSocialInfo.GetRivalStateCount(rival);
                         profileRewardData.Prizes.Add(rival, rivalPrizesCount);
                     }
-                    if(rivalState != State.None)
+                    if(rivalState != State.Hunt)
                     {
                         profileRewardData.Overtaken.Add(rival, true);
                     }

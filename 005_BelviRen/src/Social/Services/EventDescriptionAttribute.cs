@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 
 namespace BelviRen.Social.Services
 {
@@ -20,13 +19,5 @@ namespace BelviRen.Social.Services
         public string CacheName { get; private set; }
         public Type SenderType { get; private set; }
         public Type FormatterType { get; private set; }
-    }
-
-    public static class EventDescriptorEx
-    {
-        public static EventDescriptionAttribute GetEventDescription(this EventDescriptor descriptor)
-        {
-            return typeof(EventDescriptor).GetRuntimeField(descriptor.ToString()).GetCustomAttribute<EventDescriptionAttribute>();
-        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelviRen.Common;
 using BelviRen.Network;
+using BelviRen.Network.Utils;
 using BelviRen.Play;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Network.Api.Game.Dto;

@@ -53,3 +53,17 @@ namespace BelviRen.Social.Utils
         }
     }
 }
+
+namespace BelviRen.Social.Utils
+{
+    public static class LoadingScreenEx
+    {
+        /// <summary>
+        /// Shows the loading screen until the returned shower is disposed.
+        /// </summary>
+        public static LoadingShower StartShowing(this ILoadingScreen loadingScreen)
+        {
+            return new LoadingShower(loadingScreen);
+        }
+    }
+}

@@ -51,7 +51,7 @@ namespace BelviRen.Common.Downloading.Loaders
 
         private ZipStorage CreateZipStorage(string zipFile)
         {
-            var storage = new FileStorage(_localFileSystem.SubstituteVars(Path.GetDirectoryName(zipFile))).CreateZipArchive(Path.GetFileName(zipFile), false);
+            var storage = Pulse.StorageExtension.CreateZipArchive(new FileStorage(_localFileSystem.SubstituteVars(Path.GetDirectoryName(zipFile))), Path.GetFileName(zipFile), false);
             var zipStorage = new ZipStorage(storage, string.Empty);
             return zipStorage;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using MetroLog;
 using BelviRen.Social.Operations;
 
 namespace BelviRen.Common.Social.Operations
@@ -8,6 +9,7 @@ namespace BelviRen.Common.Social.Operations
     public partial class OperationsQueue
     {
 
+        private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger("OperationsQueue");
         private readonly IOperationExecutor _operationExecutor;
         private readonly SemaphoreSlim _semaphore;
         public OperationsQueue(IOperationExecutor operationExecutor)
@@ -33,6 +35,27 @@ namespace BelviRen.Common.Social.Operations
         public async void Enqueue(IAsyncOperation operation)
         {
             await InternalExecute(operation);
+        }
+
+        /// <summary>
+        /// Runs the operation once the one before it has finished; a failure is logged and the
+        /// queue goes on.
+        /// </summary>
+        private async Task InternalExecute(IAsyncOperation operation)
+        {
+            await _semaphore.WaitAsync();
+            try
+            {
+                await operation.Execute();
+            }
+            catch (Exception e)
+            {
+                Log.Error("Queued operation failed: " + operation.GetType().Name, e);
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
         }
 
         /// <summary>
