@@ -31,7 +31,11 @@ namespace BelviRen.Common
 			[Description("friend13")]Friend13,
 			[Description("male_me")]MaleMe,
 			[Description("male_passed")]MalePassed,
-			[Description("male_notPassed")]MaleNotPassed
+			[Description("male_notPassed")]MaleNotPassed,
+			[Description("male_friend")]MaleFriend,
+			[Description("male_rival")]MaleRival,
+			[Description("male_fbFriendFinished")]MaleFbFriendFinished,
+			[Description("male_fbFriendNotFinished")]MaleFbFriendNotFinished
 		}
 
 		private const int FriendsAvatarsCount = 13;

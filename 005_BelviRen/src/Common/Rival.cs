@@ -15,6 +15,7 @@ public class Rival
     {
         NotBragged,
         Bragged,
+        Nobody,
     }
 
     public enum State

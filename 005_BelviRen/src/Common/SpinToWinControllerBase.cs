@@ -195,7 +195,7 @@ namespace BelviRen.Common
                             ExchangeScreen.Source.SpinToWin,
                             rewardType().ToString(), 
                             Wheel[sector].Value,
-                            Common.Lobby.Shop.Enums.Currency.Gems, 
+                            BelviRen.Common.Lobby.Shop.Enums.Currency.Gems, 
                             3));
                     }
 

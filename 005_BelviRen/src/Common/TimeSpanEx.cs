@@ -17,5 +17,13 @@ namespace BelviRen.Common
             digits.AddRange(GetDigits(time.Seconds));
             return digits;
         }
+
+        /// <summary>
+        /// The tens and units digits of a field; 7 gives "0" and "7".
+        /// </summary>
+        private static IList<string> GetDigits(int value)
+        {
+            return new[] { (value / 10).ToString(), (value % 10).ToString() };
+        }
     }
 }

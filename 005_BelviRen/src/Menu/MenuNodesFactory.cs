@@ -611,7 +611,7 @@ namespace BelviRen.Menu {
             var thumb = node.FindById<SpriteNode>("scrol_png");
             thumb.Visible = false;
             thumb.NormalSpriteRenderer.StretchMode = StretchMode.Fill;
-            var scrollNode = new ScrollBarNode(_game, null, thumb.NormalSpriteRenderer);
+            var scrollNode = new ScrollBarNode(_game, null, thumb.NormalSpriteRenderer, Pulse.Scene.Direction.Vertical);
             scrollNode.Style = ScrollBarStyle.Sliding;
             return scrollNode;
         }

@@ -14,6 +14,7 @@ using BelviRen.Social.Analytics.Events;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
+using Vehicle = BelviRen.Social.Network.Api.Common.Dto.Vehicle;
 
 namespace BelviRen.Lobby.LeaderBoard
 {

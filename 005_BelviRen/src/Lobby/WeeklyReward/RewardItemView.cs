@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Pulse;
+using Pulse.Events;
 using Pulse.Scene;
 using Pulse.Graphics;
 using Pulse.Components;
