@@ -20,7 +20,9 @@ namespace Pulse.Renderers
 
 	public enum StretchMode
 	{
-		None, Fill, Fit
+		None, Fill, Fit,
+		UniformToFill,
+		Centered
 	}
 
 	/// <summary>

@@ -241,7 +241,7 @@ namespace BelviRen.Downloading.Icons
         public IBatchDownloader StartBatchDownloader(IDownloadQueue queue, IDownloadWatcher watcher, int simultaneousDownloads)
         {
             var downloadWatcher = new HistoryKeeperDownloadWatcher(DownloadHistory);
-            var compositeDownloadWatcher = new CompositeDownloadWatcher(downloadWatcher, watcher);
+            var compositeDownloadWatcher = new CompositeDownloadWatcher(new IDownloadWatcher[] { downloadWatcher, watcher });
             return new BatchDownloader(_downloadManager, queue, compositeDownloadWatcher, simultaneousDownloads);
         }
 

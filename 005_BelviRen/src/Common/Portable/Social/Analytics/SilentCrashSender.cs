@@ -33,10 +33,10 @@ namespace BelviRen.Common.Portable.Social.Analytics
                 ServiceName, "crashes/upload", HttpMethod);
             // Any exception from the request is caught by Try, so a failed upload never reaches
             // the caller.
-            await Utils.FuncEx.Do(
-                Utils.FuncEx.Try<Exception>(
-                    Utils.FuncEx.Apply(
-                        Utils.FuncEx.Make<string, CrashModel>(model => _apiRequestService.DoRequest<string>(address, model, default(CancellationToken), TimeOut(address))), 
+            await FuncEx.Do(
+                FuncEx.Try<Exception>(
+                    FuncEx.Apply(
+                        FuncEx.Make<string, CrashModel>(model => _apiRequestService.DoRequest<string>(address, model, default(CancellationToken), TimeOut(address))), 
                         crashModel)));
         }
 

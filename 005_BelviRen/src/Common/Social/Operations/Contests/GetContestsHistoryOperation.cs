@@ -36,10 +36,10 @@ namespace BelviRen.Common.Social.Operations.Contests
             {
                 // Errors from the history call are caught into the result, so the check below also
                 // covers failure.
-                var history = await Utils.FuncEx.Do(
-                    Utils.FuncEx.Try<UserContestHistoryCollection, Exception>
+                var history = await FuncEx.Do(
+                    FuncEx.Try<UserContestHistoryCollection, Exception>
                     (
-                        Utils.FuncEx.Make(() => _contestService.GetContestHistory())
+                        FuncEx.Make(() => _contestService.GetContestHistory())
                     ));
 
                 if (history.Value != null && history.Value.Items != null)
