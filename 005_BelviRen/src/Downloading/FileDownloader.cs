@@ -54,6 +54,10 @@ namespace BelviRen.Downloading
 				return;
 			}
 			var file = _downloadsStorage.GetFile(task.Destination);
+			// The file is opened with OpenOrCreate, which needs its folder to exist.
+			var folder = _downloadsStorage.GetDirectory(Path.GetDirectoryName(task.Destination));
+			if (!folder.Exists)
+				folder.Create();
 			Stream targetStream = null;
 			try
 			{
@@ -123,14 +127,15 @@ namespace BelviRen.Downloading
 
 		private async Task DownloadNextChunk(IDownloadTask task, Stream targetStream, int contentLength, byte[] innerBuffer, CancellationToken token)
 		{
-			using (var request = new HttpRequestMessage(HttpMethod.Get, task.Uri))
+			// The server sends the file from where the target stream stands, so a resumed download
+			// appends the rest.
+			using (var request = new HttpRequestMessage(HttpMethod.Get, task.Uri) { Headers = { Range = new RangeHeaderValue(targetStream.Position, null) } })
 			using (HttpClient currentClient = _httpFactory.CreateHttpClient())
 			using (var responseMessage = await currentClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token))
 			{
 				using (var httpStream = await responseMessage.Content.ReadAsStreamAsync())
 				{
 					var targetLength = targetStream.Length;
-					httpStream.Seek(targetLength, SeekOrigin.Begin);
 
 					int read;
 					while ((read = await httpStream.ReadAsync(innerBuffer, 0, innerBuffer.Length)) != 0)
@@ -151,6 +156,8 @@ namespace BelviRen.Downloading
 					}
 				}
 			}
+			// Reports the download complete, or asks for the rest when the reply ended early.
+			DownloadIfNeed(task, targetStream, contentLength, innerBuffer, token);
 		}
 
 		private void DownloadIfNeed(IDownloadTask task, Stream targetStream, int contentLength, byte[] innerBuffer, CancellationToken token)
