@@ -1,25 +1,25 @@
-using BelviRen.Common;
+using System.Globalization;
 
 namespace BelviRen.Utils
 {
-	/// <summary>
-	/// Numbers as the game shows them, with a comma between thousands (12345 gives "12,345").
-	/// </summary>
-	public static class NumberEx
-	{
-		public static string ToCommaSeparatedString(this int value)
-		{
-			return NumberFormatter.Format(value);
-		}
+    public static class NumberEx
+    {
+        /// <summary>
+        /// Whole number with ',' between thousands, e.g. 1234567 gives "1,234,567".
+        /// </summary>
+        public static string ToCommaSeparatedString(this long value)
+        {
+            return value.ToString("#,0", CultureInfo.InvariantCulture);
+        }
 
-		public static string ToCommaSeparatedString(this long value)
-		{
-			return NumberFormatter.Format(value);
-		}
+        public static string ToCommaSeparatedString(this int value)
+        {
+            return ToCommaSeparatedString((long)value);
+        }
 
-		public static string ToCommaSeparatedString(this double value)
-		{
-			return NumberFormatter.Format(value);
-		}
-	}
+        public static string ToCommaSeparatedString(this double value)
+        {
+            return value.ToString("#,0", CultureInfo.InvariantCulture);
+        }
+    }
 }
