@@ -59,6 +59,11 @@ namespace Pulse
 			result.Y = value.Y * scale;
 		}
 
+		public float Length()
+		{
+			return (float)Math.Sqrt(X * X + Y * Y);
+		}
+
 		public static float Distance(Vector2D value1, Vector2D value2)
 		{
 			float dx = value1.X - value2.X;

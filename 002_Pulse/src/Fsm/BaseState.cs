@@ -78,6 +78,11 @@ namespace Pulse.Fsm
 		/// </summary>
 		protected abstract IEnumerable<AbstractState> ActiveChildren { get; }
 
+		public IEnumerable<AbstractState> GetActiveStates()
+		{
+			return ActiveChildren;
+		}
+
 		/// <summary>
 		/// Enters the children a newly entered state starts with.
 		/// </summary>

@@ -205,6 +205,14 @@ namespace Pulse.Scene
             get { return _actionDictionary ?? (_actionDictionary = new Dictionary<string, AbstractAction>()); }
         }
 
+        /// <summary>
+        /// BaseNode.FindById, typed as Node: a found node of another kind gives null.
+        /// </summary>
+        public new Node FindById(string id)
+        {
+            return base.FindById(id) as Node;
+        }
+
         public BaseState StateMachine
         {
             get { return _stateMachine; }
