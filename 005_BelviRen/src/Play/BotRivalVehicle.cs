@@ -13,7 +13,7 @@ namespace BelviRen.Play
     {
         protected override Node CreateNode(NodesFactory nodesFactory)
         {
-            Vehicle opponent = Rival.VehicleWon;
+            var opponent = Rival.VehicleWon;
 
             Node node = nodesFactory.CreateRivalVehicleNode();
             // The node state name is "bot" followed by the vehicle id.

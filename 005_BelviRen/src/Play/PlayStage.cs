@@ -267,7 +267,7 @@ namespace BelviRen.Play
             if (contestInfo != null)
                 contestId = contestInfo.Id;
 
-            var raceEvent = new RaceStartEvent(raceId, contestId);
+            var raceEvent = new RaceStartEvent(raceId, contestId, null);
             _analyticsService.TrackEvent(raceEvent);
 
             _raceStats.GameStartTs = raceEvent.EventTs;

@@ -502,9 +502,9 @@ namespace BelviRen.Play
             {
                 var booster = _boosters[i];
 
-                // Types ordered after MagnetX2, except StartX2, count as gas station boosters.
+                // Types ordered after X2, except StartX2, count as gas station boosters.
                 // This depends on the declaration order of Booster.Type.
-                if ((int)booster.BoosterType > (int)Booster.Type.MagnetX2 && booster.BoosterType != Booster.Type.StartX2)
+                if ((int)booster.BoosterType > (int)Booster.Type.X2 && booster.BoosterType != Booster.Type.StartX2)
                 {
                     anyGasStationBooster = true;
                 }

@@ -282,7 +282,7 @@ namespace BelviRen.Play.Hud
 			{
 				// Free boosters are reported as bonuses. Paid ones are reported as gem conversions
 				// priced from the currencies config.
-				_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, BonusEvent.Category.RaceStart, boosterType.ToString(), 1));
+				_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, BonusEvent.Category.RaceStart, boosterType.ToString(), 1, 0, null, null));
 			}
 			else
 			{

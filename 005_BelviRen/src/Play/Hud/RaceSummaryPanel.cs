@@ -517,7 +517,7 @@ namespace BelviRen.Play.Hud
 			_lastScore = _profile.HighScore;
 			if (_profile.HighScore < score)
 			{
-				var vehicle = new Vehicle();
+				var vehicle = new Social.Network.Api.Common.Dto.Vehicle();
 				// Indexes VehiclesParams by SelectedVehicle, which must be a valid index.
 				var vehicleParams = _profile.VehiclesParams[_profile.SelectedVehicle];
 				_profile.HighScore = score;

@@ -412,7 +412,7 @@ namespace BelviRen.Play.Obstacles
                         break;
                     case EnemyVehicle.Type.Enemy:
                     {
-                        explosionSize = RandomGenerator.GetDouble() > 0.5f ? Explosion.Size.EnemySmall : Explosion.Size.EnemyBig;
+                        explosionSize = RandomGenerator.GetDouble() > 0.5f ? Explosion.Size.EnemySmall : Explosion.Size.Big;
                         break;
                     }
                     case EnemyVehicle.Type.Tank:

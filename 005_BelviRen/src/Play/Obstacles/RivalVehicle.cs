@@ -79,7 +79,7 @@ namespace BelviRen.Play.Obstacles
         {
             if (_avatarHelper != null)
             {
-                _avatarHelper.Parent.RemoveChild(_avatarHelper, ComponentRemoveMode.Destroy);
+                _avatarHelper.Parent.RemoveChild(_avatarHelper, ComponentRemoveMode.Dispose);
             }
         }
 

@@ -21,7 +21,7 @@ namespace BelviRen.Play.Obstacles
         /// </summary>
         public override EnemiesConfig.SpecialEnemyParams SpecialParams
         {
-            get { return (EnemiesConfig.SpecialEnemyParams) _enemyParams; }
+            get { return (EnemiesConfig.SpecialEnemyParams) _params; }
         }
 
         protected override Node CreateNode(NodesFactory nodesFactory)

@@ -36,7 +36,7 @@ namespace BelviRen.Play.Obstacles
         {
             get
             {
-                EnemiesConfig.ShootingEnemyParams x = (EnemiesConfig.ShootingEnemyParams) _enemyParams;
+                EnemiesConfig.ShootingEnemyParams x = (EnemiesConfig.ShootingEnemyParams) _params;
                 int result = x.Damage;
                 if (x.DamageLevelStep > 0 && x.DamageIncrease > 0)
                     result = result + (_profile.Level - 1)/x.DamageLevelStep*x.DamageIncrease;

@@ -50,7 +50,7 @@ namespace BelviRen.Play.Rivals
 				}
 				
 
-				if ((_playerScore > rivalModel.Score && rivalModel.RivalState != RivalState.Pursuitable) || rivalModel.Score <= _scoreBoardResetValue)
+				if ((_playerScore > rivalModel.Score && rivalModel.RivalState != BelviRen.Common.Rival.State.Hunt) || rivalModel.Score <= _scoreBoardResetValue)
 				{
 					_rivalIndex--;
 					break;

@@ -51,7 +51,7 @@ namespace BelviRen.Play.Hud.GasStation
 			// Table height is one item height times four rows, so every row fits without needing
 			// to scroll.
 			var size = new Size(_tableHolder.BoundingRect.Width, _itemViewHolder.BoundingRect.Height * States.Count());
-			_tableHolder.BoundingRect = new Rectangle(size);
+			_tableHolder.BoundingRect = new Rectangle(0, 0, size.Width, size.Height);
 			_tableView = new TableViewNode(((GameComponent)node).Game)
 			{
 				BoundingRect = new Rectangle(0, 0, _tableHolder.BoundingRect.Width, _tableHolder.BoundingRect.Height)
@@ -137,13 +137,13 @@ namespace BelviRen.Play.Hud.GasStation
 			{
 				// Moves only far enough to bring the row's start offset into the visible area.
 				var ScrollBy = _tableView.ContentOffset + new Vector2D(0, model.StartOffset.Y - pos);
-				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y));
+				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y), 0, 0, 0);
 			}
 			// Clamps the offset so scrolling never goes past the end of the content.
 			if (_tableView.ContentOffset.Y > _tableView.ContentSize.Height - _tableView.BoundingRect.Height)
 			{
 				_tableView.ScrollBehaviour.Move(new Vector2D(0,
-					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)));
+					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)), 0, 0, 0);
 			}
 		}
 

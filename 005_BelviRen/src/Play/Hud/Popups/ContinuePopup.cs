@@ -411,7 +411,7 @@ namespace BelviRen.Play.Hud.Popups
 			}
 			if (_avatarHelper != null)
 			{
-				_avatarHelper.Parent.RemoveChild(_avatarHelper, ComponentRemoveMode.Destroy);
+				_avatarHelper.Parent.RemoveChild(_avatarHelper, ComponentRemoveMode.Dispose);
 			}
 		}
 
