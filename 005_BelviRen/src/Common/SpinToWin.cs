@@ -23,6 +23,7 @@ namespace BelviRen.Common
 		public BaseSpinAction ActiveAction { get; set; }
 		private readonly Node _wheel;
 		private bool _wheelUpdateResult;
+		private float _elapsedTime;
 
 		public WheelSpinAction(Node wheel, int timeToFullSpeed, double fullSpeed)
 		{
@@ -42,7 +43,16 @@ namespace BelviRen.Common
 			await EventHelper.TaskFromEvent(h => Done += h, h => Done -= h).ConfigureAwait(false);
 		}
 
-		protected override bool Update(float elapsedtime, float lastupdatetime)
+		/// <summary>
+		/// The engine steps by the frame time; the spin actions also take the time since the start.
+		/// </summary>
+		protected override bool OnStep(float delta)
+		{
+			_elapsedTime += delta;
+			return Update(_elapsedTime, delta);
+		}
+
+		private bool Update(float elapsedtime, float lastupdatetime)
 		{
 			if (!_wheelUpdateResult)
 			{
