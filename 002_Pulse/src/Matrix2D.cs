@@ -84,6 +84,14 @@ namespace Pulse
 			result.Y = y;
 		}
 
+		/// <summary>
+		/// Zero when the matrix has no inverse.
+		/// </summary>
+		public float Determinant()
+		{
+			return A * D - B * C;
+		}
+
 		public static Matrix2D Invert(Matrix2D matrix)
 		{
 			Matrix2D result;

@@ -59,6 +59,19 @@ namespace Pulse
 		}
 
 		/// <summary>
+		/// A rectangle of the given size at the origin.
+		/// </summary>
+		public Rectangle(Size size)
+			: this(0, 0, size.Width, size.Height)
+		{
+		}
+
+		public bool Contains(int x, int y)
+		{
+			return Contains(new Point(x, y));
+		}
+
+		/// <summary>
 		/// True when the point lies inside; the right and bottom edges are outside.
 		/// </summary>
 		public bool Contains(Point point)

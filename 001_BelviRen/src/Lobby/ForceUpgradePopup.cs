@@ -11,7 +11,7 @@ namespace BelviRen.Lobby
     {
         public event Action OnClicked = () => { };
 
-        private readonly IScreenShower _screenShower;
+        private readonly IForcedUpgradeShower _screenShower;
         private readonly MenuNodesFactory _menuNodesFactory;
         /// <summary>
         /// Completed only once: TrySetResult ignores later clicks, but OnClicked still fires on
@@ -21,7 +21,7 @@ namespace BelviRen.Lobby
         private ForceUpgradeScreen _screen;
 
 
-        public ForceUpgradePopup(IScreenShower screenShower, MenuNodesFactory menuNodesFactory)
+        public ForceUpgradePopup(IForcedUpgradeShower screenShower, MenuNodesFactory menuNodesFactory)
         {
             _screenShower = screenShower;
             _menuNodesFactory = menuNodesFactory;
@@ -37,7 +37,7 @@ namespace BelviRen.Lobby
             _screen = new ForceUpgradeScreen();
             _screen.Create(_menuNodesFactory);
             _screen.Clicked += OnClick;
-            _screenShower.Show(_screen);
+            _screenShower.ShowUpgrade(_screen);
 
             return _taskSource.Task;
         }

@@ -59,7 +59,7 @@ namespace BelviRen.Lobby
         /// </summary>
         private void Close()
         {
-            _screenShower.Hilde();
+            _screenShower.Hide();
             _screen.Close -= OnClose;
             _screen.OkClicked -= OnOkClicked;
         }

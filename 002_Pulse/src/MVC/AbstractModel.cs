@@ -27,6 +27,15 @@ namespace Pulse.MVC
 		}
 
 		/// <summary>
+		/// Every cell's data changed: the views show the model anew.
+		/// </summary>
+		public void Invalidate()
+		{
+			if (RowsCount > 0 && ColumnsCount > 0)
+				OnDataChanged(Index(0, 0), Index(RowsCount - 1, ColumnsCount - 1));
+		}
+
+		/// <summary>
 		/// The type of the data at index, which picks the kind of view; null for no data.
 		/// </summary>
 		public virtual Type TypeRole(Pulse.MVC.Index index)

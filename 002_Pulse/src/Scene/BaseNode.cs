@@ -183,6 +183,24 @@ namespace Pulse.Scene
 		}
 
 		/// <summary>
+		/// Breadth-first search of the subtree below this node: the nearest node whose Id equals
+		/// id, as T (null when none is found or it is of another type).
+		/// </summary>
+		public T BfSearch<T>(string id) where T : BaseNode
+		{
+			var queue = new Queue<BaseNode>(_children.All);
+			while (queue.Count > 0)
+			{
+				var node = queue.Dequeue();
+				if (node.Id == id)
+					return node as T;
+				foreach (var child in node._children.All)
+					queue.Enqueue(child);
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Every node of type T in the subtree whose Id equals id, in depth-first order.
 		/// </summary>
 		public List<T> FindAllById<T>(string id) where T : BaseNode

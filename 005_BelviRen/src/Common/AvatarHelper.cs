@@ -58,7 +58,7 @@ namespace BelviRen.Common
 
 			_avatar = avatar;
 			_icon = new TextureNode(Game, ContentManager);
-			_icon.TextureRenderer.StretchMode = StretchMode.Uniform;
+			_icon.TextureRenderer.StretchMode = StretchMode.Fit;
 			// The icon is drawn above the avatar.
 			_icon.DrawOrder = 10;
 			_avatar.DrawOrder = 0;

@@ -8,7 +8,7 @@ namespace BelviRen.Common
 	/// </summary>
 	public static class SwitchContext
 	{
-		public static Social.Operations.SwitchContext.ContextAwaiter To(Game game)
+		public static BelviRen.Social.Operations.SwitchContext.ContextAwaiter To(Game game)
 		{
 			return game.Platform.GameThreadEnvironment.GetAwaiter();
 		}

@@ -140,7 +140,7 @@ namespace BelviRen.Lobby
 			_playerHolder = node.FindById<Node>("playerHolder");
 			_tileScroll.SpriteRenderer.Size = new Size(_tileScroll.SpriteRenderer.Size.Width, viewSize.Height);
 			_scrollBar = _menuNodesFactory.CreateScrollBarNode(node);
-			_scrollBar.Style = ScrollBarStyle.StretchWidthToList;
+			_scrollBar.Style = ScrollBarStyle.DependsContent;
 			_scrollBar.Effect = mask.Effect;
 			_leaderBoard = new LeaderBoardScrollModel();
 			holder.AddChild(_scrollBar);

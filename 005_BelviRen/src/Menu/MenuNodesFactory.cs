@@ -612,7 +612,7 @@ namespace BelviRen.Menu {
             thumb.Visible = false;
             thumb.NormalSpriteRenderer.StretchMode = StretchMode.Fill;
             var scrollNode = new ScrollBarNode(_game, null, thumb.NormalSpriteRenderer, Pulse.Scene.Direction.Vertical);
-            scrollNode.Style = ScrollBarStyle.Sliding;
+            scrollNode.Style = ScrollBarStyle.Auto;
             return scrollNode;
         }
 

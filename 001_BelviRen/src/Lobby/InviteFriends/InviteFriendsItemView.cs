@@ -20,14 +20,19 @@ namespace BelviRen.Lobby.InviteFriends
         protected CheckBoxNode _selectChb;
         protected Node _userAva;
         private InviteFriendModel _model;
-        private TextureNode _icon;
+        private AvatarHelper _avatar;
 
         public event Action SelectChbClicked;
 
-        public InviteFriendsItemView(Node root) : base(root.Game, root.ContentManager)
+        /// <summary>
+        /// Asked before a selection goes through; false turns the checkbox back off.
+        /// </summary>
+        public event Func<bool> SelectChbClick;
+
+        public InviteFriendsItemView(Node root, Node avatar) : base(root.Game, root.ContentManager)
         {
             _views[0] = this;
-            InitializeComponent(root);
+            InitializeComponent(root, avatar);
             AddChild(root);
         }
 
@@ -38,7 +43,7 @@ namespace BelviRen.Lobby.InviteFriends
             // The name is passed through ReversHebrew after being assigned.
             _nameText.EditedLine.Text = _nameText.EditedLine.Text.ReversHebrew();
             _selectChb.Down = data.Selected;
-            _icon.TextureRenderer.Texture = data.Icon;
+            _avatar.SetTexture(data.Icon);
         }
 
         public IReadOnlyList<Node> Views
@@ -57,6 +62,11 @@ namespace BelviRen.Lobby.InviteFriends
         /// </summary>
         protected void OnSelectChbClicked()
         {
+            if (_selectChb.Down && SelectChbClick != null && !SelectChbClick())
+            {
+                _selectChb.Down = false;
+                return;
+            }
             if (_model != null)
                 _model.Selected = _selectChb.Down;
             if (SelectChbClicked != null)
@@ -64,10 +74,9 @@ namespace BelviRen.Lobby.InviteFriends
         }
 
         /// <summary>
-        /// The avatar icon is sized once from the placeholder's bounds at build time and drawn
-        /// above its siblings with draw order 10.
+        /// The avatar fills the placeholder; a downloaded icon is shown over it.
         /// </summary>
-        private void InitializeComponent(Node root)
+        private void InitializeComponent(Node root, Node avatar)
         {
             _root = root;
             _nameText = _root.BfSearch<TextRendererNode>("name");
@@ -76,11 +85,7 @@ namespace BelviRen.Lobby.InviteFriends
 
             _selectChb.Clicked += OnSelectChbClicked;
 
-            _icon = new TextureNode(Game, ContentManager);
-            _icon.TextureRenderer.StretchMode = Pulse.Renderers.StretchMode.Manual;
-            _icon.DrawOrder = 10;
-            _icon.TextureRenderer.Size = _userAva.BoundingRect.Size;
-            _userAva.AddChild(_icon);
+            _avatar = new AvatarHelper(_userAva, avatar);
         }
     }
 }

@@ -255,7 +255,7 @@ namespace BelviRen.Common.CachedTable
                         }
 
                         // In Static size mode the view's own ItemSize decides the cell size.
-                        // SetContentSize then resizes only rows and columns set to Dynamic.
+                        // SetContentSize then resizes only rows and columns set to Content.
                         if(sizeMode == SizeMode.Static)
                         {
                             var wt = nodeItem.ScrollItem.ItemSize;

@@ -30,8 +30,8 @@ namespace BelviRen.Common.CachedTable
         public CachedTableViewNode(Game game, IDataViewBinding binding, int cacheSize)
             : base(game, binding, cacheSize)
         {
-            DefaultColumnResizeMode = ResizeMode.Dynamic;
-            DefaultRowResizeMode = ResizeMode.Dynamic;
+            DefaultColumnResizeMode = ResizeMode.Content;
+            DefaultRowResizeMode = ResizeMode.Content;
         }
 
         #region CachedTableViewNode
@@ -198,7 +198,7 @@ namespace BelviRen.Common.CachedTable
         }
 
         /// <summary>
-        /// Computes each Dynamic row and column size as the largest size hint among its cells. When
+        /// Computes each Content row and column size as the largest size hint among its cells. When
         /// the hint is Size.Empty, the default size is used instead.
         /// </summary>
         private void UpdateSeries(AbstractModel model, IDataViewBinding binding)
@@ -213,10 +213,10 @@ namespace BelviRen.Common.CachedTable
                     var columnWidth = new int[_columnsInfo.Count];
                     for (int row = 0; row < _rowsInfo.Count; row++)
                     {
-                        var useRow = _rowsInfo.GetResizeMode(row) == ResizeMode.Dynamic;
+                        var useRow = _rowsInfo.GetResizeMode(row) == ResizeMode.Content;
                         for (int column = 0; column < _columnsInfo.Count; column++)
                         {
-                            var useColumn = _columnsInfo.GetResizeMode(column) == ResizeMode.Dynamic;
+                            var useColumn = _columnsInfo.GetResizeMode(column) == ResizeMode.Content;
                             // Cells whose row and column are both fixed are skipped, because their
                             // hint could not change anything.
                             if (useColumn || useRow)
@@ -242,7 +242,7 @@ namespace BelviRen.Common.CachedTable
                     }
                     for (int index = 0; index < rowHeight.Length; index++)
                     {
-                        // A zero means no Dynamic cell gave a size, so the existing section size
+                        // A zero means no Content cell gave a size, so the existing section size
                         // stays.
                         if (rowHeight[index] > 0)
                         {
@@ -374,19 +374,19 @@ namespace BelviRen.Common.CachedTable
         }
 
         /// <summary>
-        /// Only Dynamic sections are resized, and only when the size differs. Any such change marks
+        /// Only Content sections are resized, and only when the size differs. Any such change marks
         /// the content as changed, and EndUpdateContent then runs a relayout.
         /// </summary>
         protected override void SetContentSize(Size size, Index index)
         {
             var column = index.Column;
             var row = index.Row;
-            if (_columnsInfo.GetResizeMode(column) == ResizeMode.Dynamic && _columnsInfo.GetSize(column) != size.Width)
+            if (_columnsInfo.GetResizeMode(column) == ResizeMode.Content && _columnsInfo.GetSize(column) != size.Width)
             {
                 _isContentChanged = true;
                 _columnsInfo.SetSize(column, size.Width);
             }
-            if (_rowsInfo.GetResizeMode(row) == ResizeMode.Dynamic && _rowsInfo.GetSize(row) != size.Height)
+            if (_rowsInfo.GetResizeMode(row) == ResizeMode.Content && _rowsInfo.GetSize(row) != size.Height)
             {
                 _isContentChanged = true;
                 _rowsInfo.SetSize(row, size.Height);

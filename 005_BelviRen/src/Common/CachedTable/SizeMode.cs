@@ -6,6 +6,7 @@ namespace BelviRen.Common.CachedTable
 	public enum SizeMode
 	{
 		Keep,
-		Fit
+		Fit,
+		Static
 	}
 }

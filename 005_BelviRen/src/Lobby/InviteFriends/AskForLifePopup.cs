@@ -189,7 +189,7 @@ namespace BelviRen.Lobby.InviteFriends
       SerachWatermark = _searchTxt.EditedLine.Text;
 
       _cursor = node.FindById<SpriteNode>("cursor");
-      _cursor.Parent.RemoveChild(_cursor, ComponentRemoveMode.DisposeTransform);
+      _cursor.Parent.RemoveChild(_cursor, ComponentRemoveMode.Remove);
       _searchTxt.AddChild(_cursor);
 
       _quitButtonNode.Clicked += OnQuitButtonNodeClicked;

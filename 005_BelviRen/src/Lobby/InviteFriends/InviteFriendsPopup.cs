@@ -172,7 +172,7 @@ namespace BelviRen.Lobby.InviteFriends
             _cursor = node.FindById<SpriteNode>("cursor");
             // The cursor is moved under the text field so its position in OnFormatedTextChanged is
             // relative to the text, not the popup.
-            _cursor.Parent.RemoveChild(_cursor,ComponentRemoveMode.RemoveFromParent);
+            _cursor.Parent.RemoveChild(_cursor,ComponentRemoveMode.Remove);
            _searchTxt.AddChild(_cursor);
 
             _quitButtonNode.Clicked += OnQuitButtonNodeClicked;

@@ -191,7 +191,7 @@ namespace BelviRen.Lobby.InviteFriends
             _cursor = node.FindById<SpriteNode>("cursor");
             // The cursor is reparented into the search field so its position is relative to the
             // edited text.
-            _cursor.Parent.RemoveChild(_cursor, ComponentRemoveMode.StopAndRemove);
+            _cursor.Parent.RemoveChild(_cursor, ComponentRemoveMode.Remove);
             _searchTxt.AddChild(_cursor);
             _quitButtonNode.Clicked += OnQuitButtonNodeClicked;
             _inviteButtonNode.Clicked += OnSendLifeButtonNodeClicked;

@@ -368,7 +368,7 @@ namespace BelviRen.Lobby.Shop
             _boostersScene.TransformModel.Position = _boosterHolder.TransformModel.Position;
             var scrollViewHolder = _shopScene.FindById<Node>("scrollholder");
             _scrollBarNode = _menuNodesFactory.CreateScrollBarNode(_shopScene);
-            _scrollBarNode.Style = ScrollBarStyle.Right;
+            _scrollBarNode.Style = ScrollBarStyle.DependsContent;
             scrollViewHolder.AddChild(_scrollBarNode);
 
             scrollViewHolder.BoundingRect = new Rectangle(globalTableSize);

@@ -300,7 +300,7 @@ namespace BelviRen.Lobby.Shop.Cars
             var scrollholder = _shopShields.FindById<Node>("scrollholder");
             _scrollShields = _menuNodesFactory.CreateScrollBarNode(_shopShields);
             _scrollShields.Effect = mask.Effect;
-            _scrollShields.Style = ScrollBarStyle.SmallOpaque;
+            _scrollShields.Style = ScrollBarStyle.DependsContent;
             scrollholder.AddChild(_scrollShields);
 
             scrollholder.BoundingRect = _shieldsTableView.BoundingRect;
