@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using static BelviRen.Common.Social.Analytics.Events.GenericEvent;
+using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Common.Social.Operations.PersonalOffers;
 using BelviRen.Network;
 using BelviRen.Network.Utils;
@@ -68,12 +69,12 @@ namespace BelviRen.Social.Operations
         if (authorizeException != null)
         {
           // The saved key was rejected, so reconnect without the device id rather than reusing it.
-          await _socialConnector.ConnectStandalone(loginByDeviceId: false);
+          await _socialConnector.ConnectStandalone(false);
         }
       }
       else
       {
-        await _socialConnector.ConnectStandalone(loginByDeviceId: true);
+        await _socialConnector.ConnectStandalone(true);
       }
 
       _analyticsService.TrackEvent(_eventsFactory.CreatePredefined(GenericEvent.EventName.LoginAction)

@@ -204,6 +204,8 @@ namespace BelviRen.Common.Social.Analytics.Events
             OnNotEnoughLives,
             OnNotEnoughCoins,
             OnCarOpening,
+            PauseScreen,
+            SidePanel,
         }
 
         public enum EventName
