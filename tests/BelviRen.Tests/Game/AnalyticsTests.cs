@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Autofac;
 using BelviRen.Common.Portable.Social.Analytics;
@@ -17,18 +16,19 @@ using Xunit;
 namespace BelviRen.Tests.Services
 {
 	/// <summary>
-	/// The analytics services registered as the Bootstrapper registers them; the test plays the
-	/// platform's part (HTTP client, network error handling, crash reports), which this path never
-	/// calls.
+	/// The analytics services registered as the Bootstrapper registers them; the platform's part
+	/// (HTTP client and network error handling, as the network tests give them; crash reports),
+	/// which this path never calls, is played by the tests.
 	/// </summary>
-	public class AnalyticsTests : IHttpClientFactory, IExceptionHandlerFacade, ISilentCrashTracker
+	public class AnalyticsTests : ISilentCrashTracker
 	{
 		[Fact]
 		public async Task EachEventIsCachedFormattedForItsDescriptor()
 		{
 			var fileSystem = GameFileSystem.Create();
 			var builder = new ContainerBuilder();
-			builder.RegisterInstance(this).As<IHttpClientFactory>().As<IExceptionHandlerFacade>().As<ISilentCrashTracker>();
+			builder.RegisterInstance(new Network.BaseApiServiceTests()).As<IHttpClientFactory>().As<IExceptionHandlerFacade>();
+			builder.RegisterInstance(this).As<ISilentCrashTracker>();
 			builder.RegisterInstance(fileSystem).As<ILocalFileSystem>();
 			builder.RegisterType<FileSystemLock>().As<IFileSystemLock>().InstancePerLifetimeScope();
 			builder.RegisterType<SettingsManager>().As<ISettingsManager>().InstancePerLifetimeScope();
@@ -70,15 +70,6 @@ namespace BelviRen.Tests.Services
 			return null;
 		}
 
-		public HttpClient CreateHttpClient() => new HttpClient();
 		public void TrackException(Exception e) => throw e;
-		public Task<TResponse> ServerError<TRequest, TResponse>(Func<TRequest, Task<TResponse>> taskFactory, TRequest request) => taskFactory(request);
-		public Task<TResponse> SesionExpired<TRequest, TResponse>(Func<TRequest, Task<TResponse>> taskFactory, TRequest request) => taskFactory(request);
-		public Task<TResponse> SocialNotAuthorized<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> NoInternet<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenNoInternet<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenServerError<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> ParseResponseError<TResponse>(Func<Task<TResponse>> taskFactory) => taskFactory();
-		public Task<TResponse> RetryWhenAuthError<TResponse>(Func<Task<TResponse>> taskFactory, int triesRemaining) => taskFactory();
 	}
 }
