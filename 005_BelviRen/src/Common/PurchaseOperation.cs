@@ -9,6 +9,7 @@ using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Social.Utils;
 using ISocialService = BelviRen.Social.Services.ISocialService;
+using AppsFlyerService = BelviRen.Social.Services.AppsFlyerService;
 
 namespace BelviRen.Common
 {

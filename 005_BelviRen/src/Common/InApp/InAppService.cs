@@ -174,7 +174,7 @@ namespace BelviRen.Common.InApp
                     }
                 }
             }
-            return Task.FromResult(NullType.Value);
+            return Task.FromResult(VoidType.Value);
         }
 
         private InAppMessage NextMessage()

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using BelviRen.Common.PersonalOffers;
+using BelviRen.Social.FileSystem;
+using BelviRen.Social.Network.Api.Payment.Dto;
+using BelviRen.Social.Services;
+using BelviRen.Social.Utils;
+using Pulse;
+using Xunit;
+
+namespace BelviRen.Tests.Services
+{
+	/// <summary>
+	/// The game's timers take the engine's default pulser, a static, so this runs apart.
+	/// </summary>
+	[CollectionDefinition("Game timer", DisableParallelization = true)]
+	public class GameTimerCollection
+	{
+	}
+
+	[Collection("Game timer")]
+	public class PersonalOfferTests : IFramePulse
+	{
+		public event Action<float> FramePulsate;
+		public float TimeScale { get; set; }
+
+		/// <summary>
+		/// An offer activated in an earlier session comes back, expires on the game's timer once
+		/// its time is up, and its trigger then cools down; nothing here asks the server.
+		/// </summary>
+		[Fact]
+		public async Task RestoredOfferExpiresAndItsTriggerCoolsDown()
+		{
+			GameTimer.SetDefaultPulser(this);
+			UserInfoHolder.UserId = "u1";
+			var settings = new SettingsManager(GameFileSystem.Create(), new FileSystemLock());
+			settings.GetSettingsStore("PO").GetOrAddSection("AOu1").Set("7", DateTime.Now.ToString("yyyyMMdd-HHmmss"));
+			var manager = new PersonalOfferManager(settings, null);
+			var events = new List<string>();
+			manager.OfferRestored += offer => events.Add("restored " + offer.PersonalOffer.Id);
+			manager.OfferExpired += offer => events.Add("expired " + offer.Trigger);
+
+			manager.Init(new PersonalOfferResponse { PersonalOffers = new List<PersonalOffer>
+			{
+				new PersonalOffer { Id = 7, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 1, CooldownInSeconds = 600 }
+			} });
+			Assert.Equal(new[] { "restored 7" }, events);
+
+			Thread.Sleep(1100);
+			FramePulsate(1000);
+			Assert.Equal(new[] { "restored 7", "expired OnOpenShopScreen" }, events);
+			Assert.Null(manager.ActiveOffer);
+			Assert.StartsWith("(600;", settings.GetSettingsStore("PO").GetSection("CDu1").Get("OnOpenShopScreen"));
+			await manager.ActivateOfferById("7");
+			Assert.Null(manager.ActiveOffer);
+		}
+	}
+}
