@@ -72,6 +72,14 @@ namespace Pulse.Renderers
             set { _renderer.Size = value; }
         }
 
+        /// <summary>
+        /// The size of the laid-out text before any stretching.
+        /// </summary>
+        public Size TextBounds
+        {
+            get { return _context.GetRenderParameters(Text).Bounds; }
+        }
+
         public void Draw(Vector2D position, Vector2D origin, Matrix2D transform, Color color, IQuadBatcher batcher)
         {
             _renderer.Draw(_context.GetRenderParameters(Text), position, origin, transform, color, batcher);
