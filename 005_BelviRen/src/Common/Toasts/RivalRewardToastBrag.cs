@@ -44,7 +44,7 @@ namespace BelviRen.Common.Toasts
 			_scoreBoardSocialInfo.SetBraggedState(_socialId, Rival.BraggedState.Bragged);
 			_rivalsHolder.Remove(_socialId);
 			// Try() keeps a failing send from escaping the button handler.
-			FuncEx.Make(() => _socialConnector.SendMessage(ServiceTypes.PremiumService, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, new []{_socialId})).
+			FuncEx.Make(() => _socialConnector.SendMessage(3, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, new []{_socialId})).
 			Try().
 			Do();
 		}
