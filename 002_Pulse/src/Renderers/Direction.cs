@@ -21,8 +21,7 @@ namespace Pulse.Renderers
 	public enum StretchMode
 	{
 		None, Fill, Fit,
-		UniformToFill,
-		Centered
+		UniformToFill
 	}
 
 	/// <summary>

@@ -2,16 +2,14 @@ namespace Pulse.Renderers
 {
     /// <summary>
     /// Scale that fits content into a box: Fill stretches each axis to the box, Fit keeps the
-    /// aspect and fits whole, UniformToFill keeps the aspect and covers the box, None and
-    /// Centered keep the size; DownOnly and UpOnly forbid growing or shrinking.
+    /// aspect and fits whole, UniformToFill keeps the aspect and covers the box, None keeps
+    /// the size; DownOnly and UpOnly forbid growing or shrinking.
     /// An empty box or empty content keeps the size.
     /// </summary>
     internal static class StretchHelper
     {
         public static Vector2D Scale(float width, float height, Size box, StretchMode mode, StretchDirection direction)
         {
-            if (mode == StretchMode.Centered)
-                return Vector2D.One;
             if (mode == StretchMode.None || box.Width <= 0 || box.Height <= 0 || width <= 0 || height <= 0)
                 return Vector2D.One;
             var scale = new Vector2D(box.Width / width, box.Height / height);

@@ -149,7 +149,7 @@ namespace BelviRen.Downloading.Icons
         {
             var textureName = GetResourceName(download.Destination);
             var contentManager = GetContentManager(Path.GetDirectoryName(download.Destination));
-            return new TextureNode(_game, contentManager) { TextureRenderer = { StretchMode = StretchMode.Centered }, TextureName = textureName };
+            return new TextureNode(_game, contentManager) { TextureRenderer = { StretchMode = StretchMode.None }, TextureName = textureName };
         }
 
         private Node LoadSprite(IDownloadTask download)
