@@ -51,7 +51,7 @@ namespace BelviRen.Play.Hud.GasStation
 			// Table height is one item height times four rows, so every row fits without needing
 			// to scroll.
 			var size = new Size(_tableHolder.BoundingRect.Width, _itemViewHolder.BoundingRect.Height * States.Count());
-			_tableHolder.BoundingRect = new Rectangle(0, 0, size.Width, size.Height);
+			_tableHolder.BoundingRect = new Rectangle(size);
 			_tableView = new TableViewNode(((GameComponent)node).Game)
 			{
 				BoundingRect = new Rectangle(0, 0, _tableHolder.BoundingRect.Width, _tableHolder.BoundingRect.Height)
@@ -61,7 +61,7 @@ namespace BelviRen.Play.Hud.GasStation
 			holder.BoundingRect = new Rectangle(0, 0, holder.BoundingRect.Width, _tableHolder.BoundingRect.Height);
 			_scrollBar = _menuNodesFactory.CreateScrollBarNode(node);
 			_scrollBar.Effect = mask.Effect;
-			_scrollBar.Style = ScrollBarStyle.UpLeft;
+			_scrollBar.Style = ScrollBarStyle.DependsContent;
 			holder.AddChild(_scrollBar);
 			var models = States.Select(CreateGasStationModel).ToList();
 			var factory = new StaticItemViewCreator<GasStationItemView>(CreateGasStationItemView);
