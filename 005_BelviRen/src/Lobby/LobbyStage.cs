@@ -38,6 +38,7 @@ using BelviRen.Play.Rivals;
 using BelviRen.Scheduler;
 using BelviRen.Social;
 using BelviRen.Social.Analytics;
+using BelviRen.Social.Analytics.Events;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
