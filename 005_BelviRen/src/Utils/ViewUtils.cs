@@ -22,8 +22,8 @@ namespace BelviRen.Utils
             // Screen height in projection units. The panel fills it minus the two border nodes.
             k = (int) projectionDescription.ParallelProjection.Height;
 
-            Node topWidthNode = node.FindById<Node>("top_width");
-            Node bottomWidthNode = node.FindById<Node>("bottom_width");
+            Node topWidthNode = node.FindById("top_width");
+            Node bottomWidthNode = node.FindById("bottom_width");
             if (topWidthNode == null)
             {
                 // Without a top border node, the bottom border height counts twice.
