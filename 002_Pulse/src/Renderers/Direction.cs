@@ -20,7 +20,8 @@ namespace Pulse.Renderers
 
 	public enum StretchMode
 	{
-		None, Fill, Fit
+		None, Fill, Fit,
+		UniformToFill
 	}
 
 	/// <summary>

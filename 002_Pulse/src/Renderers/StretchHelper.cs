@@ -2,7 +2,8 @@ namespace Pulse.Renderers
 {
     /// <summary>
     /// Scale that fits content into a box: Fill stretches each axis to the box, Fit keeps the
-    /// aspect and fits whole, None keeps the size; DownOnly and UpOnly forbid growing or shrinking.
+    /// aspect and fits whole, UniformToFill keeps the aspect and covers the box, None keeps
+    /// the size; DownOnly and UpOnly forbid growing or shrinking.
     /// An empty box or empty content keeps the size.
     /// </summary>
     internal static class StretchHelper
@@ -14,6 +15,8 @@ namespace Pulse.Renderers
             var scale = new Vector2D(box.Width / width, box.Height / height);
             if (mode == StretchMode.Fit)
                 scale.X = scale.Y = System.Math.Min(scale.X, scale.Y);
+            if (mode == StretchMode.UniformToFill)
+                scale.X = scale.Y = System.Math.Max(scale.X, scale.Y);
             if (direction == StretchDirection.DownOnly)
                 scale = new Vector2D(System.Math.Min(scale.X, 1f), System.Math.Min(scale.Y, 1f));
             else if (direction == StretchDirection.UpOnly)

@@ -611,8 +611,8 @@ namespace BelviRen.Menu {
             var thumb = node.FindById<SpriteNode>("scrol_png");
             thumb.Visible = false;
             thumb.NormalSpriteRenderer.StretchMode = StretchMode.Fill;
-            var scrollNode = new ScrollBarNode(_game, null, thumb.NormalSpriteRenderer);
-            scrollNode.Style = ScrollBarStyle.Sliding;
+            var scrollNode = new ScrollBarNode(_game, null, thumb.NormalSpriteRenderer, Pulse.Scene.Direction.Vertical);
+            scrollNode.Style = ScrollBarStyle.Auto;
             return scrollNode;
         }
 

@@ -66,7 +66,7 @@ namespace BelviRen.Utils
             // group.
             advGroup.RemoveChild(node);
             BaseNode newGroup = advGroup.Parent;
-            newGroup.RemoveChild(advGroup, ComponentRemoveMode.DontNotify); //DontNotify not to break advGroup
+            newGroup.RemoveChild(advGroup, ComponentRemoveMode.Remove); //Remove only, not to break advGroup
             newGroup.AddChild(node);
         }
 

@@ -149,7 +149,7 @@ namespace BelviRen.Downloading.Icons
         {
             var textureName = GetResourceName(download.Destination);
             var contentManager = GetContentManager(Path.GetDirectoryName(download.Destination));
-            return new TextureNode(_game, contentManager) { TextureRenderer = { StretchMode = StretchMode.Centered }, TextureName = textureName };
+            return new TextureNode(_game, contentManager) { TextureRenderer = { StretchMode = StretchMode.None }, TextureName = textureName };
         }
 
         private Node LoadSprite(IDownloadTask download)
@@ -241,7 +241,7 @@ namespace BelviRen.Downloading.Icons
         public IBatchDownloader StartBatchDownloader(IDownloadQueue queue, IDownloadWatcher watcher, int simultaneousDownloads)
         {
             var downloadWatcher = new HistoryKeeperDownloadWatcher(DownloadHistory);
-            var compositeDownloadWatcher = new CompositeDownloadWatcher(downloadWatcher, watcher);
+            var compositeDownloadWatcher = new CompositeDownloadWatcher(new IDownloadWatcher[] { downloadWatcher, watcher });
             return new BatchDownloader(_downloadManager, queue, compositeDownloadWatcher, simultaneousDownloads);
         }
 

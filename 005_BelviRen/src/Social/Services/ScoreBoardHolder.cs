@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BelviRen.Common;
 using BelviRen.Network;
+using BelviRen.Network.Utils;
 using BelviRen.Play;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Network.Api.Game.Dto;
+using GameConfig = BelviRen.Play.GameConfig;
 
 namespace BelviRen.Social.Services
 {

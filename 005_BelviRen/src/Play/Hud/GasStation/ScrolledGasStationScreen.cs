@@ -61,7 +61,7 @@ namespace BelviRen.Play.Hud.GasStation
 			holder.BoundingRect = new Rectangle(0, 0, holder.BoundingRect.Width, _tableHolder.BoundingRect.Height);
 			_scrollBar = _menuNodesFactory.CreateScrollBarNode(node);
 			_scrollBar.Effect = mask.Effect;
-			_scrollBar.Style = ScrollBarStyle.UpLeft;
+			_scrollBar.Style = ScrollBarStyle.DependsContent;
 			holder.AddChild(_scrollBar);
 			var models = States.Select(CreateGasStationModel).ToList();
 			var factory = new StaticItemViewCreator<GasStationItemView>(CreateGasStationItemView);
@@ -137,13 +137,13 @@ namespace BelviRen.Play.Hud.GasStation
 			{
 				// Moves only far enough to bring the row's start offset into the visible area.
 				var ScrollBy = _tableView.ContentOffset + new Vector2D(0, model.StartOffset.Y - pos);
-				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y));
+				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y), 0, 0, 0);
 			}
 			// Clamps the offset so scrolling never goes past the end of the content.
 			if (_tableView.ContentOffset.Y > _tableView.ContentSize.Height - _tableView.BoundingRect.Height)
 			{
 				_tableView.ScrollBehaviour.Move(new Vector2D(0,
-					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)));
+					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)), 0, 0, 0);
 			}
 		}
 
