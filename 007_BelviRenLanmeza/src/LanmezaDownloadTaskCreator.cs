@@ -46,7 +46,7 @@ namespace BelviRen.Lanmeza
         {
             var avatarsFolder = "Avatars";
             // Contest pictures go under Avatars/Contests.
-            return avatarType == AvatarType.Contest ? Path.Combine(avatarsFolder, "Contests") : avatarsFolder;
+            return avatarType == AvatarType.ContestsAvatar ? Path.Combine(avatarsFolder, "Contests") : avatarsFolder;
         }
     }
 }

@@ -6,16 +6,11 @@ using BelviRen.Network;
 using BelviRen.Play;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Analytics.Events;
-using BelviRen.Social.Common.Social.Analytics.Events;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
-using BelviRen.Game;
 using System.Threading;
-using BelviRen.Launcher;
 using BelviRen.Common;
-using BelviRen.Common.Android.Managers;
-using BelviRen.Common.Exceptions;
 using BelviRen.Common.Social.Analytics;
 
 namespace BelviRen.Lanmeza

@@ -1,19 +1,14 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using BelviRen.Launcher;
 using BelviRen.Network.Utils;
 using BelviRen.Play;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Analytics.Events;
-using BelviRen.Social.Common.Social.Analytics.Events;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
-using BelviRen.Game;
 using BelviRen.Common;
-using BelviRen.Common.Android.Managers;
-using BelviRen.Common.Exceptions;
 using BelviRen.Common.Social.Analytics;
 
 namespace BelviRen.Lanmeza
@@ -45,7 +40,7 @@ namespace BelviRen.Lanmeza
 			var profile = _userInfoHolder.Profile;
 			if (!profile.FacebookRewardTaken)
 			{
-				var gameConfig = _configProvider.Get<GameConfig>(KnownConfigs.Game.GetDescription());
+				var gameConfig = _configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription());
 				// Tracked before the try, so this event is sent even when the grant below fails.
 				_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.Social, BonusEvent.Type.FacebookReward.ToString(), gameConfig.FacebookReward));
 

@@ -1,12 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using BelviRen.Game.View;
-using BelviRen.Launcher;
-using BelviRen.Server;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Common;
-using BelviRen.Common.Exceptions;
 using BelviRen.Common.Social.Operations.Contests;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Analytics;
@@ -14,7 +10,6 @@ using BelviRen.Common.Social;
 using BelviRen.Common.Social.Operations.InApps;
 using BelviRen.Common.Social.Operations.PersonalOffers;
 using System.Threading;
-using BelviRen.Social.Network.Api.Common.Dto.InApps;
 using BelviRen.Common.Android.Social.Operations;
 
 namespace BelviRen.Lanmeza

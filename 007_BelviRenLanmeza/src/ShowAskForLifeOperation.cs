@@ -91,7 +91,7 @@ namespace BelviRen.Lanmeza
             _exceptionHandlerFacade = exceptionHandlerFacade;
             _uiExceptionHandlerFacade = uiExceptionHandlerFacade;
             // Uses 10 when the game config sets no MaxLanmezaInvitesCount.
-            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.GameConfig.GetDescription()).MaxLanmezaInvitesCount ?? 10;
+            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount ?? 10;
             _taskCompletionSource = new TaskCompletionSource<VoidType>();
             _giftService = giftService;
             _scoreBoardSocialInfo = scoreBoardSocialInfo;
@@ -199,7 +199,7 @@ namespace BelviRen.Lanmeza
             // Disabled while sending so a second click cannot start a duplicate send.
             _popup.DisableInviteButton();
 
-            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.MessageConfig.GetDescription());
+            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 
             var users = _popup.SelectedItems;
 

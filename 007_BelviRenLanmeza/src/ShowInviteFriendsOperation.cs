@@ -94,7 +94,7 @@ namespace BelviRen.Lanmeza
             _exceptionHandlerFacade = exceptionHandlerFacade;
             _uiExceptionHandlerFacade = uiExceptionHandlerFacade;
 
-            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.GameSettings.GetDescription()).MaxLanmezaInvitesCount.GetValueOrDefault(10);
+            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount.GetValueOrDefault(10);
             _taskCompletionSource = new TaskCompletionSource<VoidType>();
         }
 
@@ -159,10 +159,10 @@ namespace BelviRen.Lanmeza
         {
             _popup.DisableInviteButton();
 
-            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.Text.GetDescription());
+            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 
             var results = await FuncEx.Make<MessageSentResult>(() =>
-                _socailConnector.SendMessage(MessageType.Txt, messageConfig.InviteMessage, messageConfig.InviteLink,
+                _socailConnector.SendMessage((int)LanmezaMessageType.Invite, messageConfig.InviteMessage, messageConfig.InviteLink,
                 messageConfig.BragButtonText, _popup.SelectedItems.ToArray()))
                 .Wrap(_uiExceptionHandlerFacade.MessagesHandler).Do();
 

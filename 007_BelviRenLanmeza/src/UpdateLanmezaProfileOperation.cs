@@ -34,7 +34,7 @@ namespace BelviRen.Lanmeza
         {
             try
             {
-                var gameConfig = _configProvider.Get<GameConfig>(KnownConfigs.GameSettings.GetDescription());
+                var gameConfig = _configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription());
                 // The profile is fetched before the period check, so a request is made even when
                 // the result will be discarded.
                 var userProfile = await _lanmezaApiService.GetProfile();

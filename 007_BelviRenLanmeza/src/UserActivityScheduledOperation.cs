@@ -15,7 +15,7 @@ namespace BelviRen.Lanmeza
 
         public UserActivitySchedulingConfig(ConfigProvider config)
         {
-            var stunConfig = config.Get<GameConfig>(KnownConfigs.GameSettings.GetDescription());
+            var stunConfig = config.Get<GameConfig>(KnownConfigs.Config.GetDescription());
             PeriodInMinutes = stunConfig.ReportUserActivityPeriod;
         }
     }

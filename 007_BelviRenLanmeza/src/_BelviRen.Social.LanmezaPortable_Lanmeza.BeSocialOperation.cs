@@ -43,7 +43,7 @@ namespace BelviRen.Lanmeza
 			this._analyticsService = analyticsService;
 			this._eventsFactory = eventsFactory;
 			this._authorizationHolder = authorizationHolder;
-			this._gameConfig = configProvider.Get<GameConfig>(KnownConfigs.GameConfig.GetDescription());
+			this._gameConfig = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription());
 		}
 
 		/// <summary>

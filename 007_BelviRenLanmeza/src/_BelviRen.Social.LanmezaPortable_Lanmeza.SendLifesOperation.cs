@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Challenge;
 using BelviRen.Common;
-using BelviRen.Common.Localization;
 using BelviRen.Common.Portable.Social.Services;
 using BelviRen.Common.Social.Analytics;
 using BelviRen.Common.Social.Analytics.Events;
@@ -17,11 +16,9 @@ using BelviRen.Lobby;
 using BelviRen.Lobby.InviteFriends;
 using BelviRen.Menu;
 using BelviRen.Network;
-using BelviRen.Network.Api.Common;
 using BelviRen.Network.Utils;
 using BelviRen.Play;
 using BelviRen.Play.Configs;
-using BelviRen.Popups;
 using BelviRen.Social;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Analytics.Events;
@@ -113,7 +110,7 @@ namespace BelviRen.Lanmeza
 			this._eventsFactory = eventsFactory;
 			this._exceptionHandlerFacade = exceptionHandlerFacade;
 			this._uiExceptionHandlerFacade = uiExceptionHandlerFacade;
-			int? num = configProvider.Get<GameConfig>(KnownConfigs.GameConfig.GetDescription()).MaxLanmezaInvitesCount;
+			int? num = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount;
 			// Falls back to 10 selectable invites when the config leaves MaxLanmezaInvitesCount
 			// unset.
 			this._maxInvitesCount = ((!num.HasValue) ? 10 : num.Value);
@@ -199,7 +196,7 @@ namespace BelviRen.Lanmeza
 			if (usersToAskCopy.Count > 0)
 			{
 				this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Event6).AddAdditionalParams(usersToAskCopy.Count.ToString()));
-				MessageConfig messageConfig = this._configProvider.Get<MessageConfig>(KnownConfigs.MessageConfig.GetDescription());
+				MessageConfig messageConfig = this._configProvider.Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 				// The literal 2 is passed through to SendMessage as-is. Errors go through
 				// MessagesHandler, and the message text, link and button label come from
 				// MessageConfig.

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: an HTTP listener on this machine that hands each request to the
-// API that serves its path. Only the game's server API (GameApi) is served now; it answers every
-// path that no other API claims.
+// API that serves its path: the messenger's web API (LanmezaApi) under /lanmeza/, and the game's
+// server API (GameApi), which answers every path that no other API claims.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,7 @@ namespace BelviRen.Server
         public GameServer(string dataFile)
         {
             _apis["/"] = new GameApi(File.ReadAllText(dataFile)).Answer;
+            _apis["/lanmeza/"] = new LanmezaApi().Answer;
         }
 
         /// <summary>
