@@ -27,7 +27,7 @@ namespace BelviRen.Tests.Services
 		{
 			var fileSystem = GameFileSystem.Create();
 			var builder = new ContainerBuilder();
-			builder.RegisterInstance(new Network.BaseApiServiceTests()).As<IHttpClientFactory>().As<IExceptionHandlerFacade>();
+			builder.RegisterInstance(new Network.PassThroughFacade()).As<IHttpClientFactory>().As<IExceptionHandlerFacade>();
 			builder.RegisterInstance(this).As<ISilentCrashTracker>();
 			builder.RegisterInstance(fileSystem).As<ILocalFileSystem>();
 			builder.RegisterType<FileSystemLock>().As<IFileSystemLock>().InstancePerLifetimeScope();
