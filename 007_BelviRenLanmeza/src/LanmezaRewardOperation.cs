@@ -42,7 +42,7 @@ namespace BelviRen.Lanmeza
 			{
 				var gameConfig = _configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription());
 				// Tracked before the try, so this event is sent even when the grant below fails.
-				_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.Social, BonusEvent.Type.FacebookReward.ToString(), gameConfig.FacebookReward));
+				_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.FbConnect, BonusEvent.Type.Gems.ToString(), gameConfig.FacebookReward, 0, null, null));
 
 				try
 				{
