@@ -6,6 +6,7 @@ using BelviRen.Network;
 using BelviRen.Play;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Analytics.Events;
+using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;

@@ -5,6 +5,7 @@ using BelviRen.Network.Utils;
 using BelviRen.Play;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Analytics.Events;
+using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Social.Operations;
 using BelviRen.Social.Services;
 using BelviRen.Utils;

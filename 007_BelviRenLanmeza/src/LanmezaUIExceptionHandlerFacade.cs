@@ -39,7 +39,7 @@ namespace BelviRen.Lanmeza
             catch (Exception)
             {
                 // The loading indicator is hidden before the popup so it does not cover it.
-                loadingShower.Hide();
+                loadingShower.Dispose();
                 await new BelviRen.Lobby.ConnectionLostPopup(_screenShower, _menuNodesFactory).Show();
             }
         }
