@@ -114,7 +114,7 @@ namespace BelviRen.Lanmeza
             // Auth errors are retried up to RetryCounter (2) times before giving up. If the result
             // is null, or its AppAddressBook is null, the loading screen stays up and no popup is
             // shown.
-            _friends = await Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
+            _friends = await FuncEx.Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
 
             if (_friends != null)
             {
@@ -218,7 +218,7 @@ namespace BelviRen.Lanmeza
             {
                 // Message kind 1 is used for invitations and kind 2 for life requests. A null
                 // result counts as nobody invited.
-                var inviteResult = await Do(Make(() => _socailConnector.SendMessage(1, messageConfig.InviteMessage,
+                var inviteResult = await FuncEx.Do(Make(() => _socailConnector.SendMessage(1, messageConfig.InviteMessage,
                     messageConfig.InviteLink, messageConfig.BragButtonText, usersToInvite.ToArray())).Wrap(_uiExceptionHandlerFacade.MessagesHandler));
                 invitesIds.AddRange(inviteResult?.InvitedUsers ?? new List<string>());
             }
@@ -228,7 +228,7 @@ namespace BelviRen.Lanmeza
                 // The gift request is recorded before the message is sent, so it remains even if
                 // the send then fails.
                 await _giftService.AskForGift(usersToAsk);
-                var result = await Do(Make(() => _socailConnector.SendMessage(2, messageConfig.AskForLifeMessage,
+                var result = await FuncEx.Do(Make(() => _socailConnector.SendMessage(2, messageConfig.AskForLifeMessage,
                     messageConfig.AskLink, messageConfig.AskButtonText, usersToAsk.ToArray())).Wrap(_uiExceptionHandlerFacade.MessagesHandler));
                 invitesIds.AddRange(result?.InvitedUsers ?? new List<string>());
             }
