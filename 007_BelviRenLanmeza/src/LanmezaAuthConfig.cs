@@ -1,4 +1,5 @@
 using System;
+using BelviRen.Network;
 
 namespace BelviRen.Lanmeza
 {
@@ -14,7 +15,7 @@ namespace BelviRen.Lanmeza
         /// API's stand-in under the game server's stand-in on this machine is used.
         /// </summary>
         public const string ApiUrlVariable = "LANMEZA_API_URL";
-        public const string DefaultApiUrl = "http://127.0.0.1:8080/lanmeza";
+        public const string DefaultApiUrl = NetworkConfig.DefaultServerAddress + "/lanmeza";
 
         public LanmezaAuthConfig(string appId)
         {
