@@ -44,7 +44,8 @@ namespace BelviRen.Common
 		}
 
 		/// <summary>
-		/// The engine steps by the frame time; the spin actions also take the time since the start.
+		/// The engine steps an action by the frame's milliseconds; the spin reads the time since
+		/// the start and the time since the last step.
 		/// </summary>
 		protected override bool OnStep(float delta)
 		{

@@ -12,6 +12,11 @@ namespace BelviRen.Utils
             return value.ToString("#,0", CultureInfo.InvariantCulture);
         }
 
+        public static string ToCommaSeparatedString(this int value)
+        {
+            return ToCommaSeparatedString((long)value);
+        }
+
         public static string ToCommaSeparatedString(this double value)
         {
             return value.ToString("#,0", CultureInfo.InvariantCulture);
