@@ -38,7 +38,7 @@ namespace BelviRen.Android.Common
 
         public BonusEvent.Category IncentiveCategory
         {
-            get { return BonusEvent.Category.AdvertisingChartboost; }
+            get { return BonusEvent.Category.ChartboostAds; }
         }
 
         public void OnAdvertisingStarted()

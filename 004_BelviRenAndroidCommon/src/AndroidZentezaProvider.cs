@@ -35,7 +35,7 @@ namespace BelviRen.Android.Common
 
         public BonusEvent.Category IncentiveCategory
         {
-            get { return BonusEvent.Category.AdvertisingZenteza; }
+            get { return BonusEvent.Category.ZentezaAds; }
         }
 
         public void OnAdvertisingStarted()

@@ -18,7 +18,6 @@ using BelviRen.Play.Configs;
 using BelviRen.Dev;
 using BelviRen.Network;
 using BelviRen.Payments;
-using BelviRen.Payments.PendingPayments;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.FileSystem;
 using BelviRen.Social.Services;

@@ -33,7 +33,7 @@ namespace BelviRen.Android.Common.Advertising
 
         public BonusEvent.Category IncentiveCategory
         {
-            get { return BonusEvent.Category.AdvertisingUnity; }
+            get { return BonusEvent.Category.UnityAds; }
         }
 
         public void OnAdvertisingStarted()

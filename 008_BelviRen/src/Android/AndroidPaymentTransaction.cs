@@ -2,6 +2,7 @@ using InAppBilling.Android;
 using BelviRen.Payments;
 using System;
 using System.Text;
+using BelviRen.Android.Common;
 
 namespace BelviRen.Android
 {
