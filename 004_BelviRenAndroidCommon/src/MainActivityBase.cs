@@ -71,7 +71,7 @@ namespace BelviRen.Android.Common
         {
             return new AndroidPlatformOptions
                    {
-                       ForcedOrientation = ForceOrientation.Vertical
+                       ForcedOrientation = ForceOrientation.ForcePortrait
                    };
         }
 

@@ -23,6 +23,7 @@ using BelviRen.Social.Lanmeza;
 using BelviRen.Lanmeza;
 using BelviRen.LanmezaAndroid;
 using BelviRen.LanmezaAndroid.Notifications;
+using BelviRen.Android.Common;
 
 namespace BelviRen.Android
 {

@@ -7,8 +7,6 @@ using Android.Gms.Common.Apis;
 using Android.Net;
 using Android.OS;
 using Android.Widget;
-using AppsFlyer.Android;
-using HockeyApp.Android;
 using Pulse;
 using Pulse.Platform;
 using Pulse.Platform.Android;
@@ -19,6 +17,8 @@ using BelviRen.Social.Analytics;
 using BelviRen.Social.FileSystem;
 using BelviRen.Social.Services;
 using BelviRen.Lanmeza;
+using BelviRen.Android.Common;
+using ScreenOrientation = Android.Content.PM.ScreenOrientation;
 
 namespace BelviRen.Android
 {
@@ -107,7 +107,7 @@ namespace BelviRen.Android
     {
       return new AndroidPlatformOptions
       {
-          ForcedOrientation = ForceOrientation.Landscape,
+          ForcedOrientation = ForceOrientation.ForceLandscape,
       };
     }
 
@@ -118,8 +118,8 @@ namespace BelviRen.Android
       _appsFlyer.TrackAppLaunch();
 
       _advertisingManager = new AdvertisingManager();
-      _advertisingManager.Register( new AndroidChartboostProvider( this ) );
-      _advertisingManager.Register( new AndroidZentezaProvider( this ) );
+      _advertisingManager.Register( new AndroidChartboostProvider( this, "CHARTBOOST_APP_ID", "CHARTBOOST_APP_SIGNATURE" ) );
+      _advertisingManager.Register( new AndroidZentezaProvider( this, "ZENTEZA_APP_ID" ) );
       _advertisingManager.Init();
 
       var bootstrapper = new BootstrapperLanmezaAndroid( this, _localFileSystem, _appsFlyer, _launchOptionsStore, _appToAppCommunicator, _advertisingManager, _lanmezaAuthConfig, _gameCenterClient );
@@ -132,7 +132,10 @@ namespace BelviRen.Android
             {"RudeRiderStage", "belviren-stage-2"},
         };
 
-      _game = new BelviRenGame( platform, bootstrapper, _migrationStageDictionary );
+      // The build number is the manifest's meta-data, as MainActivityBase reads it.
+      var packageInfo = PackageManager.GetPackageInfo( PackageName, PackageInfoFlags.MetaData );
+      string buildNumber = packageInfo.ApplicationInfo.MetaData.Get( "build_number" )?.ToString();
+      _game = new BelviRenGame( platform, bootstrapper, _migrationStageDictionary, buildNumber );
 
       NetworkConfig.SetStage("belviren-app-lanmeza");
 

@@ -67,7 +67,7 @@ namespace BelviRen.Android
 
                 // The system notification is shown only while the main activity is hidden;
                 // subscribers get the message either way.
-                if (MainActivityBase.IsVisible == false)
+                if (MainActivity.IsVisible == false)
                     ShowUINotification(context, title, message, type);
             }
         }

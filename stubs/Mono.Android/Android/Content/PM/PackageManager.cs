@@ -1,8 +1,11 @@
 // Stands in for android.content.pm of Xamarin's Mono.Android: the package manager of a device on
-// which this program is the one installed package, and the enums of the manifest attributes.
+// which this program is the one installed package, and the enums of the manifest attributes. The
+// package is described by its manifest (AndroidManifest.xml beside the package file), when it has one.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Xml.Linq;
 using Android.OS;
 using Android.Runtime;
 
@@ -56,10 +59,13 @@ namespace Android.Content.PM
 	public class PackageManager : Java.Lang.Object
 	{
 		internal static readonly PackageManager Instance = new PackageManager();
+		private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+		private readonly Dictionary<string, string> _metaData = new Dictionary<string, string>();
 
 		/// <summary>
-		/// The installed package: named after the program, at the program's version, its package
-		/// file (base.apk, as Android names it) beside the program.
+		/// The installed package: its package file (base.apk, as Android names it) beside the program,
+		/// its name, version and application meta-data from the manifest there; with no manifest, named
+		/// after the program, at the program's version.
 		/// </summary>
 		private PackageManager()
 		{
@@ -68,6 +74,17 @@ namespace Android.Content.PM
 			PackageName = program.GetName().Name.ToLowerInvariant();
 			VersionName = version.ToString(3);
 			SourceDir = Path.Combine(AppContext.BaseDirectory, "base.apk");
+			var manifest = Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
+			if (File.Exists(manifest))
+			{
+				var root = XElement.Load(manifest);
+				PackageName = (string)root.Attribute("package") ?? PackageName;
+				VersionName = (string)root.Attribute(AndroidNs + "versionName") ?? VersionName;
+				foreach (var item in root.Elements("application").Elements("meta-data"))
+				{
+					_metaData[(string)item.Attribute(AndroidNs + "name")] = (string)item.Attribute(AndroidNs + "value");
+				}
+			}
 		}
 
 		internal string PackageName { get; private set; }
@@ -76,6 +93,11 @@ namespace Android.Content.PM
 
 		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
 		{
+			var metaData = new Bundle();
+			foreach (var item in _metaData)
+			{
+				metaData.Put(item.Key, item.Value);
+			}
 			return new PackageInfo
 			{
 				PackageName = packageName,
@@ -83,7 +105,7 @@ namespace Android.Content.PM
 				ApplicationInfo = new ApplicationInfo
 				{
 					SourceDir = SourceDir,
-					MetaData = (flags & PackageInfoFlags.MetaData) != 0 ? new Bundle() : null
+					MetaData = (flags & PackageInfoFlags.MetaData) != 0 ? metaData : null
 				}
 			};
 		}
