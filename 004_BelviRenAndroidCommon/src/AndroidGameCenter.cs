@@ -19,7 +19,7 @@ namespace BelviRen.Android.Common
 
         public AndroidGameCenter(GameCenterClient client, ConfigProvider configProvider, IUserSettings userSettings)
         {
-            var gameConfig = configProvider.Get<GameConfig>(KnownConfigs.GameConfig.GetDescription());
+            var gameConfig = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription());
             _leaderboardCode = gameConfig.GameCenterLeaderboardIdAndroid;
             _client = client;
             _userSettings = userSettings;
