@@ -969,7 +969,7 @@ namespace BelviRen
 		/// Promotes the high score, updates the scoreboard, saves, then runs the post-race
 		/// operations before refreshing the lobby.
 		/// </summary>
-		public async void UpdateProfile(int onboarding)
+		public async void UpdateProfile(LobbyReturnType onboarding)
 		{
 			Profile profile = _userInfoHolder.Profile;
 
