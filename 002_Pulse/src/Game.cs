@@ -151,6 +151,17 @@ namespace Pulse
 		}
 
 		/// <summary>
+		/// Throws when called from any thread but the game's, as GameComponent.VerifyAccess does.
+		/// </summary>
+		public void VerifyAccess()
+		{
+			if (Environment.CurrentManagedThreadId != Platform.GameThreadEnvironment.ManagedThreadId)
+			{
+				throw new InvalidOperationException("access from non ui thread to the game");
+			}
+		}
+
+		/// <summary>
 		/// Runs from the update pass.
 		/// </summary>
 		public void Update(GameTime time)

@@ -118,7 +118,7 @@ namespace BelviRen
 			RenderSupport.DefaultProjectionState = GraphicsDevice.CreateState<ProjectionState>(ProjectionDescription.TwoDimensional(coordinateSystem));
 			var info = GraphicsDevice.Info;
 			Log.Info(string.Format("texture units {0} texture size {1}", info.MaxTextureUnit, info.MaxTextureSize));
-			var viewPort = ViewPort.CreateViewPort(GameView.CurrentDisplayMode.Size, coordinateSystem, AspectMode.Letterbox);
+			var viewPort = ViewPort.CreateViewPort(GameView.CurrentDisplayMode.Size, coordinateSystem, AspectMode.LetterBox);
 			var rasterizerState = new RasterizerDescription
 				{
 					ScissocTestEnable = false,
@@ -564,7 +564,7 @@ namespace BelviRen
 		{
 			string eventToken = EventTokenGenerator.GenerateEventToken();
 			var bonusType = GetAdsIncentiveType();
-			_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, provider.IncentiveCategory, bonusType.ToString(), GetAdsIncentiveAmount(bonusType)));
+			_analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, provider.IncentiveCategory, bonusType.ToString(), GetAdsIncentiveAmount(bonusType), 0, null, null));
 			_analyticsService.TrackEvent(_eventsFactory.CreatePredefined(GenericEvent.EventName.AdAction)
 				.AddEventValue(GenericEvent.EventValue.Completed)
 				.AddAdditionalParams(string.Format("Incentive type: {0}; Incentive Amount: {1}", bonusType, GetAdsIncentiveAmount(bonusType)))
@@ -755,6 +755,36 @@ namespace BelviRen
 		}
 
 		/// <summary>
+		/// A shortage of lives or coins shows that currency's popup; a shortage of gems opens the
+		/// gems exchange. Each also activates the personal offer that its shortage triggers.
+		/// </summary>
+		private void OnOutOfLives(int count)
+		{
+			ShowCurrencyPopup(Currency.Lives, count);
+			_personalOffersManager.ActivateOfferByTrigger(Offer.ToServerTrigger(TriggerType.OnNotEnoughLives)).ConfigureAwait(false);
+		}
+
+		private async void OnOutOfGems(int count)
+		{
+			_personalOffersManager.ActivateOfferByTrigger(Offer.ToServerTrigger(TriggerType.OnNotEnoughGems)).ConfigureAwait(false);
+			await OpenExchange(ExchangeScreen.State.Gems);
+		}
+
+		private void OnOutOfCoins(int count)
+		{
+			ShowCurrencyPopup(Currency.Coins, count);
+			_personalOffersManager.ActivateOfferByTrigger(Offer.ToServerTrigger(TriggerType.OnNotEnoughCoins)).ConfigureAwait(false);
+		}
+
+		private void ShowCurrencyPopup(Currency currency, int count)
+		{
+			var popup = _bootstrapper.Resolve<CurrencyPopup>();
+			popup.Create(_menuNodesFactory, currency, _userInfoHolder.Profile, _currenciesConfig, _analyticsService, ExchangeScreen.Source.PopUp);
+			popup.Initialize(count);
+			ShowPopup(popup);
+		}
+
+		/// <summary>
 		/// Only one popup is current at a time; later ones wait in the queue and are promoted by
 		/// the update loop once the current one closes.
 		/// </summary>
@@ -825,6 +855,15 @@ namespace BelviRen
 					return _paymentPage.HasLivesPaymentPage ? _paymentPage.GetLivesPaymentPageId().ToString() : null;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// An exchange already open is replaced by one in the state asked for.
+		/// </summary>
+		public async Task OpenExchange(ExchangeScreen.State state)
+		{
+			DestroyExchangeScreen();
+			await CreateExchange(state);
 		}
 
 		private async Task CreateExchange(ExchangeScreen.State state)
@@ -1044,6 +1083,62 @@ namespace BelviRen
 			var stage = _bootstrapper.Resolve<PlayStage>();
 			stage.Create(_socialConnector, _nodesFactory, rivalSystem, _vibrateManager, _advertisingManager);
 			return stage;
+		}
+
+		/// <summary>
+		/// Loads a random level and its race behind the loading screen; a first-time player sees
+		/// the intro video before the race. The stage is set even when the video fails.
+		/// </summary>
+		private async Task StartRace()
+		{
+			SoundsCommon.StopLobbyMusic();
+			PlayStage stage = null;
+			ShowLoadingScreen();
+			try
+			{
+				stage = await Task.Run(() => CreateGameContent());
+				if (!_userInfoHolder.Profile.TutorialSeen)
+				{
+					HideLoadingScreen();
+					await IntroVideoScreen.Play();
+				}
+			}
+			finally
+			{
+				PlayStage = stage;
+				HideLoadingScreen();
+			}
+		}
+
+		private PlayStage CreateGameContent()
+		{
+			Profile profile = _userInfoHolder.Profile;
+			_nodesFactory = new NodesFactory();
+			_nodesFactory.Create(this, _resourceProvider, PlayStage.Random.Next(0, LevelsCount), profile.SelectedVehicle, (profile.Level - 1) / 5, profile.VehiclesParams.Length);
+			return CreatePlayStage();
+		}
+
+		/// <summary>
+		/// Leaves the race for the lobby: the onboarding asked for is processed, the stage and its
+		/// level content are destroyed, and the lobby opens the shop or offers free coins.
+		/// </summary>
+		public async void Quit(LobbyReturnType onboarding, bool needOpenShop)
+		{
+			ProcessOnBoarding(onboarding);
+			PlayStage.Destroy();
+			PlayStage = null;
+			_nodesFactory.Destroy();
+			_nodesFactory = null;
+			PlayStageExit();
+			Lobby.UpdateScoreBoardModels();
+			if (needOpenShop)
+			{
+				await Lobby.OnShop(GenericEvent.EventInitiator.RaceSummary);
+			}
+			else
+			{
+				await Lobby.TryShowFreeCoinsPopup();
+			}
 		}
 
 		/// <summary>

@@ -206,6 +206,8 @@ namespace BelviRen.Common.Social.Analytics.Events
             OnCarOpening,
             PauseScreen,
             SidePanel,
+            PayWallShareScreen,
+            ShareIcon,
         }
 
         public enum EventName
