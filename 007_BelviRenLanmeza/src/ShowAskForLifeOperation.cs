@@ -91,7 +91,7 @@ namespace BelviRen.Lanmeza
             _exceptionHandlerFacade = exceptionHandlerFacade;
             _uiExceptionHandlerFacade = uiExceptionHandlerFacade;
             // Uses 10 when the game config sets no MaxLanmezaInvitesCount.
-            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.GameConfig.GetDescription()).MaxLanmezaInvitesCount ?? 10;
+            _maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount ?? 10;
             _taskCompletionSource = new TaskCompletionSource<VoidType>();
             _giftService = giftService;
             _scoreBoardSocialInfo = scoreBoardSocialInfo;
@@ -114,7 +114,7 @@ namespace BelviRen.Lanmeza
             // Auth errors are retried up to RetryCounter (2) times before giving up. If the result
             // is null, or its AppAddressBook is null, the loading screen stays up and no popup is
             // shown.
-            _friends = await Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
+            _friends = await FuncEx.Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
 
             if (_friends != null)
             {
@@ -199,7 +199,7 @@ namespace BelviRen.Lanmeza
             // Disabled while sending so a second click cannot start a duplicate send.
             _popup.DisableInviteButton();
 
-            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.MessageConfig.GetDescription());
+            var messageConfig = _configProvider.Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 
             var users = _popup.SelectedItems;
 
@@ -218,7 +218,7 @@ namespace BelviRen.Lanmeza
             {
                 // Message kind 1 is used for invitations and kind 2 for life requests. A null
                 // result counts as nobody invited.
-                var inviteResult = await Do(Make(() => _socailConnector.SendMessage(1, messageConfig.InviteMessage,
+                var inviteResult = await FuncEx.Do(Make(() => _socailConnector.SendMessage(1, messageConfig.InviteMessage,
                     messageConfig.InviteLink, messageConfig.BragButtonText, usersToInvite.ToArray())).Wrap(_uiExceptionHandlerFacade.MessagesHandler));
                 invitesIds.AddRange(inviteResult?.InvitedUsers ?? new List<string>());
             }
@@ -228,7 +228,7 @@ namespace BelviRen.Lanmeza
                 // The gift request is recorded before the message is sent, so it remains even if
                 // the send then fails.
                 await _giftService.AskForGift(usersToAsk);
-                var result = await Do(Make(() => _socailConnector.SendMessage(2, messageConfig.AskForLifeMessage,
+                var result = await FuncEx.Do(Make(() => _socailConnector.SendMessage(2, messageConfig.AskForLifeMessage,
                     messageConfig.AskLink, messageConfig.AskButtonText, usersToAsk.ToArray())).Wrap(_uiExceptionHandlerFacade.MessagesHandler));
                 invitesIds.AddRange(result?.InvitedUsers ?? new List<string>());
             }
