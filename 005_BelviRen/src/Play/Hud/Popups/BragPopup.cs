@@ -140,7 +140,7 @@ namespace BelviRen.Play.Hud.Popups
 				userIds[i] = _rivals[i].SocialId;
 			}
 
-			var result = await FuncEx.Make(() => _socailConnector.SendMessage(MessageSentResult.UserType.Friend, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, userIds))
+			var result = await FuncEx.Make(() => _socailConnector.SendMessage(3, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, userIds))
 				.Wrap(_uiExceptionHandlerFacade.MessagesHandler)
 				.Do();
 
