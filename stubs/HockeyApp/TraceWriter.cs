@@ -1,6 +1,6 @@
 // Stands in for HockeyApp's TraceWriter: it records a managed exception as a crash report for the
-// crash manager. With no HockeyApp server here, the report is logged, with the contact and user
-// that the listener gives.
+// crash manager. With no HockeyApp server here, the report is logged, with the contact, user and
+// description that the listener gives.
 using System;
 
 namespace HockeyApp
@@ -22,7 +22,8 @@ namespace HockeyApp
 			var listener = _listener;
 			Console.Error.WriteLine("HockeyApp: " + (fatal ? "crash" : "exception") + " report"
 				+ (listener == null ? "" : " (" + listener.Contact + ", user " + listener.UserID + ")")
-				+ ": " + exception);
+				+ ": " + exception
+				+ (listener == null ? "" : Environment.NewLine + "Description: " + listener.Description));
 		}
 	}
 }
