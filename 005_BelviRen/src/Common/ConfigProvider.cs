@@ -51,7 +51,7 @@ namespace BelviRen.Common
 		{
 			Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 			Get<CurrenciesConfig>(KnownConfigs.Currencies.GetDescription());
-			Get<Play.GameConfig>(KnownConfigs.Config.GetDescription());
+			Get<BelviRen.Play.GameConfig>(KnownConfigs.Config.GetDescription());
 			Get<ContestsConfig>(KnownConfigs.Contests.GetDescription());
 			Get<BoostersConfig>(KnownConfigs.Boosters.GetDescription());
 			Get<SpawnConfig>(KnownConfigs.Spawn.GetDescription());

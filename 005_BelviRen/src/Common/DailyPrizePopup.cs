@@ -98,13 +98,13 @@ namespace BelviRen.Common
                 if(isCoins)
                 {
                     _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.Daily,
-                        BonusEvent.Type.Coins.ToString(), value));
+                        BonusEvent.Type.Coins.ToString(), value, 0, null, null));
                     _userInfoHolder.Profile.AddCoins(value);
                 }
                 else
                 {
                     _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, _exchangeId, BonusEvent.Category.Daily,
-                        BonusEvent.Type.Gems.ToString(), value));
+                        BonusEvent.Type.Gems.ToString(), value, 0, null, null));
                     _userInfoHolder.Profile.AddGems(value);
                 }
                 // Persist right after the currency change so the prize is not paid twice if the

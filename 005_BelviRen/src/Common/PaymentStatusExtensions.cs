@@ -8,5 +8,10 @@ namespace BelviRen.Common
         {
             return paymentStatus == PaymentStatus.Completed || paymentStatus == PaymentStatus.ProbablyCompleted;
         }
+
+        public static bool IsCancelled(this PaymentStatus paymentStatus)
+        {
+            return paymentStatus == PaymentStatus.Canceled;
+        }
     }
 }

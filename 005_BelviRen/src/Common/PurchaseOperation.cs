@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using BelviRen.Lobby;
 using BelviRen.Lobby.Exchange;
 using BelviRen.Menu;
 using BelviRen.Payments;
@@ -81,19 +82,19 @@ namespace BelviRen.Common
                 if(paymentOptionId <= 0)
                 {
                     error = true;
-                    _screenShower.OpenScreen2(NoSuchPaymentOptionScene);
+                    new PaymentPopup(_screenShower, _menuNodesFactory).Show(NoSuchPaymentOptionScene);
                 }
 
                 var paymentStatus = await MakePurchase();
-                var purchaseCompleted = paymentStatus.IsSuccessful() && !error && _trackingData.IsSuccessfull;
+                var purchaseCompleted = paymentStatus.IsSuccessful() && !error;
 
                 if (!paymentStatus.IsCancelled() && (!purchaseCompleted || error))
                 {
-                    _screenShower.OpenScreen2(NoSuchPaymentOptionScene);
+                    new PaymentPopup(_screenShower, _menuNodesFactory).Show(NoSuchPaymentOptionScene);
                 }
                 else if (paymentStatus.HasFlag(PaymentStatus.MarketError))
                 {
-                    _screenShower.OpenScreen2("paymentCancel.scene");
+                    new PaymentPopup(_screenShower, _menuNodesFactory).Show("paymentCancel.scene");
                 }
 
                 if(purchaseCompleted)
@@ -101,7 +102,7 @@ namespace BelviRen.Common
                     AddItem();
                     await UpdateProfile();
 
-                    _operationExecutor.Execute(new SyncUserProfileOperation(_operationExecutor, _socialService, null, _userInfo, null));
+                    _operationExecutor.StartOperation<SyncUserProfileOperation>();
                 }
                 return purchaseCompleted;
             }
@@ -109,9 +110,14 @@ namespace BelviRen.Common
 
         private async Task<PaymentStatus> MakePurchase()
         {
-            using(_paymentService.State.Subscribe(OnFinishPurchase))
+            _paymentService.OnFinishPurchase += OnFinishPurchase;
+            try
             {
-                return await _paymentService.Purchase(_paymentOption.Id.ToString(), null).ConfigureAwait(false);
+                return await _paymentService.Purchase(_paymentOption, _trackingData).ConfigureAwait(false);
+            }
+            finally
+            {
+                _paymentService.OnFinishPurchase -= OnFinishPurchase;
             }
         }
 
@@ -143,12 +149,12 @@ namespace BelviRen.Common
 
         private void AddLives()
         {
-            _userInfo.Profile.AddLives((int)_paymentOption.EndValue.Value, updateDailyStock: true);
+            _userInfo.Profile.AddLives((int)_paymentOption.EndValue.Value, true);
         }
 
         private void AddGems()
         {
-            _userInfo.Profile.AddGems((int)_paymentOption.EndValue.Value, updateDailyStock: true);
+            _userInfo.Profile.AddGems((int)_paymentOption.EndValue.Value, true);
         }
 
         private async Task UpdateProfile()

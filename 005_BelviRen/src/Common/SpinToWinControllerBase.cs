@@ -186,7 +186,7 @@ namespace BelviRen.Common
                             _exchangeId,
                             BonusEvent.Category.SpinToWin, 
                             rewardType().ToString(),
-                            Wheel[sector].Value));
+                            Wheel[sector].Value, 0, null, null));
                     }
                     else
                     {

@@ -15,6 +15,12 @@ namespace BelviRen.Payments
         PersonalOffer,
 
         [Description ("paymentPage")]
-        LivesPaymentPage
+        LivesPaymentPage,
+
+        [Description ("paymentPage")]
+        BuyCurrencyPage,
+
+        [Description ("gasStation")]
+        GasStation
     }
 }

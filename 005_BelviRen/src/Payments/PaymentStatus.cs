@@ -22,6 +22,9 @@ namespace BelviRen.Payments
         [Description("probably_completed")]
         ProbablyCompleted,
 
+        [Description("market_error")]
+        MarketError,
+
 
     }
 }

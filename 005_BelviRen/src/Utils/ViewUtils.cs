@@ -15,7 +15,7 @@ namespace BelviRen.Utils
         ///     Resizes the view to fit the screen height.
         /// </summary>
         /// <param name="node">Node to resize.</param>
-        public static Size Resize(Node node)
+        public static Size Resize(this Node node)
         {
             int k;
             ProjectionDescription projectionDescription = node.Game.RenderSupport.DefaultProjectionState.Description;

@@ -14,7 +14,7 @@ namespace BelviRen.Common.Advertising
 
         public RaceEndInterstitialShower(ConfigProvider configProvider, AdvertisingManager advertisingManager)
         {
-            int? racesCount = configProvider.Get<Play.GameConfig>(KnownConfigs.Config.GetDescription()).InterstitialShowAfterNumberOfRaces;
+            int? racesCount = configProvider.Get<BelviRen.Play.GameConfig>(KnownConfigs.Config.GetDescription()).InterstitialShowAfterNumberOfRaces;
 
             // Without a configured value an ad appears every third race.
             _interstitialRacesDelay = racesCount ?? 3;

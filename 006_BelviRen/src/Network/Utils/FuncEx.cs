@@ -9,7 +9,7 @@ namespace BelviRen.Network.Utils
 	/// </summary>
 	public static class FuncEx
 	{
-		public static Func<Task> Make(Func<Task> func)
+		public static Func<Task> Make(this Func<Task> func)
 		{
 			return func;
 		}

@@ -208,6 +208,12 @@ namespace BelviRen.Common.Social.Analytics.Events
             SidePanel,
             PayWallShareScreen,
             ShareIcon,
+            MainMenu,
+            Auto,
+            Manual,
+            ShopTabPowerUps,
+            ClaimChallengeButton,
+            ClaimDailyPrizeButton,
         }
 
         public enum EventName
@@ -304,6 +310,7 @@ namespace BelviRen.Common.Social.Analytics.Events
             Completed,
             Proposed,
             Expired,
+            StartLivesPurchase,
         }
 
         public enum GenericEventType

@@ -6,6 +6,7 @@ using BelviRen.Common.Downloading.Loaders;
 using BelviRen.Common.Lobby.PersonalOffers;
 using BelviRen.Common.PersonalOffers;
 using static BelviRen.Common.Social.Analytics.Events.GenericEvent;
+using BelviRen.Common.Social.Analytics.Events;
 using BelviRen.Menu;
 using BelviRen.Social.Analytics;
 using System;
