@@ -58,8 +58,8 @@ namespace Android.Content.PM
 	[Register("android/content/pm/PackageManager")]
 	public class PackageManager : Java.Lang.Object
 	{
-		internal static readonly PackageManager Instance = new PackageManager();
 		private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+		internal static readonly PackageManager Instance = new PackageManager();
 		private readonly Dictionary<string, string> _metaData = new Dictionary<string, string>();
 
 		/// <summary>
