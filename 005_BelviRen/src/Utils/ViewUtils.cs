@@ -15,15 +15,15 @@ namespace BelviRen.Utils
         ///     Resizes the view to fit the screen height.
         /// </summary>
         /// <param name="node">Node to resize.</param>
-        public static Size Resize(Node node)
+        public static Size Resize(this Node node)
         {
             int k;
             ProjectionDescription projectionDescription = node.Game.RenderSupport.DefaultProjectionState.Description;
             // Screen height in projection units. The panel fills it minus the two border nodes.
             k = (int) projectionDescription.ParallelProjection.Height;
 
-            Node topWidthNode = node.FindById<Node>("top_width");
-            Node bottomWidthNode = node.FindById<Node>("bottom_width");
+            Node topWidthNode = node.FindById("top_width");
+            Node bottomWidthNode = node.FindById("bottom_width");
             if (topWidthNode == null)
             {
                 // Without a top border node, the bottom border height counts twice.

@@ -206,6 +206,14 @@ namespace BelviRen.Common.Social.Analytics.Events
             OnCarOpening,
             PauseScreen,
             SidePanel,
+            PayWallShareScreen,
+            ShareIcon,
+            MainMenu,
+            Auto,
+            Manual,
+            ShopTabPowerUps,
+            ClaimChallengeButton,
+            ClaimDailyPrizeButton,
         }
 
         public enum EventName
@@ -302,6 +310,7 @@ namespace BelviRen.Common.Social.Analytics.Events
             Completed,
             Proposed,
             Expired,
+            StartLivesPurchase,
         }
 
         public enum GenericEventType
