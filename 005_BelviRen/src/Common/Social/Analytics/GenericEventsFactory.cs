@@ -137,6 +137,13 @@ namespace BelviRen.Common.Social.Analytics
 
                 case GenericEvent.EventName.LanmezaInvitation:
                 case GenericEvent.EventName.LanmezaReward:
+                case GenericEvent.EventName.Invite:
+                case GenericEvent.EventName.InviteFriendsScreen:
+                case GenericEvent.EventName.InviteLanmezaButtonClick:
+                case GenericEvent.EventName.LanmezaLoginOperationLoginTime:
+                case GenericEvent.EventName.LanmezaUpdateSocialAuthorization:
+                case GenericEvent.EventName.POPUP_ASK_FOR_LIFE:
+                case GenericEvent.EventName.registration:
                     return CreateEventWithAdditionalInfo(GenericEvent.GenericEventType.LanmezaConnect)
                         .AddPage(GenericEvent.Page.MainPage)
                         .AddElement(GenericEvent.Element.LanmezaConnect)

@@ -262,6 +262,13 @@ namespace BelviRen.Common.Social.Analytics.Events
             LivesPaymentPageAction,
             LivesPaymentPageLoadingTime,
             LivesPaymentPagePurchase,
+            Invite,
+            InviteFriendsScreen,
+            InviteLanmezaButtonClick,
+            LanmezaLoginOperationLoginTime,
+            LanmezaUpdateSocialAuthorization,
+            POPUP_ASK_FOR_LIFE,
+            registration,
         }
 
         public enum EventTrigger
@@ -311,6 +318,25 @@ namespace BelviRen.Common.Social.Analytics.Events
             Proposed,
             Expired,
             StartLivesPurchase,
+            AttemptToShow,
+            CLOSED,
+            Cancel,
+            Close,
+            CloseButtonClick,
+            DifferentIds,
+            ERROR,
+            Error,
+            Event5,
+            Event6,
+            Exception,
+            Fail,
+            Ok,
+            SHOWED,
+            SentInvitesCount,
+            Show,
+            Success,
+            fail,
+            success,
         }
 
         public enum GenericEventType
