@@ -4,6 +4,7 @@ using Xunit;
 
 namespace BelviRen.Tests.Android
 {
+	[Collection("Android app")]
 	public class AppTests
 	{
 		[Fact]

@@ -9,6 +9,8 @@ using Xunit;
 
 namespace BelviRen.Tests.Android
 {
+	// The crash handler and the app share the process's one crash reporter and main loop.
+	[Collection("Android app")]
 	public class CrashHandlerTests
 	{
 		[Fact]
