@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Autofac;
 using Autofac.Core;
@@ -12,6 +13,7 @@ using BelviRen.Advertising;
 using BelviRen.Challenge;
 using BelviRen.Common;
 using BelviRen.Common.Advertising;
+using BelviRen.Common.Common;
 using BelviRen.Common.Contests;
 using BelviRen.Common.Downloading.Icons;
 using BelviRen.Common.Downloading.Loaders;
@@ -34,6 +36,7 @@ using BelviRen.Menu;
 using BelviRen.Network;
 using BelviRen.Network.Api.Contests;
 using BelviRen.Network.Api.InApp;
+using BelviRen.Network.Utils;
 using BelviRen.Notifications;
 using BelviRen.Payments;
 using BelviRen.Payments.Exceptions;
@@ -279,6 +282,8 @@ namespace BelviRen
 			builder.RegisterType<LoadingHandler>().As<ILoadingHandler>().SingleInstance();
 			builder.RegisterType<GasStationLabelScreen>().AsSelf();
 			builder.RegisterType<UrlProvider>().As<IUrlProvider>();
+			// The locales the game has content for are the languages it describes.
+			builder.RegisterInstance(new LocalizationProvider(EnumEx.GetDescriptions<Language>().ToArray()));
 			builder.RegisterType<ContinuePopup>().AsSelf();
 		}
 

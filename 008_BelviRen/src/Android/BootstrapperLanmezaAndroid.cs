@@ -9,6 +9,7 @@ using BelviRen.Common;
 using BelviRen.Common.Portable;
 using BelviRen.Dev;
 using BelviRen.Downloading.Icons;
+using BelviRen.Common.Downloading.Icons;
 using BelviRen.Network;
 using BelviRen.Notifications;
 using BelviRen.Payments;
@@ -81,6 +82,7 @@ namespace BelviRen.Android
       builder.RegisterType<LoginScreen>().As<ILoginScreen>().InstancePerLifetimeScope();
 
       builder.RegisterType<ExceptionHandlerFacade>().As<IExceptionHandlerFacade>().InstancePerLifetimeScope();
+      builder.RegisterType<LanmezaUIExceptionHandlerFacade>().As<IUIExceptionHandlerFacade>();
 
       builder.RegisterInstance( _lanmezaAuthConfig ).As<LanmezaAuthConfig>();
       builder.RegisterType<LanmezaAuthorizationService>().As<IAuthorizationService>().InstancePerLifetimeScope();
@@ -91,6 +93,7 @@ namespace BelviRen.Android
 
       builder.RegisterType<LanmezaApiService>().As<ILanmezaApiService>();
       builder.RegisterType<LanmezaDownloadTaskCreator>().As<IDownloadTaskCreator>();
+      builder.RegisterType<LanmezaUserAvatarProvider>().As<IUserAvatarProvider>().InstancePerLifetimeScope();
 
       builder.RegisterType<LooserPopup>().As<LooserPopup>();
       builder.RegisterType<BragPopup>().As<BragPopup>();

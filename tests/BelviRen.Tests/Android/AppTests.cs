@@ -1,19 +1,39 @@
+using System;
+using System.IO;
 using Android.Host;
 using BelviRen.Android;
+using BelviRen.Network;
+using BelviRen.Tests.Network;
+using BelviRen.Server;
 using Xunit;
 
 namespace BelviRen.Tests.Android
 {
-	[Collection("Android app")]
+	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class AppTests
 	{
 		[Fact]
-		public void LauncherStartsMainActivityVisibleUntilPausedAndTheGameKeepsBackWhileLoggingIn()
+		public void TheAppAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
 		{
+			// The server stays up for the rest of the run: the app's schedulers may still call it.
+			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
+			new GameServer().Start(address + "/");
+			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
+			NetworkConfig.SetStage("test");
+			// Where the app keeps its authorization: a fresh device has none.
+			var authorization = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Settings", "authorization");
+			if (File.Exists(authorization))
+				File.Delete(authorization);
+
 			var host = new AndroidHost();
 			host.Start(typeof(MainActivity).Assembly);
 			Assert.IsType<MainActivity>(host.Activity);
 			Assert.True(MainActivity.IsVisible);
+
+			// Load authorizes the device against the server while the frames run.
+			for (var deadline = DateTime.UtcNow.AddSeconds(30); !Authorized(authorization) && DateTime.UtcNow < deadline;)
+				Assert.Equal(6, host.RunFrames(6));
+			Assert.True(Authorized(authorization));
 
 			host.Send("back");
 			Assert.Equal("no dialog is shown", host.Send("button yes"));
@@ -25,6 +45,11 @@ namespace BelviRen.Tests.Android
 			Assert.True(MainActivity.IsVisible);
 			host.Quit();
 			Assert.False(MainActivity.IsVisible);
+		}
+
+		private static bool Authorized(string file)
+		{
+			return File.Exists(file) && File.ReadAllText(file).Contains("sessionKey=") && !File.ReadAllText(file).Contains("sessionKey=\n");
 		}
 	}
 }

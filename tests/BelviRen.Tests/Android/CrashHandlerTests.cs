@@ -5,12 +5,13 @@ using Android.App;
 using BelviRen.Android.Common;
 using BelviRen.Social.FileSystem;
 using BelviRen.Tests.Services;
+using BelviRen.Tests.Network;
 using Xunit;
 
 namespace BelviRen.Tests.Android
 {
 	// The crash handler and the app share the process's one crash reporter and main loop.
-	[Collection("Android app")]
+	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class CrashHandlerTests
 	{
 		[Fact]

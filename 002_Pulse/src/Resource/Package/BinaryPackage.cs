@@ -31,8 +31,8 @@ namespace Pulse.Resource.Package
 
 		private readonly Stream _stream;
 		private readonly bool _ownsStream;
-		private readonly PackageFile _file;
-		private readonly SectionFetcher _fetcher;
+		private PackageFile _file;
+		private SectionFetcher _fetcher;
 		private readonly Dictionary<Type, Dictionary<string, int>> _entries = new Dictionary<Type, Dictionary<string, int>>();
 		/// <summary>
 		/// The package's node types, nodes, actions and the rest, which every scene indexes.
@@ -40,14 +40,24 @@ namespace Pulse.Resource.Package
 		private SceneResource _sceneParts;
 
 		/// <summary>
-		/// Reads the package's sections at once; the raw files are read from the stream when asked
-		/// for, and the package disposes the stream when it owns it.
+		/// The package's sections are read on the first lookup, so a stream that is missing or no
+		/// package fails there, where the readers of a package list pass on to the next package;
+		/// the raw files are read from the stream when asked for, and the package disposes the
+		/// stream when it owns it.
 		/// </summary>
 		public BinaryPackage(Stream stream, bool ownsStream)
 		{
 			_stream = stream;
 			_ownsStream = ownsStream;
-			_file = new PackageFile(stream);
+		}
+
+		private void Open()
+		{
+			if (_file != null)
+				return;
+			if (_stream == null)
+				throw new FileNotFoundException("The package's stream is missing");
+			_file = new PackageFile(_stream);
 			fixed (byte* buffer = _file.Buffer)
 			{
 				_fetcher = new SectionFetcher(buffer, _file.SectionsCount);
@@ -63,10 +73,11 @@ namespace Pulse.Resource.Package
 		{
 			Dictionary<string, int> names;
 			int index;
-			if (!_entries.TryGetValue(type, out names) || !names.TryGetValue(name, out index))
-				return null;
 			lock (_entries)
 			{
+				Open();
+				if (!_entries.TryGetValue(type, out names) || !names.TryGetValue(name, out index))
+					return null;
 				return Readers[type](this, index);
 			}
 		}
@@ -77,12 +88,16 @@ namespace Pulse.Resource.Package
 		public override string[] GetEntries(Type type)
 		{
 			Dictionary<string, int> names;
-			return _entries.TryGetValue(type, out names) ? new List<string>(names.Keys).ToArray() : null;
+			lock (_entries)
+			{
+				Open();
+				return _entries.TryGetValue(type, out names) ? new List<string>(names.Keys).ToArray() : null;
+			}
 		}
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && _ownsStream)
+			if (disposing && _ownsStream && _stream != null)
 				_stream.Dispose();
 		}
 
