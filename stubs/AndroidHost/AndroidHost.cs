@@ -63,7 +63,7 @@ namespace Android.Host
 
 		/// <summary>
 		/// Android's order at launch: the constructor, OnCreate with no saved state, OnStart, then the
-		/// activity comes to the foreground.
+		/// activity comes to the foreground. The activity gets the launcher's intent.
 		/// </summary>
 		public void Start(Type activityType)
 		{
@@ -71,6 +71,7 @@ namespace Android.Host
 			{
 				_activity = (Activity)Activator.CreateInstance(activityType,
 					BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
+				_activity.Intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
 				_activity.PerformCreate(null);
 				_activity.PerformStart();
 				ToForeground();

@@ -12,28 +12,35 @@ namespace BelviRen.Tests.Android
 	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class AppTests
 	{
-		[Fact]
-		public void TheAppAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
+		public AppTests()
 		{
 			// The server stays up for the rest of the run: the app's schedulers may still call it.
 			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
 			new GameServer().Start(address + "/");
 			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
 			NetworkConfig.SetStage("test");
-			// Where the app keeps its authorization: a fresh device has none.
+		}
+
+		[Fact]
+		public void TheAppAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
+		{			// Where the app keeps its authorization: a fresh device has none.
 			var authorization = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Settings", "authorization");
-			if (File.Exists(authorization))
-				File.Delete(authorization);
+			if (Directory.Exists(Path.GetDirectoryName(authorization)))
+				Directory.Delete(Path.GetDirectoryName(authorization), true);
 
 			var host = new AndroidHost();
 			host.Start(typeof(MainActivity).Assembly);
 			Assert.IsType<MainActivity>(host.Activity);
 			Assert.True(MainActivity.IsVisible);
 
-			// Load authorizes the device against the server while the frames run.
-			for (var deadline = DateTime.UtcNow.AddSeconds(30); !Authorized(authorization) && DateTime.UtcNow < deadline;)
+			// Load authorizes the device against the server while the frames run, and saves the
+			// configs that the server answers beside the authorization.
+			var configs = Path.Combine(Path.GetDirectoryName(authorization), "Configs", "Md5Cache");
+			for (var deadline = DateTime.UtcNow.AddSeconds(30); !(Authorized(authorization) && File.Exists(configs)) && DateTime.UtcNow < deadline;)
 				Assert.Equal(6, host.RunFrames(6));
 			Assert.True(Authorized(authorization));
+			Assert.True(File.Exists(configs));
+			Assert.Equal(60, host.RunFrames(60));
 
 			host.Send("back");
 			Assert.Equal("no dialog is shown", host.Send("button yes"));
