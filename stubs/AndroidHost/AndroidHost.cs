@@ -56,22 +56,23 @@ namespace Android.Host
 			throw new InvalidOperationException("No activity marked MainLauncher in " + app.GetName().Name);
 		}
 
-		public void Start(Assembly app)
+		public void Start(Assembly app, Intent launchIntent = null)
 		{
-			Start(FindMainLauncher(app));
+			Start(FindMainLauncher(app), launchIntent);
 		}
 
 		/// <summary>
 		/// Android's order at launch: the constructor, OnCreate with no saved state, OnStart, then the
-		/// activity comes to the foreground. The activity gets the launcher's intent.
+		/// activity comes to the foreground. The activity gets the intent it was started with: the
+		/// launcher's, or the one given (a notification's, say).
 		/// </summary>
-		public void Start(Type activityType)
+		public void Start(Type activityType, Intent launchIntent = null)
 		{
 			OnMain(() =>
 			{
 				_activity = (Activity)Activator.CreateInstance(activityType,
 					BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
-				_activity.Intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
+				_activity.Intent = launchIntent ?? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
 				_activity.PerformCreate(null);
 				_activity.PerformStart();
 				ToForeground();

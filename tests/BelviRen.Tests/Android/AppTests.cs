@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Android.Content;
 using Android.Host;
 using BelviRen.Android;
 using BelviRen.Network;
+using BelviRen.Social.Analytics;
 using BelviRen.Tests.Network;
 using BelviRen.Server;
 using Xunit;
@@ -22,16 +25,20 @@ namespace BelviRen.Tests.Android
 		}
 
 		[Fact]
-		public void TheAppAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
+		public void TheAppStartedFromAPushKeepsItsTypeAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
 		{			// Where the app keeps its authorization: a fresh device has none.
 			var authorization = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Settings", "authorization");
 			if (Directory.Exists(Path.GetDirectoryName(authorization)))
 				Directory.Delete(Path.GetDirectoryName(authorization), true);
 
+			// The user taps a push notification: its type is kept as the launch options.
 			var host = new AndroidHost();
-			host.Start(typeof(MainActivity).Assembly);
+			host.Start(typeof(MainActivity).Assembly, new Intent(Intent.ActionMain).PutExtra("notificationType", "dailyPrize"));
 			Assert.IsType<MainActivity>(host.Activity);
 			Assert.True(MainActivity.IsVisible);
+			var launchOptions = (ILaunchOptionsStore)typeof(MainActivity).GetField("_launchOptionsStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Activity);
+			Assert.True(launchOptions.TryLoad(out var affiliate, out var campaign, out var tracker));
+			Assert.Equal(new[] { "Internal", "PushNotification", "dailyPrize" }, new[] { affiliate, campaign, tracker });
 
 			// Load authorizes the device against the server while the frames run, and saves the
 			// configs that the server answers beside the authorization.
