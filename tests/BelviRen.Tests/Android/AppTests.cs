@@ -4,10 +4,8 @@ using System.Reflection;
 using Android.Content;
 using Android.Host;
 using BelviRen.Android;
-using BelviRen.Network;
 using BelviRen.Social.Analytics;
 using BelviRen.Tests.Network;
-using BelviRen.Server;
 using Xunit;
 
 namespace BelviRen.Tests.Android
@@ -18,10 +16,7 @@ namespace BelviRen.Tests.Android
 		public AppTests()
 		{
 			// The server stays up for the rest of the run: the app's schedulers may still call it.
-			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
-			new GameServer().Start(address + "/");
-			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
-			NetworkConfig.SetStage("test");
+			PassThroughFacade.StartServer();
 		}
 
 		[Fact]

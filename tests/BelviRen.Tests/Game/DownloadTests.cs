@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using BelviRen.Downloading;
 using BelviRen.Network;
@@ -36,7 +35,7 @@ namespace BelviRen.Tests.Services
 			};
 			var body = new byte[100000];
 			new Random(1).NextBytes(body);
-			var port = FreePort();
+			var port = BelviRen.Tests.Network.PassThroughFacade.FreePort();
 			var task = new DownloadTask(new DownloadId("PO", "7"), "http://127.0.0.1:" + port + "/po/7.png", "$CACHE/PO/7.png");
 			Assert.Equal(DownloadState.Unknown, manager.GetDownloadState(task));
 
@@ -70,13 +69,5 @@ namespace BelviRen.Tests.Services
 			}
 		}
 
-		private static int FreePort()
-		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
-			return port;
-		}
 	}
 }

@@ -6,7 +6,6 @@ using BelviRen.Common.Portable.Social.Analytics;
 using BelviRen.Lanmeza;
 using BelviRen.Network;
 using BelviRen.Network.Http;
-using BelviRen.Server;
 using BelviRen.Social.Lanmeza;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Operations;
@@ -45,13 +44,9 @@ namespace BelviRen.Tests.Lanmeza
 		[Fact]
 		public async Task AMessengerUserOfAnotherProfileIsADifferentSocialId()
 		{
-			var server = new GameServer();
-			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
-			server.Start(address + "/");
+			var server = PassThroughFacade.StartServer();
 			try
 			{
-				Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
-				NetworkConfig.SetStage("test");
 				var api = new AuthorizationApiService(new PassThroughFacade(), new JsonSerializer(), _facade, new RequestSettings());
 				var social = new SocialAuthorizationInfo { SocialNetwork = "lanmeza", SocialToken = "alice" };
 				foreach (var device in new[] { "device-1", "device-2" })

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using BelviRen.Lanmeza;
 using BelviRen.Network;
 using BelviRen.Network.Http;
-using BelviRen.Server;
 using BelviRen.Social.Analytics;
 using BelviRen.Social.Services;
 using BelviRen.Tests.Network;
@@ -30,13 +29,9 @@ namespace BelviRen.Tests.Lanmeza
 		[Fact]
 		public async Task TheSignInCarriesTheMessengersTokenWhenOneIsHeld()
 		{
-			var server = new GameServer();
-			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
-			server.Start(address + "/");
+			var server = PassThroughFacade.StartServer();
 			try
 			{
-				Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
-				NetworkConfig.SetStage("test");
 				var facade = new PassThroughFacade();
 				var api = new AuthorizationApiService(facade, new JsonSerializer(), facade, new RequestSettings());
 				var service = new LanmezaAuthorizationService(api, this, this, new LaunchOptionsStore(), new AppsFlyerServiceStub(), new ClientProperties(), this, facade);

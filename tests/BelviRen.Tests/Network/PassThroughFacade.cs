@@ -18,6 +18,20 @@ namespace BelviRen.Tests.Network
 		/// </summary>
 		public const string NetworkConfigCollection = "NetworkConfig";
 
+		/// <summary>
+		/// The game server's stand-in on a free port of this machine, with NetworkConfig pointed at
+		/// it.
+		/// </summary>
+		public static BelviRen.Server.GameServer StartServer()
+		{
+			var server = new BelviRen.Server.GameServer();
+			var address = "http://127.0.0.1:" + FreePort();
+			server.Start(address + "/");
+			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
+			NetworkConfig.SetStage("test");
+			return server;
+		}
+
 		public static int FreePort()
 		{
 			var probe = new TcpListener(IPAddress.Loopback, 0);

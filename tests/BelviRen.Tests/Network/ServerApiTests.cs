@@ -21,7 +21,7 @@ namespace BelviRen.Tests.Network
 	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class ServerApiTests : IDisposable
 	{
-		private readonly GameServer _server = new GameServer();
+		private readonly GameServer _server = PassThroughFacade.StartServer();
 		private readonly PassThroughFacade _facade = new PassThroughFacade();
 		private readonly AuthorizationApiService _authorization;
 		private readonly GameApiService _game;
@@ -29,10 +29,6 @@ namespace BelviRen.Tests.Network
 
 		public ServerApiTests()
 		{
-			var address = "http://127.0.0.1:" + PassThroughFacade.FreePort();
-			_server.Start(address + "/");
-			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
-			NetworkConfig.SetStage("test");
 			_authorization = new AuthorizationApiService(_facade, new JsonSerializer(), _facade, new RequestSettings());
 			_game = new GameApiService(_facade, new JsonSerializer(), _facade, new RequestSettings());
 			_gift = new GiftApiService(_facade, new JsonSerializer(), _facade, new RequestSettings());
