@@ -1120,7 +1120,8 @@ namespace BelviRen
 
 		/// <summary>
 		/// Leaves the race for the lobby: the onboarding asked for is processed, the stage and its
-		/// level content are destroyed, and the lobby opens the shop or offers free coins.
+		/// level content are destroyed, the race-end interstitial is asked for, and the lobby opens
+		/// the shop or offers free coins.
 		/// </summary>
 		public async void Quit(LobbyReturnType onboarding, bool needOpenShop)
 		{
@@ -1130,6 +1131,7 @@ namespace BelviRen
 			_nodesFactory.Destroy();
 			_nodesFactory = null;
 			PlayStageExit();
+			_raceEndInterstitialShower.ShowInterstitial();
 			Lobby.UpdateScoreBoardModels();
 			if (needOpenShop)
 			{

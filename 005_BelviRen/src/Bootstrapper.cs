@@ -18,6 +18,7 @@ using BelviRen.Common.Contests;
 using BelviRen.Common.Downloading.Icons;
 using BelviRen.Common.Downloading.Loaders;
 using BelviRen.Common.InApp;
+using BelviRen.Common.Lobby.SpinToWin.Classic;
 using BelviRen.Common.MVC;
 using BelviRen.Common.PersonalOffers;
 using BelviRen.Common.Portable.Social.Analytics;
@@ -32,6 +33,7 @@ using BelviRen.Downloading.Icons;
 using BelviRen.Lobby;
 using BelviRen.Lobby.Challenge;
 using BelviRen.Lobby.Exchange;
+using BelviRen.Lobby.Shop;
 using BelviRen.Menu;
 using BelviRen.Network;
 using BelviRen.Network.Api.Contests;
@@ -266,6 +268,10 @@ namespace BelviRen
 			builder.RegisterType<SettingsScreen>().AsSelf();
 			builder.RegisterType<CurrencyPopup>().AsSelf();
 			builder.RegisterType<ExchangeScreen>().AsSelf();
+			builder.RegisterType<ShopScreen>().As<ShopScreenBase>();
+			builder.RegisterType<GasStationScreen>().As<GasStationScreenBase>();
+			builder.RegisterType<SpinToWinControllerClassic>().As<SpinToWinControllerBase>();
+			builder.RegisterType<SpinToWinViewClassic>().As<SpinToWinViewBase>();
 			// The lambda defers to the virtual resolver, so the container and direct callers share
 			// the same cached provider.
 			builder.Register(b => ResolveCoordinateSystemInfoProvider(Game.GameView)).As<ICoordinateSystemInfoProvider>();

@@ -35,6 +35,7 @@ namespace BelviRen.Lanmeza
             try
             {
                 await taskFactory();
+                loadingShower.Dispose();
             }
             catch (Exception)
             {

@@ -11,6 +11,7 @@ namespace Pulse.Actions
 	public abstract class AbstractAction
 	{
 		bool _isDone;
+		float _elapsedTime;
 
 		public event Action Done;
 
@@ -22,6 +23,7 @@ namespace Pulse.Actions
 		public virtual void Begin()
 		{
 			_isDone = false;
+			_elapsedTime = 0;
 			OnBegin();
 		}
 
@@ -30,8 +32,12 @@ namespace Pulse.Actions
 		/// </summary>
 		public bool Step(float delta)
 		{
-			if (!_isDone && OnStep(delta))
-				Finish();
+			if (!_isDone)
+			{
+				_elapsedTime += delta;
+				if (Update(_elapsedTime, delta))
+					Finish();
+			}
 			return _isDone;
 		}
 
@@ -68,9 +74,10 @@ namespace Pulse.Actions
 		}
 
 		/// <summary>
-		/// Advances the action; returns true when it has run out.
+		/// Advances the action by the time of this step, lastupdatetime; elapsedtime is the time
+		/// since the action began. Returns true when it has run out.
 		/// </summary>
-		protected abstract bool OnStep(float delta);
+		protected abstract bool Update(float elapsedtime, float lastupdatetime);
 
 		protected virtual void OnEnd()
 		{

@@ -33,6 +33,14 @@ namespace Pulse.Scene
 
 		public abstract void Move(Vector2D position, float dx, float dy, float dt);
 
+		/// <summary>
+		/// Moves the content to the position without a touch, as a drag to it would.
+		/// </summary>
+		public void Move(Vector2D position)
+		{
+			OnChangePosition(new Vector2D(-position.X, -position.Y));
+		}
+
 		public abstract void Up(Vector2D position, float dx, float dy, float dt);
 
 		public abstract void SetParams(Size scrollSize,

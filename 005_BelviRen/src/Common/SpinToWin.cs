@@ -23,7 +23,6 @@ namespace BelviRen.Common
 		public BaseSpinAction ActiveAction { get; set; }
 		private readonly Node _wheel;
 		private bool _wheelUpdateResult;
-		private float _elapsedTime;
 
 		public WheelSpinAction(Node wheel, int timeToFullSpeed, double fullSpeed)
 		{
@@ -43,17 +42,7 @@ namespace BelviRen.Common
 			await EventHelper.TaskFromEvent(h => Done += h, h => Done -= h).ConfigureAwait(false);
 		}
 
-		/// <summary>
-		/// The engine steps an action by the frame's milliseconds; the spin reads the time since
-		/// the start and the time since the last step.
-		/// </summary>
-		protected override bool OnStep(float delta)
-		{
-			_elapsedTime += delta;
-			return Update(_elapsedTime, delta);
-		}
-
-		private bool Update(float elapsedtime, float lastupdatetime)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
 			if (!_wheelUpdateResult)
 			{

@@ -35,9 +35,9 @@ namespace Pulse.Actions.Interval
 				Beginning();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
+			Elapsed = elapsedtime;
 			var progress = _duration > 0 ? Math.Min(Elapsed / _duration, 1f) : 1f;
 			Update(progress);
 			return Elapsed >= _duration;

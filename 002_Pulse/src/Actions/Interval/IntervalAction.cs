@@ -23,10 +23,10 @@ namespace Pulse.Actions.Interval
 			Action.Begin();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
-			return Action.Step(delta);
+			Elapsed = elapsedtime;
+			return Action.Step(lastupdatetime);
 		}
 
 		protected override void OnEnd()

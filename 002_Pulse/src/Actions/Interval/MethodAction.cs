@@ -18,7 +18,7 @@ namespace Pulse.Actions.Interval
 			DoOnInterrupt = doOnInterrupt;
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
 			Holder.Invoke(Instance);
 			return true;
@@ -46,7 +46,7 @@ namespace Pulse.Actions.Interval
 			DoOnInterrupt = doOnInterrupt;
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
 			Holder.Invoke(Instance, Param);
 			return true;

@@ -28,14 +28,14 @@ namespace Pulse.Actions.Interval
 				action.Begin();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
+			Elapsed = elapsedtime;
 			var done = true;
 			foreach (var action in _actions)
 			{
 				if (!action.IsDone)
-					done &= action.Step(delta);
+					done &= action.Step(lastupdatetime);
 			}
 			return done;
 		}

@@ -26,9 +26,9 @@ namespace Pulse.Actions.Interval
 			_action.Begin();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			if (!_action.Step(delta))
+			if (!_action.Step(lastupdatetime))
 				return false;
 			if (++_count >= _iterations)
 				return true;

@@ -25,17 +25,17 @@ namespace Pulse.Actions.Interval
 			_action.Begin();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
+			Elapsed = elapsedtime;
 			while (true)
 			{
 				var remaining = _action.Remaining;
-				if (!_action.Step(delta))
+				if (!_action.Step(lastupdatetime))
 					return false;
 				if (++_count >= _iterations)
 					return true;
-				delta = Math.Max(delta - remaining, 0f);
+				lastupdatetime = Math.Max(lastupdatetime - remaining, 0f);
 				_action.Begin();
 			}
 		}

@@ -28,9 +28,9 @@ namespace Pulse.Actions.Interval
 			_currentBegun = false;
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
+			Elapsed = elapsedtime;
 			while (_current < _actions.Length)
 			{
 				var action = _actions[_current];
@@ -40,9 +40,9 @@ namespace Pulse.Actions.Interval
 					_currentBegun = true;
 				}
 				var remaining = action.Remaining;
-				if (!action.Step(delta))
+				if (!action.Step(lastupdatetime))
 					return false;
-				delta = Math.Max(delta - remaining, 0f);
+				lastupdatetime = Math.Max(lastupdatetime - remaining, 0f);
 				_current++;
 				_currentBegun = false;
 			}

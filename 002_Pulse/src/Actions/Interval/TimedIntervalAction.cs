@@ -20,15 +20,15 @@ namespace Pulse.Actions.Interval
 			_runs.Begin();
 		}
 
-		protected override bool OnStep(float delta)
+		protected override bool Update(float elapsedtime, float lastupdatetime)
 		{
-			Elapsed += delta;
+			Elapsed = elapsedtime;
 			if (Elapsed >= Duration)
 			{
 				_runs.End();
 				return true;
 			}
-			return _runs.Step(delta * _runs.Duration / Duration);
+			return _runs.Step(lastupdatetime * _runs.Duration / Duration);
 		}
 
 		protected override void OnEnd()

@@ -137,13 +137,13 @@ namespace BelviRen.Play.Hud.GasStation
 			{
 				// Moves only far enough to bring the row's start offset into the visible area.
 				var ScrollBy = _tableView.ContentOffset + new Vector2D(0, model.StartOffset.Y - pos);
-				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y), 0, 0, 0);
+				_tableView.ScrollBehaviour.Move(new Vector2D(0, -ScrollBy.Y));
 			}
 			// Clamps the offset so scrolling never goes past the end of the content.
 			if (_tableView.ContentOffset.Y > _tableView.ContentSize.Height - _tableView.BoundingRect.Height)
 			{
 				_tableView.ScrollBehaviour.Move(new Vector2D(0,
-					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)), 0, 0, 0);
+					-(_tableView.ContentSize.Height - _tableView.BoundingRect.Height)));
 			}
 		}
 
