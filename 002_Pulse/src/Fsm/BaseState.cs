@@ -227,11 +227,6 @@ namespace Pulse.Fsm
 		{
 		}
 
-		public AbstractState ActiveState
-		{
-			get { return _active; }
-		}
-
 		protected override IEnumerable<AbstractState> ActiveChildren
 		{
 			get

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using Android.Content;
 using Android.Host;
 using BelviRen.Android;
@@ -12,14 +13,23 @@ namespace BelviRen.Tests.Android
 {
 	/// <summary>
 	/// The app as the host starts it on a fresh device: the game server's stand-in, then
-	/// MainActivity under the Android host, its frames run until the device is authorized; its
-	/// services come from the container that the app built. Disposing quits the activity.
+	/// MainActivity under the Android host; its services come from the container that the app
+	/// built; Output is what the process printed since (the host's log, the server's). Disposing
+	/// quits the activity.
 	/// </summary>
 	public sealed class App : IDisposable
 	{
-		public static readonly string Settings = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Settings");
+		public static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+		public static readonly string Settings = Path.Combine(Personal, "Settings");
+		private static readonly StringBuilder Printed = new StringBuilder();
 		public readonly AndroidHost Host = new AndroidHost();
 		public readonly Bootstrapper Bootstrapper;
+		private readonly int _start;
+
+		static App()
+		{
+			Console.SetOut(TextWriter.Synchronized(new StringWriter(Printed)));
+		}
 
 		public App() : this(null)
 		{
@@ -29,14 +39,43 @@ namespace BelviRen.Tests.Android
 		{
 			if (Directory.Exists(Settings))
 				Directory.Delete(Settings, true);
+			lock (Console.Out)
+				_start = Printed.Length;
 			PassThroughFacade.StartServer();
 			Host.Start(typeof(MainActivity).Assembly, launchIntent);
 			var game = typeof(MainActivity).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host.Activity);
 			Bootstrapper = (Bootstrapper)typeof(BelviRenGame).GetField("_bootstrapper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-			var session = Bootstrapper.Resolve<ISessionHolder>();
-			for (var deadline = DateTime.UtcNow.AddSeconds(30); session.SessionToken == null && DateTime.UtcNow < deadline;)
+		}
+
+		public string Output
+		{
+			get { lock (Console.Out) return Printed.ToString(_start, Printed.Length - _start); }
+		}
+
+		/// <summary>
+		/// The session that the server gave the device, once the app's frames have run until it
+		/// is authorized.
+		/// </summary>
+		public string Session
+		{
+			get
+			{
+				var session = Bootstrapper.Resolve<ISessionHolder>();
+				for (var frames = 0; session.SessionToken == null && frames < 3000; frames += 6)
+					Host.RunFrames(6);
+				Assert.NotNull(session.SessionToken);
+				return session.SessionToken;
+			}
+		}
+
+		/// <summary>
+		/// Runs the app's frames until the output holds the text.
+		/// </summary>
+		public void WaitFor(string text)
+		{
+			for (var frames = 0; !Output.Contains(text) && frames < 3000; frames += 6)
 				Host.RunFrames(6);
-			Assert.NotNull(session.SessionToken);
+			Assert.Contains(text, Output);
 		}
 
 		public void Dispose()

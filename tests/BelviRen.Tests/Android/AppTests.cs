@@ -1,8 +1,7 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Android.Content;
-using Android.Host;
 using BelviRen.Android;
 using BelviRen.Social.Analytics;
 using BelviRen.Tests.Network;
@@ -13,52 +12,47 @@ namespace BelviRen.Tests.Android
 	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class AppTests
 	{
-		public AppTests()
-		{
-			// The server stays up for the rest of the run: the app's schedulers may still call it.
-			PassThroughFacade.StartServer();
-		}
-
 		[Fact]
-		public void TheAppStartedFromAPushKeepsItsTypeAuthorizesAgainstTheServerRunsItsFramesKeepsBackWhileLoggingInAndQuits()
-		{			// Where the app keeps its authorization: a fresh device has none.
-			var authorization = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Settings", "authorization");
-			if (Directory.Exists(Path.GetDirectoryName(authorization)))
-				Directory.Delete(Path.GetDirectoryName(authorization), true);
-
-			// The user taps a push notification: its type is kept as the launch options.
-			var host = new AndroidHost();
-			host.Start(typeof(MainActivity).Assembly, new Intent(Intent.ActionMain).PutExtra("notificationType", "dailyPrize"));
-			Assert.IsType<MainActivity>(host.Activity);
-			Assert.True(MainActivity.IsVisible);
-			var launchOptions = (ILaunchOptionsStore)typeof(MainActivity).GetField("_launchOptionsStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Activity);
-			Assert.True(launchOptions.TryLoad(out var affiliate, out var campaign, out var tracker));
-			Assert.Equal(new[] { "Internal", "PushNotification", "dailyPrize" }, new[] { affiliate, campaign, tracker });
-
-			// Load authorizes the device against the server while the frames run, and saves the
-			// configs that the server answers beside the authorization.
-			var configs = Path.Combine(Path.GetDirectoryName(authorization), "Configs", "Md5Cache");
-			for (var deadline = DateTime.UtcNow.AddSeconds(30); !(Authorized(authorization) && File.Exists(configs)) && DateTime.UtcNow < deadline;)
-				Assert.Equal(6, host.RunFrames(6));
-			Assert.True(Authorized(authorization));
-			Assert.True(File.Exists(configs));
-			Assert.Equal(60, host.RunFrames(60));
-
-			host.Send("back");
-			Assert.Equal("no dialog is shown", host.Send("button yes"));
-			Assert.False(host.IsEnded);
-
-			host.Send("pause");
-			Assert.False(MainActivity.IsVisible);
-			host.Send("resume");
-			Assert.True(MainActivity.IsVisible);
-			host.Quit();
-			Assert.False(MainActivity.IsVisible);
-		}
-
-		private static bool Authorized(string file)
+		public void TheAppStartedFromAPushKeepsItsTypeAuthorizesAgainstTheServerTakesTouchesKeepsBackWhileLoggingInAndQuits()
 		{
-			return File.Exists(file) && File.ReadAllText(file).Contains("sessionKey=") && !File.ReadAllText(file).Contains("sessionKey=\n");
+			// The user taps a push notification: its type is kept as the launch options. The app
+			// authorizes the device against the server while its frames run.
+			using (var app = new App(new Intent(Intent.ActionMain).PutExtra("notificationType", "dailyPrize")))
+			{
+				var host = app.Host;
+				Assert.IsType<MainActivity>(host.Activity);
+				Assert.True(MainActivity.IsVisible);
+				var launchOptions = (ILaunchOptionsStore)typeof(MainActivity).GetField("_launchOptionsStore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.Activity);
+				Assert.True(launchOptions.TryLoad(out var affiliate, out var campaign, out var tracker));
+				Assert.Equal(new[] { "Internal", "PushNotification", "dailyPrize" }, new[] { affiliate, campaign, tracker });
+
+				// The configs that the server answers are saved beside the authorization.
+				Assert.NotNull(app.Session);
+				var configs = Path.Combine(App.Settings, "Configs", "Md5Cache");
+				for (var frames = 0; !File.Exists(configs) && frames < 3000; frames += 6)
+					host.RunFrames(6);
+				Assert.True(File.Exists(configs));
+				Assert.Equal(60, host.RunFrames(60));
+
+				// A tap reaches the game's touch panel as a touch down and up at its point.
+				var touches = new List<string>();
+				var panel = app.Bootstrapper.Game.Platform.TouchPanel;
+				panel.Down += t => touches.Add("down " + t.Location.X + "," + t.Location.Y);
+				panel.Up += (from, to) => touches.Add("up " + from.Location.X + "," + from.Location.Y + " to " + to.Location.X + "," + to.Location.Y);
+				host.Send("tap 10 20");
+				Assert.Equal(new[] { "down 10,20", "up 10,20 to 10,20" }, touches);
+
+				host.Send("back");
+				Assert.Equal("no dialog is shown", host.Send("button yes"));
+				Assert.False(host.IsEnded);
+
+				host.Send("pause");
+				Assert.False(MainActivity.IsVisible);
+				host.Send("resume");
+				Assert.True(MainActivity.IsVisible);
+				host.Quit();
+				Assert.False(MainActivity.IsVisible);
+			}
 		}
 	}
 }

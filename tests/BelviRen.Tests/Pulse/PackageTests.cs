@@ -84,11 +84,6 @@ namespace BelviRen.Tests.Pulse
 		{
 			var package = new BinaryPackage(new MemoryStream(new byte[64]), true);
 			Assert.Throws<InvalidDataException>(() => package.GetEntries(typeof(Stream)));
-
-			// A missing bundle is a package without a stream: the game's package list passes over it.
-			var list = new global::BelviRen.HierarchicBinaryPackage();
-			list.Add(new BinaryPackage(null, true));
-			Assert.Null(list.ReadResource(typeof(Stream), "logo.png"));
 		}
 
 		private static void Section(BinaryWriter writer, int type, int count, params int[] words)

@@ -150,18 +150,12 @@ namespace Pulse.Platform.Android
         }
 
         /// <summary>
-        /// Image, resource, font, audio and video decoder providers. Any other type yields null.
+        /// Only image providers are supported. Any other type yields null.
         /// </summary>
         public object GetMediaProvider(Type type)
         {
             if(type == typeof(IImageProvider))
                 return _imageProvider;
-            if(type == typeof(IResourceProvider))
-                return new DefaultResourceProvider();
-            if(type == typeof(IFontProvider))
-                return new DefaultFontProvider();
-            if(type == typeof(IAudioDecoderProvider) || type == typeof(IVideoDecoderProvider))
-                return new DefaultDecoderProvider();
 
             return null;
         }
