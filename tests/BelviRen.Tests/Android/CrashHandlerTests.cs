@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using Android.App;
 using BelviRen.Android.Common;
 using BelviRen.Social.FileSystem;
@@ -15,13 +16,17 @@ namespace BelviRen.Tests.Android
 	public class CrashHandlerTests
 	{
 		[Fact]
-		public void ExceptionOnTheMainLoopIsReportedWithTheLastLogOfTheLocalFileSystem()
+		public void ExceptionOnTheMainLoopIsReportedWithTheNewestLogOfTheLocalFileSystem()
 		{
 			var fileSystem = GameFileSystem.Create();
-			using (var log = fileSystem.GetFile("$LOGS/Log.log").Open(OpenFileMode.Create, FileAccessMode.Write))
+			foreach (var race in new[] { 2, 3 })
 			{
-				var line = Encoding.UTF8.GetBytes("INFO|Race|race 3 started\n");
-				log.Write(line, 0, line.Length);
+				using (var log = fileSystem.GetFile("$LOGS/Log" + race + ".log").Open(OpenFileMode.Create, FileAccessMode.Write))
+				{
+					var line = Encoding.UTF8.GetBytes("INFO|Race|race " + race + " started\n");
+					log.Write(line, 0, line.Length);
+				}
+				Thread.Sleep(20);
 			}
 			AndroidCrashHandler.Initialize(new Activity(), "test-app", fileSystem);
 
@@ -42,6 +47,7 @@ namespace BelviRen.Tests.Android
 			Assert.Contains("crash report", report.ToString());
 			Assert.Contains("race crashed", report.ToString());
 			Assert.Contains("race 3 started", report.ToString());
+			Assert.DoesNotContain("race 2 started", report.ToString());
 		}
 	}
 }

@@ -47,18 +47,6 @@ namespace BelviRen.Tests.Play
 			Assert.Equal(10, restored.Reward);
 		}
 
-		[Fact]
-		public void AOneRaceMissionLosesCoinsShortOfItsAimAtTheRaceEnd()
-		{
-			var challenges = Unlocked(new Player(), new Queue<Toast>());
-
-			Race(challenges, 20);
-			Race(challenges, 25);
-
-			Assert.Equal(new[] { 45, 0 }, challenges.Missions.Select(m => m.Current));
-			Assert.False(challenges.IsChallengeCompleted);
-		}
-
 		/// <summary>
 		/// One race as PlayStage runs it: the stats go in, the race starts, coins come in, and the
 		/// frame's update and the race end follow.

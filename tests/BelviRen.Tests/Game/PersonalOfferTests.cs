@@ -27,16 +27,20 @@ namespace BelviRen.Tests.Services
 		public float TimeScale { get; set; }
 
 		/// <summary>
-		/// An offer activated in an earlier session comes back, expires on the game's timer once
-		/// its time is up, and its trigger then cools down; nothing here asks the server.
+		/// Offers activated in an earlier session: the one whose time is not up comes back with
+		/// its first start, expires on the game's timer once its time is up, and its trigger then
+		/// cools down; the one whose time ran out meanwhile stays gone. Nothing here asks the
+		/// server.
 		/// </summary>
 		[Fact]
-		public async Task RestoredOfferExpiresAndItsTriggerCoolsDown()
+		public async Task RestoredOfferKeepsItsStartExpiresAndItsTriggerCoolsDown()
 		{
 			GameTimer.SetDefaultPulser(this);
 			UserInfoHolder.UserId = "u1";
 			var settings = new SettingsManager(GameFileSystem.Create(), new FileSystemLock());
-			settings.GetSettingsStore("PO").GetOrAddSection("AOu1").Set("7", DateTime.Now.ToString("yyyyMMdd-HHmmss"));
+			var active = settings.GetSettingsStore("PO").GetOrAddSection("AOu1");
+			active.Set("7", DateTime.Now.AddSeconds(-600).ToString("yyyyMMdd-HHmmss"));
+			active.Set("8", DateTime.Now.AddSeconds(-700).ToString("yyyyMMdd-HHmmss"));
 			var manager = new PersonalOfferManager(settings, null);
 			var events = new List<string>();
 			manager.OfferRestored += offer => events.Add("restored " + offer.PersonalOffer.Id);
@@ -44,7 +48,8 @@ namespace BelviRen.Tests.Services
 
 			manager.Init(new PersonalOfferResponse { PersonalOffers = new List<PersonalOffer>
 			{
-				new PersonalOffer { Id = 7, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 1, CooldownInSeconds = 600 }
+				new PersonalOffer { Id = 7, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 601, CooldownInSeconds = 600 },
+				new PersonalOffer { Id = 8, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 600, CooldownInSeconds = 600 }
 			} });
 			Assert.Equal(new[] { "restored 7" }, events);
 

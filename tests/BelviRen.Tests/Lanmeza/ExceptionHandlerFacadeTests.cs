@@ -9,6 +9,7 @@ using BelviRen.Network.Http;
 using BelviRen.Social.Lanmeza;
 using BelviRen.Social.Network.Api.Common.Dto;
 using BelviRen.Social.Operations;
+using BelviRen.Tests.Android;
 using BelviRen.Tests.Network;
 using Xunit;
 
@@ -27,8 +28,7 @@ namespace BelviRen.Tests.Lanmeza
 
 		public ExceptionHandlerFacadeTests()
 		{
-			var knownErrors = new Dictionary<string, Type> { { "E_DIFFERENT_SOCIAL_ID", typeof(DifferentSocialIdException) } };
-			_facade = new ExceptionHandlerFacade(knownErrors, null, null, null, this, this);
+			_facade = new ExceptionHandlerFacade(new Dictionary<string, Type>(), null, null, null, this, this);
 		}
 
 		public Task StartOperation<T>(params object[] pars) where T : IAsyncOperation
@@ -44,24 +44,14 @@ namespace BelviRen.Tests.Lanmeza
 		[Fact]
 		public async Task AMessengerUserOfAnotherProfileIsADifferentSocialId()
 		{
-			var server = PassThroughFacade.StartServer();
-			try
+			using (var app = new App())
 			{
-				var api = new AuthorizationApiService(new PassThroughFacade(), new JsonSerializer(), _facade, new RequestSettings());
+				var api = app.Bootstrapper.Resolve<AuthorizationApiService>();
 				var social = new SocialAuthorizationInfo { SocialNetwork = "lanmeza", SocialToken = "alice" };
-				foreach (var device in new[] { "device-1", "device-2" })
-				{
-					var session = (await api.Authorize(new AuthorizeRequest { DeviceInfo = new DeviceAuthorizationInfo { UniqueDeviceId = device } })).Session;
-					var tie = api.UpdateSocialAuthorization(new UpdateSocialAuthorizationRequest { Session = session, SocialInfo = social });
-					if (device == "device-1")
-						await tie;
-					else
-						await Assert.ThrowsAsync<DifferentSocialIdException>(() => tie);
-				}
-			}
-			finally
-			{
-				server.Stop();
+				await api.UpdateSocialAuthorization(new UpdateSocialAuthorizationRequest { Session = app.Session, SocialInfo = social });
+
+				var other = (await api.Authorize(new AuthorizeRequest { DeviceInfo = new DeviceAuthorizationInfo { UniqueDeviceId = "another device" } })).Session;
+				await Assert.ThrowsAsync<DifferentSocialIdException>(() => api.UpdateSocialAuthorization(new UpdateSocialAuthorizationRequest { Session = other, SocialInfo = social }));
 			}
 		}
 

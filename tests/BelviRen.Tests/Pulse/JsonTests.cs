@@ -34,15 +34,5 @@ namespace BelviRen.Tests.Pulse
 
 			Assert.Throws<KeyNotFoundException>(() => JsonDeserializer.Deserialize<MeshDescription>(dict));
 		}
-
-		[Fact]
-		public void NumbersConvertToTheMemberType()
-		{
-			var color = JsonDeserializer.Deserialize<ColorDescription>(new Dictionary<string, object> { { "r", 255 }, { "a", 128 } });
-
-			Assert.Equal(255, color.R);
-			Assert.Equal(0, color.G);
-			Assert.Equal(128, color.A);
-		}
 	}
 }

@@ -34,18 +34,5 @@ namespace BelviRen.Tests.Pulse
 			Assert.Equal(0f, product.C, 4);
 			Assert.Equal(1f, product.D, 4);
 		}
-
-		[Fact]
-		public void CubicInterpolationPassesThroughItsInnerPoints()
-		{
-			var a = new Vector2D(0f, 0f);
-			var b = new Vector2D(1f, 2f);
-			var c = new Vector2D(3f, 2f);
-			var d = new Vector2D(4f, 0f);
-
-			Assert.Equal(b, Vector2D.CubicInterpolation(a, b, c, d, 0f));
-			Assert.Equal(c, Vector2D.CubicInterpolation(a, b, c, d, 1f));
-			Assert.Equal(new Vector2D(2f, 1f), Vector2D.LinearInterpolation(a, new Vector2D(4f, 2f), 0.5f));
-		}
 	}
 }

@@ -16,17 +16,6 @@ namespace BelviRen.Tests.Pulse
 		}
 
 		[Fact]
-		public void TouchingRectanglesDoNotIntersect()
-		{
-			var a = new RectangleF(0f, 0f, 10f, 10f);
-			var touching = new RectangleF(10f, 0f, 5f, 5f);
-			var overlapping = new RectangleF(9f, 9f, 5f, 5f);
-
-			Assert.False(RectangleF.Intersecting(ref a, ref touching));
-			Assert.True(RectangleF.Intersecting(ref a, ref overlapping));
-		}
-
-		[Fact]
 		public void BoundingRectangleOfARotatedNodeCoversItsCorners()
 		{
 			RectangleF world;

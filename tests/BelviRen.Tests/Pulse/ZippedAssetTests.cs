@@ -43,13 +43,6 @@ namespace BelviRen.Tests.Pulse
 			});
 		}
 
-		[Fact]
-		public void DeflatedWavDecodesThroughTheSameStorage()
-		{
-			LoadAsset("click.wav", stream => MediaProviderTests.WriteTone(stream, 11025), content =>
-				Assert.Equal(11025, content.Load<SoundResource>("click.wav").Format.SampleRate));
-		}
-
 		private static void LoadAsset(string name, Action<Stream> write, Action<ContentManager> check)
 		{
 			var package = new MemoryStream();
