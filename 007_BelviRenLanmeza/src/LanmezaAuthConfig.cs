@@ -11,8 +11,8 @@ namespace BelviRen.Lanmeza
     public class LanmezaAuthConfig
     {
         /// <summary>
-        /// The environment variable that holds the web API's address; when it is not set, the
-        /// API's stand-in under the game server's stand-in on this machine is used.
+        /// The environment variable that holds the web API's address; when it is not set,
+        /// DefaultApiUrl, the path /lanmeza under the game server's default address, is used.
         /// </summary>
         public const string ApiUrlVariable = "LANMEZA_API_URL";
         public const string DefaultApiUrl = NetworkConfig.DefaultServerAddress + "/lanmeza";

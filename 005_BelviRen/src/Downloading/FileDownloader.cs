@@ -127,8 +127,8 @@ namespace BelviRen.Downloading
 
 		private async Task DownloadNextChunk(IDownloadTask task, Stream targetStream, int contentLength, byte[] innerBuffer, CancellationToken token)
 		{
-			// The server sends the file from where the target stream stands, so a resumed download
-			// appends the rest.
+			// The request asks for the file from the target stream's position on (a Range header), so a
+			// resumed download appends the rest.
 			using (var request = new HttpRequestMessage(HttpMethod.Get, task.Uri) { Headers = { Range = new RangeHeaderValue(targetStream.Position, null) } })
 			using (HttpClient currentClient = _httpFactory.CreateHttpClient())
 			using (var responseMessage = await currentClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token))

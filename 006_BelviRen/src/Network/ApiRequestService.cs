@@ -43,8 +43,7 @@ namespace BelviRen.Network
 				}
 				catch (HttpRequestException ex)
 				{
-					// The exception handler facade knows a lost connection by WebException, the
-					// exception the platform's HTTP stack threw for it.
+					// The exception handler facade knows a lost connection by WebException.
 					throw new WebException(ex.Message, ex);
 				}
 				using (response)

@@ -11,7 +11,7 @@ namespace BelviRen.Network
 	{
 		public const string ServerAddressVariable = "BELVIREN_SERVER_URL";
 		/// <summary>
-		/// Used when the variable is not set: the stand-in server on this machine.
+		/// Used when the variable is not set: port 8080 on the loopback address.
 		/// </summary>
 		public const string DefaultServerAddress = "http://127.0.0.1:8080";
 

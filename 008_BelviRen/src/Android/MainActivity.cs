@@ -132,7 +132,7 @@ namespace BelviRen.Android
             {"RudeRiderStage", "belviren-stage-2"},
         };
 
-      // The build number is the manifest's meta-data, as MainActivityBase reads it.
+      // The build number is the build_number meta-data of the app's manifest.
       var packageInfo = PackageManager.GetPackageInfo( PackageName, PackageInfoFlags.MetaData );
       string buildNumber = packageInfo.ApplicationInfo.MetaData.Get( "build_number" )?.ToString();
       _game = new BelviRenGame( platform, bootstrapper, _migrationStageDictionary, buildNumber );

@@ -1,6 +1,5 @@
 // Binding of com.zenteza.publisher.ZentezaPub, the Zenteza publisher SDK (rewarded video ads). Its
-// calls go over the Android stand-in's JNIEnv, where no Java side answers: no ad is ever playable,
-// and none is shown.
+// calls go to the Java class through JNIEnv.
 using System;
 using Android.Runtime;
 
