@@ -1,13 +1,13 @@
 namespace BelviRen.Network
 {
-	/// <summary>
-	/// The session sent with the request has expired (E_SESSION_EXPIRED).
-	/// </summary>
-	public class SessionExpiredException : BaseApiException
-	{
-		public SessionExpiredException(ServerException ex)
-			: base(ex)
-		{
-		}
-	}
+    /// <summary>
+    /// The session sent with the request has expired (E_SESSION_EXPIRED).
+    /// </summary>
+    public class SessionExpiredException : BaseApiException
+    {
+        public SessionExpiredException(ServerException ex)
+            : base(ex)
+        {
+        }
+    }
 }

@@ -1,13 +1,13 @@
 namespace BelviRen.Network
 {
-	/// <summary>
-	/// The social account is not signed in or its sign-in failed.
-	/// </summary>
-	public class SocialAuthenticationException : BaseApiException
-	{
-		public SocialAuthenticationException(ServerException ex)
-			: base(ex)
-		{
-		}
-	}
+    /// <summary>
+    /// The social account is not signed in or its sign-in failed.
+    /// </summary>
+    public class SocialAuthenticationException : BaseApiException
+    {
+        public SocialAuthenticationException(ServerException ex)
+            : base(ex)
+        {
+        }
+    }
 }
