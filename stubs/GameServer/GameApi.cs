@@ -105,7 +105,7 @@ namespace BelviRen.Server
         /// The scoreboard and the contest run a week from Monday 00:00 UTC; the week before's
         /// ranking stays until each user has collected it.
         /// </summary>
-        private DateTime _periodStart = WeekStart();
+        private DateTime _periodStart;
         private List<BasicUser> _previousRanking;
         private readonly HashSet<Player> _collected = new HashSet<Player>();
         private long _contestId = 1;
@@ -113,8 +113,19 @@ namespace BelviRen.Server
         private readonly Dictionary<long, Dictionary<Player, long>> _contestPoints = new Dictionary<long, Dictionary<Player, long>>();
         private readonly HashSet<string> _rewarded = new HashSet<string>();
 
+        /// <summary>
+        /// The time by which the server's clock is ahead of this machine's.
+        /// </summary>
+        public TimeSpan Passed;
+
+        private DateTime Now
+        {
+            get { return DateTime.UtcNow + Passed; }
+        }
+
         public GameApi(string data)
         {
+            _periodStart = WeekStart();
             var json = JObject.Parse(data);
             _clientConfigProperties = json["clientConfigProperties"].ToObject<List<ClientConfigProperty>>();
             _gameConfigs = ((JObject)json["gameConfigs"]).Properties()
@@ -355,7 +366,7 @@ namespace BelviRen.Server
                 PreviousScoreboard = _previousRanking == null || _collected.Contains(player) ? null : new PreviousScoreboard { Friends = _previousRanking.Where(u => u.UserId != userId).ToList() },
                 LastResetTime = Millis(_periodStart),
                 NextResetTime = Millis(_periodStart.AddDays(7)),
-                CurrentTime = Millis(DateTime.UtcNow)
+                CurrentTime = Millis(Now)
             };
         }
 
@@ -390,9 +401,9 @@ namespace BelviRen.Server
             }
         }
 
-        private static DateTime WeekStart()
+        private DateTime WeekStart()
         {
-            var today = DateTime.UtcNow.Date;
+            var today = Now.Date;
             return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
         }
 
@@ -435,7 +446,7 @@ namespace BelviRen.Server
                 Value = 1,
                 CollectsRemain = 1,
                 Expired = false,
-                SentDateTimeInUserTimeZone = DateTime.UtcNow.ToString("s")
+                SentDateTimeInUserTimeZone = Now.ToString("s")
             };
         }
 
@@ -530,7 +541,7 @@ namespace BelviRen.Server
                 Name = "Contest " + _contestId,
                 ContestStart = Millis(_periodStart),
                 ContestEnd = Millis(end),
-                TimeMsToEnd = Millis(end) - Millis(DateTime.UtcNow),
+                TimeMsToEnd = Millis(end) - Millis(Now),
                 Machines = _machines,
                 UsersCount = PointsOf(_contestId).Count,
                 Prizes = new List<ContestPrize>()
@@ -552,7 +563,7 @@ namespace BelviRen.Server
             return new ContestsSchedule
             {
                 Schedules = new List<ContestScheduleResult> { new ContestScheduleResult { Id = next.Id + 1, NextStart = next.ContestEnd } },
-                CurrentTime = Millis(DateTime.UtcNow)
+                CurrentTime = Millis(Now)
             };
         }
 
@@ -595,7 +606,7 @@ namespace BelviRen.Server
                 Place = mine == null ? (int?)null : mine.Place,
                 TotalUsersCount = standings.Count,
                 ContestEnded = id != _contestId,
-                MsToFinish = Math.Max(0, Millis(_periodStart.AddDays(7)) - Millis(DateTime.UtcNow)),
+                MsToFinish = Math.Max(0, Millis(_periodStart.AddDays(7)) - Millis(Now)),
                 Opponents = standings.Where(u => range == null || Math.Abs(u.Place - place) <= range).ToList()
             };
         }

@@ -21,6 +21,7 @@ namespace BelviRen.Server
         /// </summary>
         private readonly Dictionary<string, Func<string, string, string>> _apis = new Dictionary<string, Func<string, string, string>>();
 
+        private readonly GameApi _game;
         private Task _serving;
 
         public GameServer()
@@ -30,7 +31,8 @@ namespace BelviRen.Server
 
         public GameServer(string dataFile)
         {
-            _apis["/"] = new GameApi(File.ReadAllText(dataFile)).Answer;
+            _game = new GameApi(File.ReadAllText(dataFile));
+            _apis["/"] = _game.Answer;
             _apis["/lanmeza/"] = new LanmezaApi().Answer;
         }
 
@@ -42,6 +44,14 @@ namespace BelviRen.Server
             _listener.Prefixes.Add(prefix);
             _listener.Start();
             _serving = Serve();
+        }
+
+        /// <summary>
+        /// Moves the server's clock on, as the given time passing would (a week's scoreboard ends).
+        /// </summary>
+        public void PassTime(TimeSpan time)
+        {
+            _game.Passed += time;
         }
 
         public void Stop()

@@ -5,6 +5,7 @@ using System.Text;
 using Android.Content;
 using Android.Host;
 using BelviRen.Android;
+using BelviRen.Server;
 using BelviRen.Social.Services;
 using BelviRen.Tests.Network;
 using Xunit;
@@ -14,7 +15,7 @@ namespace BelviRen.Tests.Android
 	/// <summary>
 	/// The app as the host starts it on a fresh device: the game server's stand-in, then
 	/// MainActivity under the Android host; its services come from the container that the app
-	/// built; Output is what the process printed since (the host's log, the server's). Disposing
+	/// built; Output is what the process printed since (the Android log, the server's). Disposing
 	/// quits the activity.
 	/// </summary>
 	public sealed class App : IDisposable
@@ -23,12 +24,15 @@ namespace BelviRen.Tests.Android
 		public static readonly string Settings = Path.Combine(Personal, "Settings");
 		private static readonly StringBuilder Printed = new StringBuilder();
 		public readonly AndroidHost Host = new AndroidHost();
+		public readonly GameServer Server;
 		public readonly Bootstrapper Bootstrapper;
 		private readonly int _start;
 
 		static App()
 		{
-			Console.SetOut(TextWriter.Synchronized(new StringWriter(Printed)));
+			var printed = TextWriter.Synchronized(new StringWriter(Printed));
+			Console.SetOut(printed);
+			Console.SetError(printed);
 		}
 
 		public App() : this(null)
@@ -41,7 +45,7 @@ namespace BelviRen.Tests.Android
 				Directory.Delete(Settings, true);
 			lock (Console.Out)
 				_start = Printed.Length;
-			PassThroughFacade.StartServer();
+			Server = PassThroughFacade.StartServer();
 			Host.Start(typeof(MainActivity).Assembly, launchIntent);
 			var game = typeof(MainActivity).GetField("_game", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host.Activity);
 			Bootstrapper = (Bootstrapper)typeof(BelviRenGame).GetField("_bootstrapper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);

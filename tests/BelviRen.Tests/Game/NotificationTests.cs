@@ -1,28 +1,31 @@
 using System;
-using BelviRen.Network;
+using Autofac;
 using BelviRen.Notifications;
+using BelviRen.Tests.Android;
+using BelviRen.Tests.Network;
 using Xunit;
 
 namespace BelviRen.Tests.Services
 {
+	[Collection(PassThroughFacade.NetworkConfigCollection)]
 	public class NotificationTests
 	{
 		[Fact]
-		public void LocalPushesStayInTheStoreUntilCancelled()
+		public void ALocalPushIsScheduledAndStaysStoredUntilCancelled()
 		{
-			var fileSystem = GameFileSystem.Create();
-			fileSystem.GetDirectory("$SETTINGS").Create();
-			var store = new LocalNotificationStore(fileSystem, null);
-			var service = new NotificationServiceStub(new JsonSerializer(), store);
-			service.SendLocalPush("Lives", "Your lives are full", "lives", TimeSpan.FromHours(1), "1");
-			service.SendLocalPush("Gift", "A friend sent a gift", "gift", TimeSpan.FromMinutes(5), "2");
+			using (var app = new App())
+			{
+				var notifications = app.Bootstrapper.Resolve<INotificationsService>();
+				notifications.SendLocalPush("Lives", "Your lives are full", "lives", TimeSpan.FromHours(1), "1");
+				notifications.SendLocalPush("Gift", "A friend sent a gift", "gift", TimeSpan.FromMinutes(5), "2");
+				Assert.Contains("alarm set", app.Output);
 
-			var restarted = new NotificationServiceStub(new JsonSerializer(), store);
-			var cancelled = restarted.CancelLocalPush("Lives", "Your lives are full", "lives");
-
-			Assert.Equal("1", cancelled.Id);
-			Assert.Null(new NotificationServiceStub(new JsonSerializer(), store).CancelLocalPush("Lives", "Your lives are full", "lives"));
-			Assert.Equal("2", new NotificationServiceStub(new JsonSerializer(), store).CancelLocalPush("Gift", "A friend sent a gift", "gift").Id);
+				// The app started again finds them in its store.
+				var restarted = app.Bootstrapper.Resolve<ILifetimeScope>().BeginLifetimeScope().Resolve<INotificationsService>();
+				Assert.Equal("1", restarted.CancelLocalPush("Lives", "Your lives are full", "lives").Id);
+				Assert.Null(restarted.CancelLocalPush("Lives", "Your lives are full", "lives"));
+				Assert.Equal("2", restarted.CancelLocalPush("Gift", "A friend sent a gift", "gift").Id);
+			}
 		}
 	}
 }
