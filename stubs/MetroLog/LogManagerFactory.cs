@@ -6,8 +6,7 @@ namespace MetroLog
 {
 	public enum LogLevel
 	{
-		Trace,
-		Debug,
+		Debug = 1,
 		Info,
 		Warn,
 		Error,

@@ -4,9 +4,7 @@ namespace OpenTK.Graphics
 {
 	public enum GLVersion
 	{
-		ES1 = 1,
-		ES2 = 2,
-		ES3 = 3
+		ES2 = 2
 	}
 
 	/// <summary>

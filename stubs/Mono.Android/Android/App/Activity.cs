@@ -11,8 +11,6 @@ namespace Android.App
 {
 	public enum Result
 	{
-		Canceled = 0,
-		FirstUser = 1,
 		Ok = -1
 	}
 

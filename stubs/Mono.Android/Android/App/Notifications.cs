@@ -12,8 +12,7 @@ namespace Android.App
 	public enum NotificationDefaults
 	{
 		Sound = 1,
-		Vibrate = 2,
-		Lights = 4
+		Vibrate = 2
 	}
 
 	[Flags]
@@ -31,9 +30,6 @@ namespace Android.App
 
 	public enum AlarmType
 	{
-		RtcWakeup = 0,
-		Rtc = 1,
-		ElapsedRealtimeWakeup = 2,
 		ElapsedRealtime = 3
 	}
 

@@ -34,10 +34,6 @@ namespace Android.Content
 		private readonly List<string> _categories = new List<string>();
 		private Bundle _extras;
 
-		public Intent()
-		{
-		}
-
 		public Intent(string action)
 		{
 			Action = action;

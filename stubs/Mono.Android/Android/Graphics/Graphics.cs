@@ -12,10 +12,6 @@ namespace Android.Graphics
 {
 	public enum Format
 	{
-		Unknown = 0,
-		Rgba8888 = 1,
-		Rgbx8888 = 2,
-		Rgb888 = 3,
 		Rgb565 = 4
 	}
 

@@ -15,10 +15,7 @@ namespace Android.Hardware
 
 	public enum SensorDelay
 	{
-		Fastest = 0,
-		Game = 1,
-		Ui = 2,
-		Normal = 3
+		Game = 1
 	}
 
 	public enum SensorStatus

@@ -16,7 +16,6 @@ namespace Android.Media
 
 	public enum AudioFocusRequest
 	{
-		Failed = 0,
 		Granted = 1
 	}
 
@@ -27,7 +26,6 @@ namespace Android.Media
 
 	public enum RingtoneType
 	{
-		Ringtone = 1,
 		Notification = 2,
 		Alarm = 4
 	}

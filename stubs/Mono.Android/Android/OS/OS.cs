@@ -59,8 +59,6 @@ namespace Android.OS
 
 	public enum BuildVersionCodes
 	{
-		JellyBean = 16,
-		Kitkat = 19,
 		Lollipop = 21
 	}
 

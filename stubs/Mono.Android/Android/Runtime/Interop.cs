@@ -12,8 +12,7 @@ namespace Android.Runtime
 	public enum JniHandleOwnership
 	{
 		DoNotTransfer = 0,
-		TransferLocalRef = 1,
-		TransferGlobalRef = 2
+		TransferLocalRef = 1
 	}
 
 	/// <summary>
@@ -62,8 +61,6 @@ namespace Android.Runtime
 		public readonly IntPtr l;
 
 		public JValue(bool value) { l = new IntPtr(value ? 1 : 0); }
-		public JValue(int value) { l = new IntPtr(value); }
-		public JValue(long value) { l = new IntPtr(value); }
 		public JValue(IntPtr value) { l = value; }
 		public JValue(IJavaObject value) { l = value == null ? IntPtr.Zero : value.Handle; }
 	}

@@ -29,7 +29,6 @@ namespace Android.Views
 	[Flags]
 	public enum KeyEventFlags
 	{
-		SoftKeyboard = 0x2,
 		FromSystem = 0x8
 	}
 
@@ -38,7 +37,6 @@ namespace Android.Views
 		Down = 0,
 		Up = 1,
 		Move = 2,
-		Cancel = 3,
 		PointerDown = 5,
 		PointerUp = 6
 	}
@@ -50,16 +48,6 @@ namespace Android.Views
 		{
 			Action = action;
 			KeyCode = code;
-		}
-
-		/// <summary>
-		/// A Multiple event that carries a string of characters instead of one key.
-		/// </summary>
-		public KeyEvent(long time, string characters, int deviceId, KeyEventFlags flags)
-		{
-			Action = KeyEventActions.Multiple;
-			Characters = characters;
-			Flags = flags;
 		}
 
 		public KeyEventActions Action { get; private set; }

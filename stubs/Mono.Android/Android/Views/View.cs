@@ -47,14 +47,6 @@ namespace Android.Views
 			}
 		}
 
-		/// <summary>
-		/// Measures the view for the parent's specs; by default it takes no size.
-		/// </summary>
-		public void Measure(int widthMeasureSpec, int heightMeasureSpec)
-		{
-			OnMeasure(widthMeasureSpec, heightMeasureSpec);
-		}
-
 		protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
 		{
 			SetMeasuredDimension(0, 0);
@@ -144,9 +136,6 @@ namespace Android.Views
 	[Register("android/view/SurfaceHolder$Callback")]
 	public interface ISurfaceHolderCallback : IJavaObject
 	{
-		void SurfaceCreated(ISurfaceHolder holder);
-		void SurfaceChanged(ISurfaceHolder holder, Android.Graphics.Format format, int width, int height);
-		void SurfaceDestroyed(ISurfaceHolder holder);
 	}
 
 	[Register("android/view/SurfaceHolder")]
@@ -154,7 +143,6 @@ namespace Android.Views
 	{
 		Surface Surface { get; }
 		void AddCallback(ISurfaceHolderCallback callback);
-		void RemoveCallback(ISurfaceHolderCallback callback);
 		void SetFixedSize(int width, int height);
 	}
 
@@ -205,11 +193,6 @@ namespace Android.Views
 				{
 					_callbacks.Add(callback);
 				}
-			}
-
-			public void RemoveCallback(ISurfaceHolderCallback callback)
-			{
-				_callbacks.Remove(callback);
 			}
 
 			public void SetFixedSize(int width, int height)

@@ -23,7 +23,6 @@ namespace Android.Views
 	[Flags]
 	public enum SystemUiFlags
 	{
-		Visible = 0,
 		HideNavigation = 0x2,
 		Fullscreen = 0x4,
 		LayoutStable = 0x100,
@@ -35,8 +34,6 @@ namespace Android.Views
 	[Flags]
 	public enum StatusBarVisibility
 	{
-		Visible = 0,
-		Hidden = 1
 	}
 
 	public enum SurfaceOrientation
@@ -50,7 +47,6 @@ namespace Android.Views
 	[Flags]
 	public enum GravityFlags
 	{
-		Top = 0x30,
 		Bottom = 0x50
 	}
 

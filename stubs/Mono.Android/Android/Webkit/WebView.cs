@@ -1,15 +1,10 @@
 // Stands in for android.webkit.WebView of Xamarin's Mono.Android, which the project names only.
-using Android.Content;
 using Android.Runtime;
 
 namespace Android.Webkit
 {
 	[Register("android/webkit/WebView")]
-	public class WebView : Android.Views.View
+	public class WebView
 	{
-		public WebView(Context context)
-			: base(context)
-		{
-		}
 	}
 }

@@ -23,7 +23,6 @@ namespace OpenTK.Graphics.ES20
 
 	public enum BufferUsage
 	{
-		StreamDraw = 0x88E0,
 		StaticDraw = 0x88E4,
 		DynamicDraw = 0x88E8
 	}
@@ -38,8 +37,6 @@ namespace OpenTK.Graphics.ES20
 
 	public enum EnableCap
 	{
-		CullFace = 0x0B44,
-		DepthTest = 0x0B71,
 		StencilTest = 0x0B90,
 		Blend = 0x0BE2,
 		ScissorTest = 0x0C11
@@ -63,22 +60,11 @@ namespace OpenTK.Graphics.ES20
 		DstAlpha = 0x0304,
 		OneMinusDstAlpha = 0x0305,
 		DstColor = 0x0306,
-		OneMinusDstColor = 0x0307,
-		SrcAlphaSaturate = 0x0308
+		OneMinusDstColor = 0x0307
 	}
 
 	public enum BlendingFactorDest
 	{
-		Zero = 0,
-		One = 1,
-		SrcColor = 0x0300,
-		OneMinusSrcColor = 0x0301,
-		SrcAlpha = 0x0302,
-		OneMinusSrcAlpha = 0x0303,
-		DstAlpha = 0x0304,
-		OneMinusDstAlpha = 0x0305,
-		DstColor = 0x0306,
-		OneMinusDstColor = 0x0307
 	}
 
 	public enum StencilFunction
@@ -100,20 +86,15 @@ namespace OpenTK.Graphics.ES20
 		Keep = 0x1E00,
 		Replace = 0x1E01,
 		Incr = 0x1E02,
-		Decr = 0x1E03,
-		IncrWrap = 0x8507,
-		DecrWrap = 0x8508
+		Decr = 0x1E03
 	}
 
 	public enum PrimitiveType
 	{
-		Points = 0,
 		Lines = 1,
-		LineLoop = 2,
 		LineStrip = 3,
 		Triangles = 4,
-		TriangleStrip = 5,
-		TriangleFan = 6
+		TriangleStrip = 5
 	}
 
 	public enum DrawElementsType
@@ -144,10 +125,7 @@ namespace OpenTK.Graphics.ES20
 	{
 		Nearest = 0x2600,
 		Linear = 0x2601,
-		NearestMipmapNearest = 0x2700,
-		LinearMipmapNearest = 0x2701,
-		NearestMipmapLinear = 0x2702,
-		LinearMipmapLinear = 0x2703
+		NearestMipmapLinear = 0x2702
 	}
 
 	public enum TextureMagFilter
@@ -211,12 +189,6 @@ namespace OpenTK.Graphics.ES20
 		ColorAttachment0 = 0x8CE0
 	}
 
-	public enum FramebufferErrorCode
-	{
-		FramebufferComplete = 0x8CD5,
-		FramebufferIncompleteMissingAttachment = 0x8CD7
-	}
-
 	public enum ShaderType
 	{
 		FragmentShader = 0x8B30,
@@ -239,10 +211,7 @@ namespace OpenTK.Graphics.ES20
 
 	public enum VertexAttribPointerType
 	{
-		Byte = 0x1400,
 		UnsignedByte = 0x1401,
-		Short = 0x1402,
-		UnsignedShort = 0x1403,
 		Float = 0x1406
 	}
 
@@ -251,7 +220,6 @@ namespace OpenTK.Graphics.ES20
 		NoError = 0,
 		InvalidEnum = 0x0500,
 		InvalidValue = 0x0501,
-		InvalidOperation = 0x0502,
-		OutOfMemory = 0x0505
+		InvalidOperation = 0x0502
 	}
 }

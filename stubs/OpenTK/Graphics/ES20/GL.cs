@@ -1,8 +1,8 @@
 // Stands in for OpenTK.Graphics.ES20.GL of Xamarin's OpenTK. There is no GPU and no GL ES context
 // here, so nothing is drawn: the calls keep only the state that a caller reads back, as a GL ES 2.0
 // device keeps it: the names made by Gen* and Create* until deleted, the bindings, shader compile
-// and program link status, uniform and attribute locations, framebuffer completeness, the
-// GetInteger limits (8 texture units, 2048-pixel textures) and mapped buffer memory.
+// and program link status, uniform locations, the GetInteger limits (8 texture units, 2048-pixel
+// textures) and mapped buffer memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -117,16 +117,6 @@ namespace OpenTK.Graphics.ES20
 				Array.Clear(BoundTextures, 0, BoundTextures.Length);
 				_activeUnit = _arrayBuffer = _elementArrayBuffer = _framebuffer = _program = 0;
 				_error = ErrorCode.NoError;
-			}
-		}
-
-		public static ErrorCode GetError()
-		{
-			lock (Sync)
-			{
-				var error = _error;
-				_error = ErrorCode.NoError;
-				return error;
 			}
 		}
 
@@ -451,19 +441,6 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// The window's framebuffer (0) is complete; another needs a live texture attached.
-		/// </summary>
-		public static FramebufferErrorCode CheckFramebufferStatus(FramebufferTarget target)
-		{
-			lock (Sync)
-			{
-				return _framebuffer == 0 || Textures.Contains(Framebuffers[_framebuffer])
-					? FramebufferErrorCode.FramebufferComplete
-					: FramebufferErrorCode.FramebufferIncompleteMissingAttachment;
-			}
-		}
-
 		#endregion
 
 		#region Shaders and programs
@@ -726,33 +703,6 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// The location bound before the link, or else the next free one, for a name the program's
-		/// sources use; -1 for any other.
-		/// </summary>
-		public static int GetAttribLocation(int program, string name)
-		{
-			lock (Sync)
-			{
-				var p = ProgramOf(program, true);
-				if (p == null)
-				{
-					return -1;
-				}
-				int location;
-				if (!p.Attributes.TryGetValue(name, out location))
-				{
-					location = -1;
-					if (Names(p, name))
-					{
-						location = Enumerable.Range(0, MaxVertexAttribs).FirstOrDefault(i => !p.Attributes.ContainsValue(i), -1);
-						p.Attributes[name] = location;
-					}
-				}
-				return location;
-			}
-		}
-
 		#endregion
 
 		#region State that draws (nothing to keep)
@@ -772,7 +722,6 @@ namespace OpenTK.Graphics.ES20
 		public static void ClearStencil(int s) { }
 		public static void Clear(ClearBufferMask mask) { }
 		public static void EnableVertexAttribArray(int index) { }
-		public static void DisableVertexAttribArray(int index) { }
 		public static void VertexAttribPointer(int index, int size, VertexAttribPointerType type, bool normalized, int stride, IntPtr ptr) { }
 		public static void DrawArrays(PrimitiveType mode, int first, int count) { }
 		public static void DrawElements(PrimitiveType mode, int count, DrawElementsType type, IntPtr indices) { }

@@ -20,23 +20,17 @@ namespace Android.Content.PM
 
 	public enum LaunchMode
 	{
-		Multiple = 0,
-		SingleTop = 1,
-		SingleTask = 2,
-		SingleInstance = 3
+		SingleTask = 2
 	}
 
 	[Flags]
 	public enum ConfigChanges
 	{
-		Orientation = 0x80,
-		ScreenSize = 0x400
+		Orientation = 0x80
 	}
 
 	public enum ScreenOrientation
 	{
-		Unspecified = -1,
-		Landscape = 0,
 		Portrait = 1
 	}
 

@@ -20,15 +20,12 @@ namespace Android.Views.InputMethods
 	[Flags]
 	public enum ShowFlags
 	{
-		Implicit = 1,
 		Forced = 2
 	}
 
 	[Flags]
 	public enum HideSoftInputFlags
 	{
-		None = 0,
-		ImplicitOnly = 1
 	}
 
 	[Register("android/view/inputmethod/InputConnection")]
@@ -82,7 +79,5 @@ namespace Android.Text
 	[Flags]
 	public enum InputTypes
 	{
-		Null = 0,
-		ClassText = 1
 	}
 }
