@@ -214,12 +214,4 @@ namespace OpenTK.Graphics.ES20
 		UnsignedByte = 0x1401,
 		Float = 0x1406
 	}
-
-	public enum ErrorCode
-	{
-		NoError = 0,
-		InvalidEnum = 0x0500,
-		InvalidValue = 0x0501,
-		InvalidOperation = 0x0502
-	}
 }

@@ -27,8 +27,6 @@ namespace OpenTK.Graphics.ES20
 		private sealed class Program
 		{
 			public readonly List<int> Shaders = new List<int>();
-			public readonly Dictionary<string, int> BoundAttributes = new Dictionary<string, int>();
-			public readonly Dictionary<string, int> Attributes = new Dictionary<string, int>();
 			public readonly Dictionary<string, int> Uniforms = new Dictionary<string, int>();
 			public bool Linked;
 			public string Log = string.Empty;
@@ -37,11 +35,10 @@ namespace OpenTK.Graphics.ES20
 
 		private static readonly object Sync = new object();
 		private static int _lastName;
-		private static ErrorCode _error;
 		private static readonly HashSet<int> Textures = new HashSet<int>();
 		private static readonly Dictionary<int, int> BufferSizes = new Dictionary<int, int>();
 		private static readonly Dictionary<int, IntPtr> MappedBuffers = new Dictionary<int, IntPtr>();
-		private static readonly Dictionary<int, int> Framebuffers = new Dictionary<int, int>();
+		private static readonly HashSet<int> Framebuffers = new HashSet<int>();
 		private static readonly Dictionary<int, Shader> Shaders = new Dictionary<int, Shader>();
 		private static readonly Dictionary<int, Program> Programs = new Dictionary<int, Program>();
 		private static readonly int[] BoundTextures = new int[MaxTextureImageUnits];
@@ -56,45 +53,24 @@ namespace OpenTK.Graphics.ES20
 			return ++_lastName;
 		}
 
-		private static void SetError(ErrorCode error)
-		{
-			if (_error == ErrorCode.NoError)
-			{
-				_error = error;
-			}
-		}
-
 		/// <summary>
-		/// The shader of that name; null, with InvalidValue, for a name that is none.
+		/// The shader of that name; null for a name that is none.
 		/// </summary>
 		private static Shader ShaderOf(int shader)
 		{
 			Shader s;
-			if (!Shaders.TryGetValue(shader, out s))
-			{
-				SetError(ErrorCode.InvalidValue);
-			}
+			Shaders.TryGetValue(shader, out s);
 			return s;
 		}
 
 		/// <summary>
-		/// The program of that name; null, with InvalidValue, for a name that is none, and with
-		/// InvalidOperation for one that must be linked and is not.
+		/// The program of that name; null for a name that is none, and for one that must be linked and
+		/// is not.
 		/// </summary>
 		private static Program ProgramOf(int program, bool linked = false)
 		{
 			Program p;
-			if (!Programs.TryGetValue(program, out p))
-			{
-				SetError(linked ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
-				return null;
-			}
-			if (linked && !p.Linked)
-			{
-				SetError(ErrorCode.InvalidOperation);
-				return null;
-			}
-			return p;
+			return Programs.TryGetValue(program, out p) && (!linked || p.Linked) ? p : null;
 		}
 
 		/// <summary>
@@ -116,7 +92,6 @@ namespace OpenTK.Graphics.ES20
 				Programs.Clear();
 				Array.Clear(BoundTextures, 0, BoundTextures.Length);
 				_activeUnit = _arrayBuffer = _elementArrayBuffer = _framebuffer = _program = 0;
-				_error = ErrorCode.NoError;
 			}
 		}
 
@@ -169,7 +144,6 @@ namespace OpenTK.Graphics.ES20
 						@params = _framebuffer;
 						break;
 					default:
-						SetError(ErrorCode.InvalidEnum);
 						@params = 0;
 						break;
 				}
@@ -213,12 +187,10 @@ namespace OpenTK.Graphics.ES20
 			lock (Sync)
 			{
 				var unit = texture - TextureUnit.Texture0;
-				if (unit < 0 || unit >= MaxTextureImageUnits)
+				if (unit >= 0 && unit < MaxTextureImageUnits)
 				{
-					SetError(ErrorCode.InvalidEnum);
-					return;
+					_activeUnit = unit;
 				}
-				_activeUnit = unit;
 			}
 		}
 
@@ -237,17 +209,7 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		public static void TexImage2D(TextureTarget target, int level, PixelFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels)
-		{
-			if (width < 0 || height < 0 || width > MaxTextureSize || height > MaxTextureSize || border != 0)
-			{
-				lock (Sync)
-				{
-					SetError(ErrorCode.InvalidValue);
-				}
-			}
-		}
-
+		public static void TexImage2D(TextureTarget target, int level, PixelFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels) { }
 		public static void TexSubImage2D(TextureTarget target, int level, int xoffset, int yoffset, int width, int height, PixelFormat format, PixelType type, IntPtr pixels) { }
 		public static void TexParameter(TextureTarget target, TextureParameterName pname, int param) { }
 
@@ -318,7 +280,6 @@ namespace OpenTK.Graphics.ES20
 				var buffer = Bound(target);
 				if (buffer == 0 || (long)size < 0)
 				{
-					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
 					return;
 				}
 				Unmap(buffer);
@@ -326,20 +287,7 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// Data past the end of the buffer's storage is an error, and nothing is written.
-		/// </summary>
-		public static void BufferSubData(BufferTarget target, IntPtr offset, IntPtr size, IntPtr data)
-		{
-			lock (Sync)
-			{
-				var buffer = Bound(target);
-				if (buffer == 0 || (long)offset < 0 || (long)size < 0 || (long)offset + (long)size > BufferSizes[buffer])
-				{
-					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
-				}
-			}
-		}
+		public static void BufferSubData(BufferTarget target, IntPtr offset, IntPtr size, IntPtr data) { }
 
 		private static void Unmap(int buffer)
 		{
@@ -367,7 +315,6 @@ namespace OpenTK.Graphics.ES20
 					var buffer = Bound((BufferTarget)target);
 					if (buffer == 0 || MappedBuffers.ContainsKey(buffer))
 					{
-						SetError(ErrorCode.InvalidOperation);
 						return IntPtr.Zero;
 					}
 					var memory = Marshal.AllocHGlobal(Math.Max(1, BufferSizes[buffer]));
@@ -383,7 +330,6 @@ namespace OpenTK.Graphics.ES20
 					var buffer = Bound((BufferTarget)target);
 					if (!MappedBuffers.ContainsKey(buffer))
 					{
-						SetError(ErrorCode.InvalidOperation);
 						return false;
 					}
 					Unmap(buffer);
@@ -401,7 +347,7 @@ namespace OpenTK.Graphics.ES20
 			lock (Sync)
 			{
 				framebuffers = NewName();
-				Framebuffers[framebuffers] = 0;
+				Framebuffers.Add(framebuffers);
 			}
 		}
 
@@ -420,26 +366,15 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				if (framebuffer != 0 && !Framebuffers.ContainsKey(framebuffer))
+				if (framebuffer != 0)
 				{
-					Framebuffers[framebuffer] = 0;
+					Framebuffers.Add(framebuffer);
 				}
 				_framebuffer = framebuffer;
 			}
 		}
 
-		public static void FramebufferTexture2D(FramebufferTarget target, FramebufferSlot attachment, TextureTarget textarget, int texture, int level)
-		{
-			lock (Sync)
-			{
-				if (_framebuffer == 0)
-				{
-					SetError(ErrorCode.InvalidOperation);
-					return;
-				}
-				Framebuffers[_framebuffer] = texture;
-			}
-		}
+		public static void FramebufferTexture2D(FramebufferTarget target, FramebufferSlot attachment, TextureTarget textarget, int texture, int level) { }
 
 		#endregion
 
@@ -550,12 +485,10 @@ namespace OpenTK.Graphics.ES20
 				{
 					return;
 				}
-				if (p.Shaders.Contains(shader))
+				if (!p.Shaders.Contains(shader))
 				{
-					SetError(ErrorCode.InvalidOperation);
-					return;
+					p.Shaders.Add(shader);
 				}
-				p.Shaders.Add(shader);
 			}
 		}
 
@@ -571,26 +504,11 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// Takes effect at the next link.
-		/// </summary>
-		public static void BindAttribLocation(int program, int index, string name)
-		{
-			lock (Sync)
-			{
-				var p = ProgramOf(program);
-				if (p == null || index < 0 || index >= MaxVertexAttribs)
-				{
-					SetError(ErrorCode.InvalidValue);
-					return;
-				}
-				p.BoundAttributes[name] = index;
-			}
-		}
+		public static void BindAttribLocation(int program, int index, string name) { }
 
 		/// <summary>
 		/// A program links when one compiled vertex shader and one compiled fragment shader are
-		/// attached; linking assigns its attribute locations and forgets its uniform locations.
+		/// attached; linking forgets its uniform locations.
 		/// </summary>
 		public static void LinkProgram(int program)
 		{
@@ -607,12 +525,7 @@ namespace OpenTK.Graphics.ES20
 				p.Linked = vertex == 1 && fragment == 1 && shaders.All(s => s.Compiled);
 				p.Log = p.Linked ? string.Empty : "error: a vertex and a fragment shader, both compiled, must be attached";
 				p.Source = string.Join("\n", shaders.Select(s => s.Source));
-				p.Attributes.Clear();
 				p.Uniforms.Clear();
-				foreach (var bound in p.BoundAttributes)
-				{
-					p.Attributes[bound.Key] = bound.Value;
-				}
 			}
 		}
 
