@@ -1,7 +1,8 @@
-// The Android host's console: starts the app (the assembly named on the command line, else the
-// BelviRen.Android.dll beside the host), turns each line of standard input into Android events,
-// and ends the app at "quit" or at the end of input. What the app writes to the console and to
-// Debug/Trace (Android's log) is shown; the Android stand-in logs its own messages to standard error.
+// Stands in for the device's launcher and its user, the console of the Android host: starts the app
+// (the assembly named on the command line, else the BelviRen.Android.dll beside the host), turns each
+// line of standard input into Android events, and ends the app at "quit" or at the end of input.
+// What the app writes to the console and to Debug/Trace (Android's log) is shown; the Android
+// stand-in logs its own messages to standard error.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,7 +1,8 @@
-/* The engine's own FreeType helper (libfreetype_ex.so), which FreeType itself lacks: it renders a
-   set of characters of a face into one 8-bit coverage bitmap, filling the FT_EX_GlyphBatch and
-   FT_EX_GlyphDescription structures that Pulse's FreeType binding declares, and reads the line
-   metrics of the face's size. Debian's libfreetype does all the loading and rasterising. */
+/* Stands in for libfreetype_ex.so, the engine's own FreeType helper, which FreeType itself lacks:
+   it renders a set of characters of a face into one 8-bit coverage bitmap, filling the
+   FT_EX_GlyphBatch and FT_EX_GlyphDescription structures that Pulse's FreeType binding declares,
+   and reads the line metrics of the face's size. Debian's libfreetype does all the loading and
+   rasterising. */
 #include <ft2build.h>
 #include FT_FREETYPE_H
 #include FT_SYNTHESIS_H

@@ -1,5 +1,7 @@
-// Stands in for android.content.res.Resources and Configuration of Xamarin's Mono.Android. The
-// stand-in app ships no compiled resources, so no identifier is found.
+// Stands in for android.content.res.Resources and Configuration of Xamarin's Mono.Android. The app's
+// resources (icon, Theme.Splash) are compiled into its Resource class by 008's build; the names that
+// its code looks up at run time (a notification layout and its views) are not among them, and no
+// identifier is found by name.
 using Android.Runtime;
 using Android.Util;
 
