@@ -28,6 +28,7 @@ namespace Android.Host
 		private bool _resumed;
 		private bool _stopped;
 		private bool _focused;
+		private bool _ending;
 		private double _lastFrame;
 
 		public Activity Activity
@@ -62,8 +63,8 @@ namespace Android.Host
 		}
 
 		/// <summary>
-		/// Android's order at launch: the constructor, OnCreate with no saved state, OnStart, then the
-		/// activity comes to the foreground. The activity gets the intent it was started with: the
+		/// Android's order at launch: the constructor and OnCreate with no saved state, OnStart, then
+		/// the activity comes to the foreground. The activity gets the intent it was started with: the
 		/// launcher's, or the one given (a notification's, say).
 		/// </summary>
 		public void Start(Type activityType, Intent launchIntent = null)
@@ -73,10 +74,9 @@ namespace Android.Host
 				_activity = (Activity)Activator.CreateInstance(activityType,
 					BindingFlags.Public | BindingFlags.Instance | BindingFlags.DoNotWrapExceptions, null, null, null);
 				_activity.Intent = launchIntent ?? new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
+				_stopped = true;
 				_activity.PerformCreate(null);
-				_activity.PerformStart();
-				ToForeground();
-			});
+			}, DoStart, DoResume, ShowWindow);
 		}
 
 		/// <summary>
@@ -116,17 +116,10 @@ namespace Android.Host
 					NewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(words[1])));
 					return null;
 				case "pause/1":
-					OnMain(ToBackground);
+					OnMain(ToBackground());
 					return null;
 				case "resume/1":
-					OnMain(() =>
-					{
-						if (_stopped)
-						{
-							_activity.PerformStart();
-							ToForeground();
-						}
-					});
+					OnMain(DoStart, DoResume, ShowWindow);
 					return null;
 				case "frames/2":
 					if (!int.TryParse(words[1], NumberStyles.None, CultureInfo.InvariantCulture, out n))
@@ -179,46 +172,64 @@ namespace Android.Host
 		}
 
 		/// <summary>
-		/// Android's order at the end: OnPause, OnStop, OnDestroy.
+		/// Android's order at the end: OnPause, OnStop, the window goes with the dialogs shown over it,
+		/// OnDestroy. A finishing activity saves no state.
 		/// </summary>
 		public void Quit()
 		{
-			if (!IsEnded)
+			if (!_ending)
 			{
-				OnMain(End);
+				_ending = true;
+				OnMain(DoPause, DoStop, HideWindow, () =>
+				{
+					while (Dialog.Shown != null)
+					{
+						Dialog.Shown.Dismiss();
+					}
+					IsEnded = true;
+					_activity.PerformDestroy();
+				});
 			}
 		}
 
 		/// <summary>
-		/// Runs the work on the main thread as one message of its loop. An exception that escapes it
-		/// goes to AndroidEnvironment.UnhandledExceptionRaiser and, unhandled there, to the caller: the
-		/// app crashed. After each message the window's focus follows the dialogs, and an activity that
-		/// finished is ended.
+		/// Runs each of Android's calls as its own message of the main thread, as Android delivers
+		/// them. An exception that escapes a call goes to AndroidEnvironment.UnhandledExceptionRaiser:
+		/// handled there, it ends only that call; unhandled, it goes to the caller: the app crashed.
+		/// After each message the window's focus follows the dialogs, and an activity that finished is
+		/// ended.
 		/// </summary>
-		private void OnMain(Action work)
+		private void OnMain(params Action[] calls)
 		{
-			Application.SynchronizationContext.Send(_ =>
+			foreach (var call in calls)
 			{
-				try
+				if (IsEnded)
 				{
-					work();
+					return;
 				}
-				catch (Exception e)
+				Application.SynchronizationContext.Send(_ =>
 				{
-					if (!AndroidEnvironment.RaiseUnhandled(e))
+					try
 					{
-						throw;
+						call();
 					}
-				}
-				if (_activity != null && !IsEnded)
-				{
-					UpdateFocus();
-					if (_activity.IsFinishing)
+					catch (Exception e)
 					{
-						End();
+						if (!AndroidEnvironment.RaiseUnhandled(e))
+						{
+							throw;
+						}
 					}
-				}
-			}, null);
+					if (_activity != null && !IsEnded)
+					{
+						UpdateFocus();
+						if (_activity.IsFinishing)
+						{
+							Quit();
+						}
+					}
+				}, null);
+			}
 		}
 
 		/// <summary>
@@ -234,15 +245,56 @@ namespace Android.Host
 			}
 		}
 
-		/// <summary>
-		/// OnResume and OnPostResume; then the window shows, with the game view's surface, and takes
-		/// focus after the message.
-		/// </summary>
-		private void ToForeground()
+		// Android's calls, each made only in the state that it ends: OnPause only while resumed, and so on.
+		private void DoStart()
 		{
-			_activity.PerformResume();
-			_resumed = true;
-			_stopped = false;
+			if (_stopped)
+			{
+				_stopped = false;
+				_activity.PerformStart();
+			}
+		}
+
+		private void DoResume()
+		{
+			if (!_resumed)
+			{
+				_resumed = true;
+				_activity.PerformResume();
+			}
+		}
+
+		private void DoPause()
+		{
+			if (_resumed)
+			{
+				_resumed = false;
+				_activity.PerformPause();
+			}
+		}
+
+		private void DoSaveState()
+		{
+			if (!_stopped)
+			{
+				_activity.PerformSaveInstanceState(new Bundle());
+			}
+		}
+
+		private void DoStop()
+		{
+			if (!_stopped)
+			{
+				_stopped = true;
+				_activity.PerformStop();
+			}
+		}
+
+		/// <summary>
+		/// After OnResume the window shows, with the game view's surface, and takes focus.
+		/// </summary>
+		private void ShowWindow()
+		{
 			if (_surfaceView == null)
 			{
 				_surfaceView = FindView(_activity.Window.DecorView, v => v is AndroidGameView) as SurfaceView;
@@ -257,27 +309,8 @@ namespace Android.Host
 			}
 		}
 
-		/// <summary>
-		/// Going to the background: OnPause, the focus goes, OnSaveInstanceState, OnStop, then the
-		/// window hides and its surface is destroyed.
-		/// </summary>
-		private void ToBackground()
+		private void HideWindow()
 		{
-			if (!_resumed)
-			{
-				return;
-			}
-			_activity.PerformPause();
-			_resumed = false;
-			UpdateFocus();
-			_activity.PerformSaveInstanceState(new Bundle());
-			Stop();
-		}
-
-		private void Stop()
-		{
-			_activity.PerformStop();
-			_stopped = true;
 			if (_surfaceView != null)
 			{
 				CallOwn(_surfaceView, "SurfaceDestroyed", _surfaceView.Holder);
@@ -287,26 +320,12 @@ namespace Android.Host
 		}
 
 		/// <summary>
-		/// A finishing activity saves no state; its window goes with the dialogs shown over it.
+		/// Going to the background: OnPause, the focus goes, OnSaveInstanceState, OnStop, then the
+		/// window hides and its surface is destroyed.
 		/// </summary>
-		private void End()
+		private Action[] ToBackground()
 		{
-			if (_resumed)
-			{
-				_activity.PerformPause();
-				_resumed = false;
-				UpdateFocus();
-			}
-			if (!_stopped)
-			{
-				Stop();
-			}
-			while (Dialog.Shown != null)
-			{
-				Dialog.Shown.Dismiss();
-			}
-			IsEnded = true;
-			_activity.PerformDestroy();
+			return new Action[] { DoPause, DoSaveState, DoStop, HideWindow };
 		}
 
 		/// <summary>
@@ -315,20 +334,7 @@ namespace Android.Host
 		/// </summary>
 		private void NewIntent(Intent intent)
 		{
-			OnMain(() =>
-			{
-				if (_resumed)
-				{
-					_activity.PerformPause();
-					_resumed = false;
-				}
-				_activity.PerformNewIntent(intent);
-				if (_stopped)
-				{
-					_activity.PerformStart();
-				}
-				ToForeground();
-			});
+			OnMain(DoPause, () => _activity.PerformNewIntent(intent), DoStart, DoResume, ShowWindow);
 		}
 
 		/// <summary>
