@@ -22,6 +22,13 @@ namespace Android.Host
 	{
 		private const string Commands = "tap X Y, back, button yes|no, intent URI, pause, resume, frames N, quit";
 
+		/// <summary>
+		/// The host's one setting: the scheme of the intents that the app installed beside this one
+		/// takes, from the environment variable ANDROID_HOST_INSTALLED_SCHEME; by default the
+		/// messenger's, as 008's LanmezaAuthConfig names it.
+		/// </summary>
+		public static readonly string InstalledScheme = Environment.GetEnvironmentVariable("ANDROID_HOST_INSTALLED_SCHEME") ?? "com.lanmeza.voip";
+
 		private readonly Stopwatch _clock = Stopwatch.StartNew();
 		private Activity _activity;
 		private SurfaceView _surfaceView;
@@ -69,6 +76,7 @@ namespace Android.Host
 		/// </summary>
 		public void Start(Type activityType, Intent launchIntent = null)
 		{
+			Context.InstalledApps = InstalledAppTakes;
 			OnMain(() =>
 			{
 				_activity = (Activity)Activator.CreateInstance(activityType,
@@ -335,6 +343,25 @@ namespace Android.Host
 		private void NewIntent(Intent intent)
 		{
 			OnMain(DoPause, () => _activity.PerformNewIntent(intent), DoStart, DoResume, ShowWindow);
+		}
+
+		/// <summary>
+		/// The app installed beside this one takes the intents on its scheme: the intent is
+		/// logged, that app comes to the front, and the activity goes to the background in the
+		/// messages after the one that started it.
+		/// </summary>
+		private bool InstalledAppTakes(Intent intent)
+		{
+			if (intent.Scheme != InstalledScheme)
+			{
+				return false;
+			}
+			Console.Error.WriteLine("Android: " + intent + " taken by the app installed for " + InstalledScheme + "://, which comes to the front");
+			foreach (var call in ToBackground())
+			{
+				Application.SynchronizationContext.Post(_ => OnMain(call), null);
+			}
+			return true;
 		}
 
 		/// <summary>

@@ -61,7 +61,7 @@ namespace Android.App
 		}
 
 		/// <summary>
-		/// Like StartActivity: no other activity is there to answer.
+		/// Like StartActivity; no activity here answers with a result.
 		/// </summary>
 		public virtual void StartActivityForResult(Intent intent, int requestCode)
 		{

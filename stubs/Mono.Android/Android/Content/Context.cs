@@ -104,11 +104,21 @@ namespace Android.Content
 		}
 
 		/// <summary>
-		/// No other application is installed on this device, so no activity takes an intent: the
-		/// start is logged and refused as Android refuses it.
+		/// The apps installed beside this one, as the system (the host) knows them: true when one of
+		/// them took the intent.
+		/// </summary>
+		internal static Predicate<Intent> InstalledApps;
+
+		/// <summary>
+		/// An intent that no app installed beside this one takes is logged and refused as Android
+		/// refuses it.
 		/// </summary>
 		public virtual void StartActivity(Intent intent)
 		{
+			if (InstalledApps != null && InstalledApps(intent))
+			{
+				return;
+			}
 			Console.Error.WriteLine("Android: no activity found to handle " + intent);
 			throw new ActivityNotFoundException("No Activity found to handle " + intent);
 		}
