@@ -1,7 +1,6 @@
-// Stands in for android.content.Intent of Xamarin's Mono.Android: an action, data, type, categories,
-// flags, the component it names and its extras, kept as given.
+// Stands in for android.content.Intent of Xamarin's Mono.Android: an action, data, type, flags, the
+// component it names and its extras, kept as given (nothing reads its categories back).
 using System;
-using System.Collections.Generic;
 using Android.OS;
 using Android.Runtime;
 
@@ -31,7 +30,6 @@ namespace Android.Content
 		public const string ExtraIntent = "android.intent.extra.INTENT";
 		public const string ExtraOriginatingUri = "android.intent.extra.ORIGINATING_URI";
 
-		private readonly List<string> _categories = new List<string>();
 		private Bundle _extras;
 
 		public Intent(string action)
@@ -58,11 +56,6 @@ namespace Android.Content
 		public string Type { get; private set; }
 		public System.Type Component { get; private set; }
 		public ActivityFlags Flags { get; private set; }
-
-		public ICollection<string> Categories
-		{
-			get { return _categories.Count == 0 ? null : _categories.AsReadOnly(); }
-		}
 
 		public string DataString
 		{
@@ -126,10 +119,6 @@ namespace Android.Content
 
 		public Intent AddCategory(string category)
 		{
-			if (!_categories.Contains(category))
-			{
-				_categories.Add(category);
-			}
 			return this;
 		}
 
