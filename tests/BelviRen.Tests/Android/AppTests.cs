@@ -54,5 +54,24 @@ namespace BelviRen.Tests.Android
 				Assert.False(MainActivity.IsVisible);
 			}
 		}
+
+		[Fact]
+		public void AnIntentWhoseHandlerThrowsIntoTheCrashHandlerEndsOnlyThatCallAndFramesRunAfterIt()
+		{
+			using (var app = new App())
+			{
+				Assert.Equal(30, app.Host.RunFrames(30));
+
+				// The gift link starts GetGiftOperation, whose resolution fails (ToastsSystem needs a
+				// scene from the missing bundles); the crash handler takes it, and OnStart and
+				// OnResume still come, each its own call.
+				app.Host.Send("intent vb1007://gift?id=1");
+				Assert.Contains("GetGiftOperation", app.Output);
+				Assert.Equal(10, app.Host.RunFrames(10));
+				app.Host.Send("pause");
+				app.Host.Send("resume");
+				Assert.Equal(10, app.Host.RunFrames(10));
+			}
+		}
 	}
 }

@@ -1,8 +1,8 @@
 // Stands in for OpenTK.Graphics.ES20.GL of Xamarin's OpenTK. There is no GPU and no GL ES context
 // here, so nothing is drawn: the calls keep only the state that a caller reads back, as a GL ES 2.0
 // device keeps it: the names made by Gen* and Create* until deleted, the bindings, shader compile
-// and program link status, uniform and attribute locations, framebuffer completeness, the
-// GetInteger limits (8 texture units, 2048-pixel textures) and mapped buffer memory.
+// and program link status, uniform locations, the GetInteger limits (8 texture units, 2048-pixel
+// textures) and mapped buffer memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,8 +27,6 @@ namespace OpenTK.Graphics.ES20
 		private sealed class Program
 		{
 			public readonly List<int> Shaders = new List<int>();
-			public readonly Dictionary<string, int> BoundAttributes = new Dictionary<string, int>();
-			public readonly Dictionary<string, int> Attributes = new Dictionary<string, int>();
 			public readonly Dictionary<string, int> Uniforms = new Dictionary<string, int>();
 			public bool Linked;
 			public string Log = string.Empty;
@@ -37,11 +35,10 @@ namespace OpenTK.Graphics.ES20
 
 		private static readonly object Sync = new object();
 		private static int _lastName;
-		private static ErrorCode _error;
 		private static readonly HashSet<int> Textures = new HashSet<int>();
 		private static readonly Dictionary<int, int> BufferSizes = new Dictionary<int, int>();
 		private static readonly Dictionary<int, IntPtr> MappedBuffers = new Dictionary<int, IntPtr>();
-		private static readonly Dictionary<int, int> Framebuffers = new Dictionary<int, int>();
+		private static readonly HashSet<int> Framebuffers = new HashSet<int>();
 		private static readonly Dictionary<int, Shader> Shaders = new Dictionary<int, Shader>();
 		private static readonly Dictionary<int, Program> Programs = new Dictionary<int, Program>();
 		private static readonly int[] BoundTextures = new int[MaxTextureImageUnits];
@@ -56,45 +53,24 @@ namespace OpenTK.Graphics.ES20
 			return ++_lastName;
 		}
 
-		private static void SetError(ErrorCode error)
-		{
-			if (_error == ErrorCode.NoError)
-			{
-				_error = error;
-			}
-		}
-
 		/// <summary>
-		/// The shader of that name; null, with InvalidValue, for a name that is none.
+		/// The shader of that name; null for a name that is none.
 		/// </summary>
 		private static Shader ShaderOf(int shader)
 		{
 			Shader s;
-			if (!Shaders.TryGetValue(shader, out s))
-			{
-				SetError(ErrorCode.InvalidValue);
-			}
+			Shaders.TryGetValue(shader, out s);
 			return s;
 		}
 
 		/// <summary>
-		/// The program of that name; null, with InvalidValue, for a name that is none, and with
-		/// InvalidOperation for one that must be linked and is not.
+		/// The program of that name; null for a name that is none, and for one that must be linked and
+		/// is not.
 		/// </summary>
 		private static Program ProgramOf(int program, bool linked = false)
 		{
 			Program p;
-			if (!Programs.TryGetValue(program, out p))
-			{
-				SetError(linked ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
-				return null;
-			}
-			if (linked && !p.Linked)
-			{
-				SetError(ErrorCode.InvalidOperation);
-				return null;
-			}
-			return p;
+			return Programs.TryGetValue(program, out p) && (!linked || p.Linked) ? p : null;
 		}
 
 		/// <summary>
@@ -116,17 +92,6 @@ namespace OpenTK.Graphics.ES20
 				Programs.Clear();
 				Array.Clear(BoundTextures, 0, BoundTextures.Length);
 				_activeUnit = _arrayBuffer = _elementArrayBuffer = _framebuffer = _program = 0;
-				_error = ErrorCode.NoError;
-			}
-		}
-
-		public static ErrorCode GetError()
-		{
-			lock (Sync)
-			{
-				var error = _error;
-				_error = ErrorCode.NoError;
-				return error;
 			}
 		}
 
@@ -179,7 +144,6 @@ namespace OpenTK.Graphics.ES20
 						@params = _framebuffer;
 						break;
 					default:
-						SetError(ErrorCode.InvalidEnum);
 						@params = 0;
 						break;
 				}
@@ -223,12 +187,10 @@ namespace OpenTK.Graphics.ES20
 			lock (Sync)
 			{
 				var unit = texture - TextureUnit.Texture0;
-				if (unit < 0 || unit >= MaxTextureImageUnits)
+				if (unit >= 0 && unit < MaxTextureImageUnits)
 				{
-					SetError(ErrorCode.InvalidEnum);
-					return;
+					_activeUnit = unit;
 				}
-				_activeUnit = unit;
 			}
 		}
 
@@ -247,17 +209,7 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		public static void TexImage2D(TextureTarget target, int level, PixelFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels)
-		{
-			if (width < 0 || height < 0 || width > MaxTextureSize || height > MaxTextureSize || border != 0)
-			{
-				lock (Sync)
-				{
-					SetError(ErrorCode.InvalidValue);
-				}
-			}
-		}
-
+		public static void TexImage2D(TextureTarget target, int level, PixelFormat internalformat, int width, int height, int border, PixelFormat format, PixelType type, IntPtr pixels) { }
 		public static void TexSubImage2D(TextureTarget target, int level, int xoffset, int yoffset, int width, int height, PixelFormat format, PixelType type, IntPtr pixels) { }
 		public static void TexParameter(TextureTarget target, TextureParameterName pname, int param) { }
 
@@ -328,7 +280,6 @@ namespace OpenTK.Graphics.ES20
 				var buffer = Bound(target);
 				if (buffer == 0 || (long)size < 0)
 				{
-					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
 					return;
 				}
 				Unmap(buffer);
@@ -336,20 +287,7 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// Data past the end of the buffer's storage is an error, and nothing is written.
-		/// </summary>
-		public static void BufferSubData(BufferTarget target, IntPtr offset, IntPtr size, IntPtr data)
-		{
-			lock (Sync)
-			{
-				var buffer = Bound(target);
-				if (buffer == 0 || (long)offset < 0 || (long)size < 0 || (long)offset + (long)size > BufferSizes[buffer])
-				{
-					SetError(buffer == 0 ? ErrorCode.InvalidOperation : ErrorCode.InvalidValue);
-				}
-			}
-		}
+		public static void BufferSubData(BufferTarget target, IntPtr offset, IntPtr size, IntPtr data) { }
 
 		private static void Unmap(int buffer)
 		{
@@ -377,7 +315,6 @@ namespace OpenTK.Graphics.ES20
 					var buffer = Bound((BufferTarget)target);
 					if (buffer == 0 || MappedBuffers.ContainsKey(buffer))
 					{
-						SetError(ErrorCode.InvalidOperation);
 						return IntPtr.Zero;
 					}
 					var memory = Marshal.AllocHGlobal(Math.Max(1, BufferSizes[buffer]));
@@ -393,7 +330,6 @@ namespace OpenTK.Graphics.ES20
 					var buffer = Bound((BufferTarget)target);
 					if (!MappedBuffers.ContainsKey(buffer))
 					{
-						SetError(ErrorCode.InvalidOperation);
 						return false;
 					}
 					Unmap(buffer);
@@ -411,7 +347,7 @@ namespace OpenTK.Graphics.ES20
 			lock (Sync)
 			{
 				framebuffers = NewName();
-				Framebuffers[framebuffers] = 0;
+				Framebuffers.Add(framebuffers);
 			}
 		}
 
@@ -430,39 +366,15 @@ namespace OpenTK.Graphics.ES20
 		{
 			lock (Sync)
 			{
-				if (framebuffer != 0 && !Framebuffers.ContainsKey(framebuffer))
+				if (framebuffer != 0)
 				{
-					Framebuffers[framebuffer] = 0;
+					Framebuffers.Add(framebuffer);
 				}
 				_framebuffer = framebuffer;
 			}
 		}
 
-		public static void FramebufferTexture2D(FramebufferTarget target, FramebufferSlot attachment, TextureTarget textarget, int texture, int level)
-		{
-			lock (Sync)
-			{
-				if (_framebuffer == 0)
-				{
-					SetError(ErrorCode.InvalidOperation);
-					return;
-				}
-				Framebuffers[_framebuffer] = texture;
-			}
-		}
-
-		/// <summary>
-		/// The window's framebuffer (0) is complete; another needs a live texture attached.
-		/// </summary>
-		public static FramebufferErrorCode CheckFramebufferStatus(FramebufferTarget target)
-		{
-			lock (Sync)
-			{
-				return _framebuffer == 0 || Textures.Contains(Framebuffers[_framebuffer])
-					? FramebufferErrorCode.FramebufferComplete
-					: FramebufferErrorCode.FramebufferIncompleteMissingAttachment;
-			}
-		}
+		public static void FramebufferTexture2D(FramebufferTarget target, FramebufferSlot attachment, TextureTarget textarget, int texture, int level) { }
 
 		#endregion
 
@@ -573,12 +485,10 @@ namespace OpenTK.Graphics.ES20
 				{
 					return;
 				}
-				if (p.Shaders.Contains(shader))
+				if (!p.Shaders.Contains(shader))
 				{
-					SetError(ErrorCode.InvalidOperation);
-					return;
+					p.Shaders.Add(shader);
 				}
-				p.Shaders.Add(shader);
 			}
 		}
 
@@ -594,26 +504,11 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// Takes effect at the next link.
-		/// </summary>
-		public static void BindAttribLocation(int program, int index, string name)
-		{
-			lock (Sync)
-			{
-				var p = ProgramOf(program);
-				if (p == null || index < 0 || index >= MaxVertexAttribs)
-				{
-					SetError(ErrorCode.InvalidValue);
-					return;
-				}
-				p.BoundAttributes[name] = index;
-			}
-		}
+		public static void BindAttribLocation(int program, int index, string name) { }
 
 		/// <summary>
 		/// A program links when one compiled vertex shader and one compiled fragment shader are
-		/// attached; linking assigns its attribute locations and forgets its uniform locations.
+		/// attached; linking forgets its uniform locations.
 		/// </summary>
 		public static void LinkProgram(int program)
 		{
@@ -630,12 +525,7 @@ namespace OpenTK.Graphics.ES20
 				p.Linked = vertex == 1 && fragment == 1 && shaders.All(s => s.Compiled);
 				p.Log = p.Linked ? string.Empty : "error: a vertex and a fragment shader, both compiled, must be attached";
 				p.Source = string.Join("\n", shaders.Select(s => s.Source));
-				p.Attributes.Clear();
 				p.Uniforms.Clear();
-				foreach (var bound in p.BoundAttributes)
-				{
-					p.Attributes[bound.Key] = bound.Value;
-				}
 			}
 		}
 
@@ -726,33 +616,6 @@ namespace OpenTK.Graphics.ES20
 			}
 		}
 
-		/// <summary>
-		/// The location bound before the link, or else the next free one, for a name the program's
-		/// sources use; -1 for any other.
-		/// </summary>
-		public static int GetAttribLocation(int program, string name)
-		{
-			lock (Sync)
-			{
-				var p = ProgramOf(program, true);
-				if (p == null)
-				{
-					return -1;
-				}
-				int location;
-				if (!p.Attributes.TryGetValue(name, out location))
-				{
-					location = -1;
-					if (Names(p, name))
-					{
-						location = Enumerable.Range(0, MaxVertexAttribs).FirstOrDefault(i => !p.Attributes.ContainsValue(i), -1);
-						p.Attributes[name] = location;
-					}
-				}
-				return location;
-			}
-		}
-
 		#endregion
 
 		#region State that draws (nothing to keep)
@@ -772,7 +635,6 @@ namespace OpenTK.Graphics.ES20
 		public static void ClearStencil(int s) { }
 		public static void Clear(ClearBufferMask mask) { }
 		public static void EnableVertexAttribArray(int index) { }
-		public static void DisableVertexAttribArray(int index) { }
 		public static void VertexAttribPointer(int index, int size, VertexAttribPointerType type, bool normalized, int stride, IntPtr ptr) { }
 		public static void DrawArrays(PrimitiveType mode, int first, int count) { }
 		public static void DrawElements(PrimitiveType mode, int count, DrawElementsType type, IntPtr indices) { }
