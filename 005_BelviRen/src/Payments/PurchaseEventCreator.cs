@@ -76,7 +76,7 @@ namespace BelviRen.Payments
         /// </summary>
         private string GetAdditionalParams(GenericEvent.EventValue value, string errorMessage)
         {
-            return value != GenericEvent.EventValue.Fail ? GetProductDetails() : errorMessage;
+            return value != GenericEvent.EventValue.Failed ? GetProductDetails() : errorMessage;
         }
 
         /// <summary>

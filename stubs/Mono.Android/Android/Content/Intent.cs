@@ -1,5 +1,5 @@
-// Stands in for android.content.Intent of Xamarin's Mono.Android: an action, data, type, flags, the
-// component it names and its extras, kept as given (nothing reads its categories back).
+// Stands in for android.content.Intent of Xamarin's Mono.Android: an action, data, type, the
+// component it names and its extras, kept as given (nothing reads its categories or flags back).
 using System;
 using Android.OS;
 using Android.Runtime;
@@ -55,7 +55,6 @@ namespace Android.Content
 		public Android.Net.Uri Data { get; private set; }
 		public string Type { get; private set; }
 		public System.Type Component { get; private set; }
-		public ActivityFlags Flags { get; private set; }
 
 		public string DataString
 		{
@@ -122,12 +121,8 @@ namespace Android.Content
 			return this;
 		}
 
-		/// <summary>
-		/// Replaces the flags, as Android's setFlags does (addFlags would add to them).
-		/// </summary>
 		public Intent SetFlags(ActivityFlags flags)
 		{
-			Flags = flags;
 			return this;
 		}
 

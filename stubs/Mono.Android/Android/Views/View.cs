@@ -1,6 +1,6 @@
 // Stands in for android.view's View, ViewGroup, SurfaceView and the surface holder of Xamarin's
-// Mono.Android. A view keeps its parent, focus flags, measured size and system UI flags; a surface
-// view's holder keeps its callbacks, its fixed size and its one surface.
+// Mono.Android. A view keeps its parent, focus flags and system UI flags; a surface view's holder
+// keeps its fixed size and its one surface.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -27,8 +27,6 @@ namespace Android.Views
 		public bool Focusable { get; set; }
 		public bool FocusableInTouchMode { get; set; }
 		public StatusBarVisibility SystemUiVisibility { get; set; }
-		public int MeasuredWidth { get; private set; }
-		public int MeasuredHeight { get; private set; }
 
 		/// <summary>
 		/// The token of the window the view is attached to; null while it is attached to none.
@@ -54,8 +52,6 @@ namespace Android.Views
 
 		protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
 		{
-			MeasuredWidth = measuredWidth;
-			MeasuredHeight = measuredHeight;
 		}
 
 		protected virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
@@ -176,7 +172,6 @@ namespace Android.Views
 
 		private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
 		{
-			private readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();
 			private readonly Surface _surface = new Surface();
 
 			public Surface Surface
@@ -189,10 +184,6 @@ namespace Android.Views
 
 			public void AddCallback(ISurfaceHolderCallback callback)
 			{
-				if (!_callbacks.Contains(callback))
-				{
-					_callbacks.Add(callback);
-				}
 			}
 
 			public void SetFixedSize(int width, int height)
