@@ -13,15 +13,16 @@ using Xunit;
 namespace BelviRen.Tests.Android
 {
 	/// <summary>
-	/// The app as the host starts it on a fresh device: the game server's stand-in, then
-	/// MainActivity under the Android host; its services come from the container that the app
-	/// built; Output is what the process printed since (the Android log, the server's). Disposing
-	/// quits the activity.
+	/// The app as the host starts it on a fresh device (its own Personal folder): the game
+	/// server's stand-in, then MainActivity under the Android host; its services come from the
+	/// container that the app built; Output is what the process printed since (the Android log,
+	/// the server's). Disposing quits the activity. An app that quit keeps its device, and its
+	/// timers keep calling the one server of the test run.
 	/// </summary>
 	public sealed class App : IDisposable
 	{
-		public static readonly string Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-		public static readonly string Settings = Path.Combine(Personal, "Settings");
+		public readonly string Personal;
+		public readonly string Settings;
 		private static readonly StringBuilder Printed = new StringBuilder();
 		public readonly AndroidHost Host = new AndroidHost();
 		public readonly GameServer Server;
@@ -41,8 +42,12 @@ namespace BelviRen.Tests.Android
 
 		internal App(Intent launchIntent)
 		{
-			if (Directory.Exists(Settings))
-				Directory.Delete(Settings, true);
+			var home = Path.Combine(Path.GetTempPath(), "belviren-" + Path.GetRandomFileName());
+			Directory.CreateDirectory(Path.Combine(home, "Documents"));
+			Environment.SetEnvironmentVariable("HOME", home);
+			Personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			Assert.StartsWith(home, Personal);
+			Settings = Path.Combine(Personal, "Settings");
 			lock (Console.Out)
 				_start = Printed.Length;
 			Server = PassThroughFacade.StartServer();

@@ -28,7 +28,7 @@ namespace BelviRen.Tests.Android
 
 				// The configs that the server answers are saved beside the authorization.
 				Assert.NotNull(app.Session);
-				var configs = Path.Combine(App.Settings, "Configs", "Md5Cache");
+				var configs = Path.Combine(app.Settings, "Configs", "Md5Cache");
 				for (var frames = 0; !File.Exists(configs) && frames < 3000; frames += 6)
 					host.RunFrames(6);
 				Assert.True(File.Exists(configs));

@@ -21,7 +21,7 @@ namespace BelviRen.Tests.Services
 			using (var app = new App())
 			{
 				var analytics = app.Bootstrapper.Resolve<IAnalyticsService>();
-				var cache = Path.Combine(App.Personal, "GenericClientEventsCache");
+				var cache = Path.Combine(app.Personal, "GenericClientEventsCache");
 				var row = "\"online\",null,null,\"Login\",null,\"LoginAction\",\"Succeeded\"";
 
 				analytics.TrackEvent(new GenericEvent(GenericEvent.GenericEventType.Login)

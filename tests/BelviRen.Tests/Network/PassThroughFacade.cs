@@ -18,18 +18,24 @@ namespace BelviRen.Tests.Network
 		/// </summary>
 		public const string NetworkConfigCollection = "NetworkConfig";
 
+		private static BelviRen.Server.GameServer _server;
+		private static string _address;
+
 		/// <summary>
-		/// The game server's stand-in on a free port of this machine, with NetworkConfig pointed at
-		/// it.
+		/// The game server's stand-in on a free port of this machine, started once for the test
+		/// run, with NetworkConfig pointed at it.
 		/// </summary>
 		public static BelviRen.Server.GameServer StartServer()
 		{
-			var server = new BelviRen.Server.GameServer();
-			var address = "http://127.0.0.1:" + FreePort();
-			server.Start(address + "/");
-			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, address);
+			if (_server == null)
+			{
+				_server = new BelviRen.Server.GameServer();
+				_address = "http://127.0.0.1:" + FreePort();
+				_server.Start(_address + "/");
+			}
+			Environment.SetEnvironmentVariable(NetworkConfig.ServerAddressVariable, _address);
 			NetworkConfig.SetStage("test");
-			return server;
+			return _server;
 		}
 
 		public static int FreePort()
