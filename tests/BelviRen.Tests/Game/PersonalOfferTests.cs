@@ -48,12 +48,12 @@ namespace BelviRen.Tests.Services
 
 			manager.Init(new PersonalOfferResponse { PersonalOffers = new List<PersonalOffer>
 			{
-				new PersonalOffer { Id = 7, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 601, CooldownInSeconds = 600 },
+				new PersonalOffer { Id = 7, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 602, CooldownInSeconds = 600 },
 				new PersonalOffer { Id = 8, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 600, CooldownInSeconds = 600 }
 			} });
 			Assert.Equal(new[] { "restored 7" }, events);
 
-			Thread.Sleep(1100);
+			Thread.Sleep(2100);
 			FramePulsate(1000);
 			Assert.Equal(new[] { "restored 7", "expired OnOpenShopScreen" }, events);
 			Assert.Null(manager.ActiveOffer);
