@@ -249,6 +249,8 @@ namespace BelviRen
 
         public async void Load(TaskCompletionSource<bool> taskSource)
         {
+            try
+            {
             await _operationExecutor.StartOperation<DetectLocaleOperation>().ConfigureAwait(false);
 
             _menuNodesFactory = _bootstrapper.Resolve<MenuNodesFactory>();
@@ -332,8 +334,13 @@ namespace BelviRen
             _lobby.Init();
             OnProfileChanged();
             // Completing this source lets the login screen finish and unblocks Run; if anything
-            // above throws, the source is never set here and the login screen keeps waiting on it.
+            // above throws, the source is faulted below so the login screen sees the failure.
             taskSource.SetResult(true);
+            }
+            catch (Exception exc)
+            {
+                taskSource.TrySetException(exc);
+            }
         }
 
         private void OnAdvertisingClosed()
