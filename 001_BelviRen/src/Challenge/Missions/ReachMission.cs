@@ -96,10 +96,14 @@ namespace BelviRen.Challenge.Missions
 				if (delta > 0)
 				{
 					SetValue(Current + delta);
-					// Updated only when progress was added, so distance covered while CheckRule
-					// was false is credited once the rule holds again.
+					// Also advanced while CheckRule is false, so distance covered then is never
+					// credited.
 					_lastDistance = raceStats.Distance;
 				}
+			}
+			else
+			{
+				_lastDistance = Math.Max(_lastDistance, raceStats.Distance);
 			}
 			base.RaceStats(raceStats);	
 		}
