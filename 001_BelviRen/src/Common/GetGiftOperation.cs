@@ -35,16 +35,19 @@ namespace BelviRen.Common
         }
 
         /// <summary>
-        /// ListGifts is awaited here, but ListGiftReceive is async void, so this operation can
-        /// finish before the gifts are collected and the lives added.
+        /// ListGifts is awaited here, and so is ListGiftReceive, so this operation finishes only
+        /// after the gifts are collected and the lives added.
         /// </summary>
         protected override async Task InternalExecute(CancellationToken token)
         {
             var response = await _giftService.ListGifts();
-            response.Do(ListGiftReceive);
+            Task receiveTask = null;
+            response.Do(r => receiveTask = ListGiftReceive(r));
+            if (receiveTask != null)
+                await receiveTask;
         }
 
-        async private void ListGiftReceive(GiftListResponse response)
+        async private Task ListGiftReceive(GiftListResponse response)
         {
             // Counts only gifts that have an id; those without one are skipped and neither
             // collected nor counted.
