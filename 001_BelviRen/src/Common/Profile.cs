@@ -487,6 +487,11 @@ namespace BelviRen.Common
                     for (int i = 0; i < loadedProfileBots.Count; i++)
                     {
                         Bot loadedProfileBot = loadedProfileBots[i];
+                        if (i >= Bots.Count)
+                        {
+                            Bots.Add(loadedProfileBot);
+                            continue;
+                        }
                         Bot bot = Bots[i];
                         // Only a strictly higher level replaces the current bot; on equal levels
                         // the current one stays.
@@ -520,6 +525,7 @@ namespace BelviRen.Common
             Profile profile = new Profile();
             // Replaces the model made in the constructor with one built from the given config.
             profile.DailyPrize = new DailyPrizeModel(config);
+            profile.DailyPrize.KeysChanged += profile.OnKeysChanged;
             for (int i = 0; i < profile.VehiclesParams.Length; i++)
             {
                 profile.VehiclesParams[i] = new VehicleParams();
