@@ -62,7 +62,10 @@ namespace BelviRen.Downloading
                 length = await GetContentLengthSafe(task, token).ConfigureAwait(false);
                 if (length <= 0)
                 {
-                    DownloadStateChanged(new DownloadStateChangedArgs(task, DownloadState.Failed, 1, 0));
+                    if (length == 0)
+                    {
+                        DownloadStateChanged(new DownloadStateChangedArgs(task, DownloadState.Failed, 1, 0));
+                    }
                     return;
                 }
 
@@ -154,6 +157,11 @@ namespace BelviRen.Downloading
                 {
                     response.EnsureSuccessStatusCode();
 
+                    if (response.StatusCode != HttpStatusCode.PartialContent)
+                    {
+                        targetStream.Seek(0, SeekOrigin.Begin);
+                    }
+
                     using (var stream = await response.Content.ReadAsStreamAsync())
                     {
                         token.ThrowIfCancellationRequested();
@@ -189,6 +197,11 @@ namespace BelviRen.Downloading
             {
                 targetStream.Dispose();
                 DownloadStateChanged(new DownloadStateChangedArgs(task, DownloadState.Completed, contentLength, size));
+            }
+            else
+            {
+                targetStream.Dispose();
+                DownloadStateChanged(new DownloadStateChangedArgs(task, DownloadState.Failed, contentLength, size));
             }
         }
 
