@@ -128,6 +128,8 @@ namespace BelviRen.Lobby.Challenge
         void OnSkipConfirmed()
         {
             NextChallenge();
+            _challengeSystem.Save();
+            _userInfoHolder.SaveProfile();
             _shopId = ClientEventsSender.GenerateEventToken();
             var shopEvent = new ShopEvent(_userInfoHolder, _shopId, ShopCategory.SkipChallenge,
                 "skip_challenge", _challengeSystem.SkipCost, Currency.Coins);
