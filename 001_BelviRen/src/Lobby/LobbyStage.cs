@@ -493,6 +493,7 @@ ISilentCrashTracker silentCrashTracker
 
         public void OnAdvertisingClosed()
         {
+            _videoRewardType = Currency.None;
             UpdateFreeCoinsBtn();
         }
 
@@ -545,6 +546,7 @@ ISilentCrashTracker silentCrashTracker
             if (!_advertisingManager.PlayAd())
             {
                 _profile.RewardedVideoCounter = _gameConfig.MaxRewardedVideoPerSession;
+                _videoRewardType = Currency.None;
                 
                 var popup = new NoRewardVideosPopup(this, _menuFactory);
 
@@ -698,9 +700,13 @@ ISilentCrashTracker silentCrashTracker
                 _currentVehicle = -1;
                 return popup;
             }
-            ).ContinueWith(task =>
+            ).ContinueWith(async task =>
             {
-                ShowPanel(task.Result);
+                await _node.Game.Platform.GameThreadEnvironment;
+                if (task.Status == TaskStatus.RanToCompletion)
+                {
+                    ShowPanel(task.Result);
+                }
                 _loadingScreen.HideLoadingScreen();
             });
         }
@@ -1106,17 +1112,10 @@ ISilentCrashTracker silentCrashTracker
 
                 // Only real friends the player outscored are brag targets. Bots and the player's
                 // own row are excluded here.
-                if (_profile.HighScore > bots[i].Score && !bots[i].IsBot && !bots[i].IsPlayer)
+                if (_profile.HighScore > bots[i].Score && !bots[i].IsBot && !bots[i].IsPlayer && !bragModels.Contains(bots[i]))
                 {
                     bragModels.Add(bots[i]);
                 }
-            }
-
-            if (player.Reward > 0)
-            {
-                var eventToken = ClientEventsSender.GenerateEventToken();
-
-                _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, BonusEvent.Category.Leaderboard, BonusEvent.Type.Gems.ToString(), player.Reward, 0, label: bots.IndexOf(player).ToString() /* index is rating place*/));
             }
 
             // The popup is queued through ShowPanel. If another panel is open, it waits until
