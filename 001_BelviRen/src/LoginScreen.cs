@@ -57,8 +57,15 @@ namespace BelviRen
 			Hide();
 			// The screen hides before the connection completes; Exit waits for _isConnected, which
 			// is set only after Connect returns.
-			await _socialConnector.Connect();
-			_isConnected = true;
+			try
+			{
+				await _socialConnector.Connect();
+				_isConnected = true;
+			}
+			catch (Exception)
+			{
+				Show();
+			}
 		}
 
 		public void SendEvent(AbstractTouchEvent e)
