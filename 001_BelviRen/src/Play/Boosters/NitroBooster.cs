@@ -74,7 +74,7 @@ namespace BelviRen.Play.Boosters
             GameSounds.PlayNitro();
             // The start Y is stored so the Normal state can measure the distance driven since the
             // burst began.
-            _start = _vehicle.Position.Y;
+            _start = _vehicle.AnchorPosition.Y;
             _distance = GetBoosterDistance(_config, _level);
             // The config distance is scaled into physics units and then by the duration
             // multiplier.
