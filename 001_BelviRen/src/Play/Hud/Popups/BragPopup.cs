@@ -146,10 +146,19 @@ namespace BelviRen.Play.Hud.Popups
 
 			// Every rival's social id is sent, including a third or later rival that has no avatar
 			// slot.
-			await _socailConnector.SendMessage(3, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, users);
+			try
+			{
+				await _socailConnector.SendMessage(3, _messageConfig.BragMessage, _messageConfig.BragLink, _messageConfig.BragButtonText, users);
+			}
+			catch (Exception)
+			{
+				_bragBtn.IsTouchable = true;
+				_bragBtn.StateMachine.SendEvent(new Pulse.Events.ParamEvent<string>("up"));
+				return;
+			}
 
-			// Runs only after SendMessage completes; if it throws, the button stays disabled and
-			// the popup stays open.
+			// Runs only after SendMessage completes; if it throws, the button is enabled again so
+			// the player can retry, and the popup stays open.
 			BragBtnClicked();
 			FireClose();
 		}
