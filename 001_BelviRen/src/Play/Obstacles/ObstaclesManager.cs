@@ -794,6 +794,11 @@ namespace BelviRen.Play.Obstacles
 					var d = delayFrom + (delayTo - delayFrom) * (float)RandomGenerator.GetDouble();
 
 					// This overwrites the slot whether or not a missile is already there.
+					if (obstacles[i] != null)
+					{
+						obstacles[i].Destroy();
+					}
+
 					obstacles[i] = CreateMissile(i, d);
 				}
 			}
