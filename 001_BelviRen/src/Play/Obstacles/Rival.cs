@@ -34,6 +34,7 @@ namespace BelviRen.Play.Obstacles
             _profile = profile;
             _enemiesConfig = enemiesConfig;
             _params = enemyParams;
+            SpecialParams = enemyParams;
             SetShieldLevel(CalcShiledLevel());
         }
 
