@@ -90,12 +90,12 @@ namespace BelviRen.Play.PhysicsSystem
             var obstacleB = (ICollidable)contact.GetFixtureB().GetBody().GetUserData();
             if (obstacleA != null && obstacleB != null)
             {
-                Manifold manifold;
-                contact.GetManifold(out manifold);
+                WorldManifold manifold;
+                contact.GetWorldManifold(out manifold);
                 // Each side gets the normal pointing away from itself, so B sees the negated
                 // normal.
-                obstacleA.OnCollide(obstacleB, new Vector2D(manifold._localNormal.X, manifold._localNormal.Y));
-                obstacleB.OnCollide(obstacleA, new Vector2D(-manifold._localNormal.X, -manifold._localNormal.Y));
+                obstacleA.OnCollide(obstacleB, new Vector2D(manifold._normal.X, manifold._normal.Y));
+                obstacleB.OnCollide(obstacleA, new Vector2D(-manifold._normal.X, -manifold._normal.Y));
             }
         }
 
