@@ -147,7 +147,8 @@ namespace BelviRen.Social.Analytics {
 					{
 						var eventString = reader.ReadToEnd();
 						var request = ParseCachedEvent(eventString);
-						eventDataRequests.Add(request);
+						if (request != null)
+							eventDataRequests.Add(request);
 					}
 					catch (JsonException) { /* NOP */ }
 				}
@@ -168,7 +169,7 @@ namespace BelviRen.Social.Analytics {
 		{
 			var request = _serializer.Deserialize<ClientEventDataRequest>(data);
 			if (request == null || request.EventData == null)
-				request = _serializer.Deserialize<ClientEventRequest>(data).Events.First();
+				request = _serializer.Deserialize<ClientEventRequest>(data)?.Events?.FirstOrDefault();
 			return request;
 		}
 
