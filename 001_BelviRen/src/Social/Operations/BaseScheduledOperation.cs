@@ -30,6 +30,7 @@ namespace BelviRen.Social.Operations
             if (_timer != null)
             {
                 _timer.Dispose();
+                _timer = null;
             }
         }
 
