@@ -99,8 +99,8 @@ namespace BelviRen.Social.Services {
 
         public bool IsFirstLogin
         {
-            // Reads Info without a null check, unlike AuthId.
-            get { return _authorization != null && _authorization.Info.FirstAuth.GetValueOrDefault(); }
+            // Reads Info with a null check, like AuthId.
+            get { return _authorization != null && _authorization.Info != null && _authorization.Info.FirstAuth.GetValueOrDefault(); }
         }
 
         public string AuthId
