@@ -141,6 +141,12 @@ namespace Pulse.Audio
 		{
 			lock (LockObject)
 			{
+				// A voice disposed while handed out was already dropped and uncounted.
+				if (!AllAudioVoices.Contains(voice))
+				{
+					return;
+				}
+
 				Queue<SourceVoice> queue;
 				if (_audioVoicesMap.TryGetValue(voice.Format, out queue))
 				{
@@ -176,7 +182,29 @@ namespace Pulse.Audio
 			voice.Disposed -= OnVoiceDisposed;
 			lock (LockObject)
 			{
-				AllAudioVoices.Remove((SourceVoice)voice);
+				SourceVoice source = (SourceVoice)voice;
+				if (!AllAudioVoices.Remove(source))
+				{
+					return;
+				}
+
+				Queue<SourceVoice> queue;
+				if (_audioVoicesMap.TryGetValue(source.Format, out queue) && queue.Contains(source))
+				{
+					int count = queue.Count;
+					for (int i = 0; i < count; i++)
+					{
+						SourceVoice pooled = queue.Dequeue();
+						if (pooled != source)
+						{
+							queue.Enqueue(pooled);
+						}
+					}
+				}
+				else
+				{
+					_curSourcesCount--;
+				}
 			}
 		}
 	}
