@@ -43,7 +43,15 @@ namespace Pulse.Audio.Wav
 		public static bool IsCompatible(Stream st)
 		{
 			var sample = new byte[] { (byte)'W', (byte)'A', (byte)'V', (byte)'E' };
-			var header = ReadHeader(st);
+			WavHeader header;
+			try
+			{
+				header = ReadHeader(st);
+			}
+			catch (EndOfStreamException)
+			{
+				return false;
+			}
 			var res = header.WaveType == PcmFormat;
 			for (var i = 0; i < 4; i++)
 			{
