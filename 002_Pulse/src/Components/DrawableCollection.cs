@@ -26,6 +26,11 @@ namespace Pulse.Components
 			_collection = collection;
 			_collection.ComponentAdded += CollectionComponentAdded;
 			_collection.ComponentRemoved += CollectionComponentRemoved;
+			var existing = _collection.All;
+			for (int i = 0; i < existing.Count; i++)
+			{
+				CollectionComponentAdded(existing[i]);
+			}
 			// Starts dirty so the first read builds the array even for items already in the
 			// collection.
 			_collectionChanged = true;
