@@ -41,6 +41,11 @@ namespace Pulse.Components
 			_collection = collection;
 			_collection.ComponentAdded += CollectionComponentAdded;
 			_collection.ComponentRemoved += CollectionComponentRemoved;
+			var existing = _collection.All;
+			for (var i = 0; i < existing.Count; i++)
+			{
+				CollectionComponentAdded(existing[i]);
+			}
 
 			// Forces the first read to include components added before subscribing.
 			_collectionChanged = true;
