@@ -74,16 +74,17 @@ namespace Pulse.Content
 				if (value != _parent)
 				{
 					var prevParent = _parent;
-					// The field is set before notifying the old and new parent, so their callbacks
-					// see the new value and return early.
+					// The field is set before notifying the old and new parent, so the new parent's
+					// callback sees no change; the old parent's RemoveChild sets it back to null, so
+					// the new parent is told through value.
 					_parent = value;
 					if (prevParent != null)
 					{
 						prevParent.RemoveChild(this);
 					}
-					if (_parent != null)
+					if (value != null)
 					{
-						_parent.AddChild(this);
+						value.AddChild(this);
 					}
 				}
 			}
