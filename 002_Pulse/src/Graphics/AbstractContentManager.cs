@@ -50,10 +50,23 @@ namespace Pulse.Graphics
                         if (resource != null)
                         {
                             _readWriteLock.EnterWriteLock();
-                            // Two callers missing the same description can both get here, and
-                            // Dictionary.Add throws on a duplicate key.
-                            Resources.Add(description, resource);
-                            _readWriteLock.ExitWriteLock();
+                            try
+                            {
+                                // Two callers missing the same description can both get here; the
+                                // resource cached first is kept and the other one is disposed.
+                                TResource existing;
+                                if (Resources.TryGetValue(description, out existing))
+                                {
+                                    resource.Dispose();
+                                    resource = existing;
+                                }
+                                else
+                                    Resources.Add(description, resource);
+                            }
+                            finally
+                            {
+                                _readWriteLock.ExitWriteLock();
+                            }
                         }
                     });
             }
