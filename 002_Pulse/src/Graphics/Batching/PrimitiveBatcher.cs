@@ -48,9 +48,8 @@ namespace Pulse.Graphics.Batching
             // Sized for MaxIndices vertices, so any 16-bit index stays inside the array.
             var vertices = new byte[MaxIndices * description.Stride];
             _indices = new byte[MaxIndices * _indexSize];
-            // The buffer is always 16-bit, whatever index size was passed. Only the CPU array uses
-            // _indexSize.
-            _indexBuffer = _device.CreateIndexBuffer(IndexSize.UnsignedShort, MaxIndices, BufferUsage.Dynamic);
+            // The buffer uses the same index size as the CPU array.
+            _indexBuffer = _device.CreateIndexBuffer(indexSize, MaxIndices, BufferUsage.Dynamic);
 
             // Pinned for the object's lifetime so the raw pointers stay valid; the handles are
             // freed in Dispose.
@@ -87,12 +86,13 @@ namespace Pulse.Graphics.Batching
         }
 
         /// <summary>
-        /// Flushes on a change of texture or primitive type, or when vertices would pass 65536. The
-        /// index count is not checked here.
+        /// Flushes on a change of texture or primitive type, or when vertices or indices would pass
+        /// 65536.
         /// </summary>
         public void PrepareBatch(PrimitiveType primitiveType, Texture2D texture, int indicesCount, int verticesCount)
         {
-            if (_texture != texture || _primitiveType != primitiveType || _currentVertex + verticesCount > MaxIndices)
+            if (_texture != texture || _primitiveType != primitiveType || _currentVertex + verticesCount > MaxIndices
+                || _currentIndex + indicesCount > MaxIndices)
             {
                 Flush();
                 _texture = texture;
