@@ -96,10 +96,11 @@ namespace Pulse.Graphics
 
 		    if (blurEffect!=null)
 		    {
-		        // RadiusMultiplier is not compared, so two blurs that differ only in it count as
-		        // equal.
+		        // RadiusMultiplier is compared too, so two blurs that differ only in it count as
+		        // different.
 		        return blurEffect.Radius == Radius && blurEffect.Mode == Mode && blurEffect.Function == Function &&
-		            blurEffect.Color.Equals(Color) && blurEffect.AlphaMultiplier==AlphaMultiplier;
+		            blurEffect.Color.Equals(Color) && blurEffect.AlphaMultiplier==AlphaMultiplier &&
+		            blurEffect.RadiusMultiplier == RadiusMultiplier;
 		    }
 		    return false;
 		}
