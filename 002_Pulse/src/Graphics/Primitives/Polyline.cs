@@ -95,7 +95,7 @@ namespace Pulse.Graphics.Primitives
                 Correct(ref items[i], ref items[i + 1]);
             }
 
-            if (_isClosed)
+            if (_isClosed && length > 0)
             {
                 // When closed, the last segment is also joined to the first.
                 Correct(ref items[length - 1], ref items[0]);
