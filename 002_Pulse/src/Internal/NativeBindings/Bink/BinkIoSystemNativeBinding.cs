@@ -25,7 +25,7 @@ namespace Pulse.Internal.NativeBindings.Bink
             HandleOfThis = GCHandle.ToIntPtr(GCHandle.Alloc(this));
 
             // set the io subsystem to ours.
-            BinkNativeWrapper.NativeMethods.BinkSetIO((BinkNativeWrapper.BINKIOOPEN)BinkFileOpen);
+            BinkNativeWrapper.NativeMethods.BinkSetIO(OpenDelegate);
         }
 
         /// <summary>
@@ -39,6 +39,7 @@ namespace Pulse.Internal.NativeBindings.Bink
         private static readonly BinkNativeWrapper.BINKIOIDLE IdleDelegate = BinkFileIdle;
         private static readonly BinkNativeWrapper.BINKIOCLOSE CloseDelegate = BinkFileClose;
         private static readonly BinkNativeWrapper.BINKIOBGCONTROL BgControlDelegate = BinkFileBgControl;
+        private static readonly BinkNativeWrapper.BINKIOOPEN OpenDelegate = BinkFileOpen;
 
         public IntPtr HandleOfThis { get; private set; }
 
