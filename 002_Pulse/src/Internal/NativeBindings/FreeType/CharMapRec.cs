@@ -10,7 +10,7 @@ namespace Pulse.Internal.NativeBindings.FreeType
     {
         internal IntPtr face;
         internal Encoding encoding;
-        internal int platform_id;
+        internal ushort platform_id;
         internal ushort encoding_id;
     }
 }
