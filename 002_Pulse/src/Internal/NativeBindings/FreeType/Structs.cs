@@ -52,7 +52,7 @@ namespace Pulse.Internal.NativeBindings.FreeType
         {
             get
             {
-                return ((((System.IntPtr.Size * 4) + 4) + Marshal.SizeOf(typeof(System.IntPtr))));
+                return ((((System.IntPtr.Size * 4) + System.IntPtr.Size) + Marshal.SizeOf(typeof(System.IntPtr))));
             }
         }
     }
