@@ -116,8 +116,8 @@ namespace Pulse.Internal.NativeBindings.ZLib
 		/// <summary>
 		/// Marshalled as an ANSI string from the native message pointer, and may be null.
 		/// </summary>
-		[MarshalAs(UnmanagedType.LPStr)]
-		public string msg;
+		public string msg { get { return Marshal.PtrToStringAnsi(msg_ptr); } }
+		IntPtr msg_ptr;
 		/// <summary>
 		/// Owned by zlib. These fields are kept only to hold the layout.
 		/// </summary>
