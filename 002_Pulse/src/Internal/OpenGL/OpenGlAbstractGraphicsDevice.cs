@@ -155,6 +155,7 @@ namespace Pulse.Internal.OpenGL
                     if (_currentProgram != null)
                     {
                         GL.UseProgram(_currentProgram.Id);
+                        _curProgram = _currentProgram;
                     }
                 }
             }
