@@ -15,7 +15,8 @@ namespace Pulse.Internal.OpenGL
 
         public override Rectangle ConvertScissor(Rectangle scissor)
         {
-            return scissor;
+            return new Rectangle(scissor.Left, Height - scissor.Top - scissor.Height,
+                                 scissor.Width, scissor.Height);
         }
 
         public override Rectangle ConvertViewPort(ViewPort viewport)
