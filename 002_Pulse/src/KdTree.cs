@@ -71,7 +71,7 @@ namespace Pulse
                 int vertWidth = _root.Frame.Height + rect.Height + 1;
                 // The side with the smaller total area wins; here 131x70 (9170) beats 100x121
                 // (12100).
-                if (vert * vertWidth > horz*horzHeight)
+                if (vert * vertWidth < horz*horzHeight)
                 {
                     newRoot = new KdNode(this, new Rectangle(0, 0, vert, vertWidth));
                     // The new node starts below the gap, one pixel past the old root.
