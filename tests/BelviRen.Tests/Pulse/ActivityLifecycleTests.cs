@@ -33,6 +33,19 @@ namespace BelviRen.Tests.Pulse
 		/// </summary>
 		public void Start()
 		{
+			Create();
+			// The system gives the view its surface; the stand-in keeps that setter to its host.
+			var view = (AndroidView)((ViewGroup)Window.DecorView).GetChildAt(0);
+			typeof(Surface).GetProperty("IsValid").SetValue(view.Holder.Surface, true);
+			view.SurfaceCreated(view.Holder);
+			OnWindowFocusChanged(true);
+		}
+
+		/// <summary>
+		/// Android's order up to a running activity whose view has no surface yet.
+		/// </summary>
+		public void Create()
+		{
 			// The platform reads its assets from the installed package file.
 			var package = Path.Combine(System.AppContext.BaseDirectory, "base.apk");
 			if (!File.Exists(package))
@@ -40,11 +53,6 @@ namespace BelviRen.Tests.Pulse
 			OnCreate(null);
 			OnStart();
 			OnResume();
-			// The system gives the view its surface; the stand-in keeps that setter to its host.
-			var view = (AndroidView)((ViewGroup)Window.DecorView).GetChildAt(0);
-			typeof(Surface).GetProperty("IsValid").SetValue(view.Holder.Surface, true);
-			view.SurfaceCreated(view.Holder);
-			OnWindowFocusChanged(true);
 		}
 
 		public void Pause() { OnPause(); }
@@ -96,6 +104,15 @@ namespace BelviRen.Tests.Pulse
 			Assert.Equal(new[] { "Resume", "Pause", "Resume" }, activity.GameCalls);
 			Assert.Equal(ActivityState.ActiveFocused, states[states.Count - 1]);
 			activity.Destroy();
+		}
+
+		[Fact]
+		public void ActivityClosedBeforeItsSurfaceExistsIsDestroyed()
+		{
+			var activity = new TestActivity();
+			activity.Create();
+			activity.Destroy();
+			Assert.Empty(activity.GameCalls);
 		}
 	}
 }

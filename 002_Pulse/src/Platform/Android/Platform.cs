@@ -212,7 +212,8 @@ namespace Pulse.Platform.Android
             _fileSystem.Dispose();
             _touchPanel.Dispose();
             _inputManager.Dispose();
-            _device.Dispose();
+            if (_device != null)
+                _device.Dispose();
             _gameView.Dispose();
 
             _audioDevice.Dispose();
