@@ -280,7 +280,7 @@ namespace Pulse.Scene
                 IScrollItem current = currentItem.Value.ScrollItem;
                 // Only the first matching visible item has its content size updated; a size change
                 // for a view not shown is ignored.
-                if (current.Equals(so))
+                if (current != null && current.Equals(so))
                 {
 
                     BeginUpdateContent();
