@@ -558,8 +558,8 @@ namespace Pulse.Scene.Builders
 				break;
 			}
 
-			// No interpolation functions are passed for bools, so the Tuple is null and reading
-			// its items during setup would fail.
+			// No interpolation functions are passed for bools, so the Tuple is null and the
+			// interpolate function is left unset during setup.
 			return BuildTypedInterpolateAction(res, null, func, funcHolder, component);
 		}
 
@@ -617,7 +617,7 @@ namespace Pulse.Scene.Builders
 		    switch (res.InterpolationMethod)
 			{
 			case InterpolationMethod.Cubic:
-				var func = interpolationFunc.Item2;
+				var func = interpolationFunc?.Item2;
 				if (func != null)
 				{
 					// Control points default to default(S) rather than the property default when
@@ -630,7 +630,10 @@ namespace Pulse.Scene.Builders
 				}
 				break;
 			default:
-				action.InterpolateFunction = interpolationFunc.Item1;
+				if (interpolationFunc != null)
+				{
+					action.InterpolateFunction = interpolationFunc.Item1;
+				}
 				break;
 			}
 
