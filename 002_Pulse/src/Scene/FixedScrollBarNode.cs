@@ -44,7 +44,7 @@ namespace Pulse.Scene
             // Maps scroll offset to thumb travel: track 200, thumb 40, content 1000, viewport 200
             // gives 160/800 = 0.2. When content is no longer than the viewport the divisor is zero
             // or negative.
-            _factor = _distance / (contentLength - portLength);
+            _factor = contentLength != portLength ? _distance / (contentLength - portLength) : 0f;
         }
 
         public override void UpdatePosition(Vector2D contentPosition)
