@@ -28,8 +28,10 @@ namespace Pulse
             {
 				if (!_dictionary.TryGetValue(type, out bit))
 				{
-					// Only 64 bits exist; from the 65th type on, the shift count wraps and bits
-					// start repeating.
+					// Only 64 bits exist; from the 65th type on, no bit is left to give, so the
+					// request is refused.
+					if (_currentBit >= 64)
+						throw new InvalidOperationException("Only 64 distinct types can be assigned a bit.");
 					bit = (1ul << _currentBit);
 					_dictionary.Add(type, bit);
 					_currentBit++;
