@@ -31,6 +31,11 @@ namespace Pulse
             _collection = collection;
             _collection.ComponentAdded += CollectionComponentAdded;
             _collection.ComponentRemoved += CollectionComponentRemoved;
+            var existing = _collection.All;
+            for (var i = 0; i < existing.Count; i++)
+            {
+                CollectionComponentAdded(existing[i]);
+            }
             // Forces a build on first access so components added before construction are picked
             // up.
             _collectionChanged = true;
@@ -142,6 +147,11 @@ namespace Pulse
             _collection = collection;
             _collection.ComponentAdded += CollectionComponentAdded;
             _collection.ComponentRemoved += CollectionComponentRemoved;
+            var existing = _collection.All;
+            for (var i = 0; i < existing.Count; i++)
+            {
+                CollectionComponentAdded(existing[i]);
+            }
             _collectionChanged = true;
         }
 
