@@ -19,7 +19,7 @@ namespace BelviRen.Android.Common
 			var intent = new Intent(Intent.ActionSend);
 			intent.SetType("text/plain");
 			intent.PutExtra(Intent.ExtraSubject, "\n\n");
-			intent.PutExtra(Intent.ExtraOriginatingUri, url);
+			intent.PutExtra(Intent.ExtraText, url);
 			_activity.StartActivity(Intent.CreateChooser(intent, "Invite more"));
 
 			return Task.FromResult(NullType.Value);
