@@ -336,7 +336,7 @@ namespace BelviRen
 		/// </summary>
 		public async Task Load()
 		{
-			await _operationExecutor.StartOperation<DetectLocaleOperation>().ConfigureAwait(false);
+			await _operationExecutor.StartOperation<DetectLocaleOperation>();
 
 			await _operationExecutor.StartOperation<ConfigClearOperation>();
 			var configProvider = _bootstrapper.Resolve<ConfigProvider>();
@@ -1024,8 +1024,8 @@ namespace BelviRen
 			SaveProfile();
 
 			SoundsCommon.PlayLobbyMusic();
-			await _operationExecutor.StartOperation<IncrementGamesInAppOperation>().ConfigureAwait(false);
-			await _operationExecutor.StartOperation<GoToLobbyOperation>().ConfigureAwait(false);
+			await _operationExecutor.StartOperation<IncrementGamesInAppOperation>();
+			await _operationExecutor.StartOperation<GoToLobbyOperation>();
 			Lobby.UpdateView();
 		}
 
