@@ -225,6 +225,7 @@ namespace BelviRen.Challenge
 			if (!Unlocked)
 			{
                 _missions = new Mission[0];
+                _missionCompleted = new bool[0];
 				return;
 			}
 
