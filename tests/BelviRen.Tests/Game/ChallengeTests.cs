@@ -23,7 +23,7 @@ namespace BelviRen.Tests.Play
 	{
 		// Mission 1 counts coins over any number of races, mission 10 within one race.
 		const string ChallengesJson = "{\"Challenges\":[{\"Missions\":[[1,50],[10,30]],\"Reward\":10,\"SkipCost\":5}]}";
-		const string MissionsJson = "{\"Missions\":{\"1\":\"Collect {0} coins\",\"10\":\"Collect {0} coins in one race\"}}";
+		const string MissionsJson = "{\"Missions\":{\"1\":\"Collect {0} coins\",\"10\":\"Collect {0} coins in one race\",\"44\":\"Drive {0} m on the outer lanes\"}}";
 
 		[Fact]
 		public void CoinsOfTwoRacesCompleteTheChallengeWhichTheProfileKeeps()
@@ -47,6 +47,23 @@ namespace BelviRen.Tests.Play
 			Assert.Equal(10, restored.Reward);
 		}
 
+		[Fact]
+		public void DistanceDrivenOffTheOuterLanesIsNotCountedWhenThePlayerComesBack()
+		{
+			var challenges = Unlocked(new Player(), new Queue<Toast>(), "{\"Challenges\":[{\"Missions\":[[44,100]],\"Reward\":10,\"SkipCost\":5}]}");
+			var stats = new RaceStats(0);
+			challenges.RaceStats(stats);
+			challenges.StartRace(Guid.NewGuid().ToString());
+			foreach (var (line, distance) in new[] { (0, 10), (1, 200), (2, 210) })
+			{
+				challenges.LineChanged(line, 3);
+				stats.Distance = distance;
+				challenges.RaceStats(stats);
+			}
+
+			Assert.Equal(10, challenges.Missions[0].Current);
+		}
+
 		/// <summary>
 		/// One race as PlayStage runs it: the stats go in, the race starts, coins come in, and the
 		/// frame's update and the race end follow.
@@ -64,10 +81,10 @@ namespace BelviRen.Tests.Play
 		/// The challenge system as the container makes it, loaded as UpdateChallengesOperation
 		/// loads it for a player whose level unlocks challenges.
 		/// </summary>
-		static ChallengeSystem Unlocked(Player player, Queue<Toast> shown)
+		static ChallengeSystem Unlocked(Player player, Queue<Toast> shown, string challengesJson = ChallengesJson)
 		{
 			var configs = new ConfigProvider(new JsonSerializer(), new NoStoredConfigs(),
-				new ConfigFiles { { "challenges.json", ChallengesJson }, { "missions.json", MissionsJson } }, new English());
+				new ConfigFiles { { "challenges.json", challengesJson }, { "missions.json", MissionsJson } }, new English());
 			var challenges = new ChallengeSystem(configs, ToastsOnNoScreen(shown), player, null, null) { Unlocked = true };
 			challenges.Load();
 			return challenges;

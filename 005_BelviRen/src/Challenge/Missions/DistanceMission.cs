@@ -35,14 +35,18 @@ namespace BelviRen.Challenge.Missions
 				var deltaDistance = raceStats.Distance - _lastDistance;
 
 				// Only forward progress counts; a shrinking distance adds nothing. While CheckRule
-				// is false, _lastDistance is not updated, so the paused stretch is added once
-				// counting resumes.
+				// is false, _lastDistance still follows the distance, so the paused stretch is
+				// never added.
 				if (deltaDistance > 0)
 				{
 				    SetValue(Current + deltaDistance);
 			        _lastDistance = raceStats.Distance;
 				}
             }
+			else
+			{
+				_lastDistance = raceStats.Distance;
+			}
 
 		    base.RaceStats(raceStats);
 		}
