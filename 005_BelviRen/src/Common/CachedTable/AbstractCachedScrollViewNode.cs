@@ -9,7 +9,7 @@ using Pulse.MVC;
 namespace BelviRen.Common.CachedTable
 {
     /// <summary>
-    /// Scroll view that keeps at most _cacheSize item views in itemPool and gives them only to the
+    /// Scroll view that reuses the item views in itemPool and gives them only to the
     /// cells that are visible. In each pool entry, Item2 true means the view is free to reuse and
     /// false means it is bound to the cell at its key.
     /// </summary>
@@ -117,9 +117,8 @@ namespace BelviRen.Common.CachedTable
                     Model.DataChanged += OnModelChanged;
                 }
                 // The pool is filled from the first rows of column 0 only, up to _cacheSize views.
-                // When there are fewer rows than that, the pool stays smaller. The loop reads
-                // DataModel even when value was null.
-                for (int i = 0; i < DataModel.RowsCount; i++)
+                // When there are fewer rows than that, or no model, the pool stays smaller.
+                for (int i = 0; DataModel != null && i < DataModel.RowsCount; i++)
                 {
                     if (itemPool.Count < _cacheSize)
                     {
@@ -228,15 +227,16 @@ namespace BelviRen.Common.CachedTable
                     else
                     {
                         // No view was bound to this cell, so the first free entry is taken from
-                        // the pool. First throws when no entry is free, for example when more
-                        // cells are visible than the pool holds.
-                        var cachedItem = itemPool.Where(itemP => itemP.Value.Item2).ToDictionary(itemP => itemP.Key, itemP => itemP.Value).First();
-                        view = cachedItem.Value.Item1;
+                        // the pool. When no entry is free, for example when more cells are
+                        // visible than the pool holds, a new view is created.
+                        var cachedItem = itemPool.Where(itemP => itemP.Value.Item2).ToDictionary(itemP => itemP.Key, itemP => itemP.Value).FirstOrDefault();
+                        view = cachedItem.Value != null ? cachedItem.Value.Item1 : Binding.CreateItemContext(index, DataModel.Data(index)).ScrollItem;
                         if (view != null)
                         {
                             // The entry is moved to the new key, which keeps the pool at its fixed
                             // size.
-                            itemPool.Remove(cachedItem.Key);
+                            if (cachedItem.Value != null)
+                                itemPool.Remove(cachedItem.Key);
                             itemPool.Add(index, new Tuple<IScrollItem, bool>(view, false));
                         }
                         Binding.SetData(index, view, DataModel.Data(index));
@@ -315,9 +315,8 @@ namespace BelviRen.Common.CachedTable
             {
                 var currentSo = node.Value.ScrollItem;
 
-                // currentSo is null for a context that has no view, so this call would throw on
-                // such a node.
-                if (currentSo.Equals(so))
+                // currentSo is null for a context that has no view; such a node is skipped.
+                if (currentSo != null && currentSo.Equals(so))
                 {
                     BeginUpdateContent();
                     SetContentSize(size, node.Value.Index);
@@ -354,6 +353,7 @@ namespace BelviRen.Common.CachedTable
                     {
                         Binding.CacheItemContext(ctx);
                         RemoveContent(value, ComponentRemoveMode.Dispose);
+                        itemPool.Remove(index);
                         removeList.Add(node);
                     }
                     else
@@ -407,7 +407,7 @@ namespace BelviRen.Common.CachedTable
             if (IsInitialized)
             {
                 FlushCache();
-                var rc = DataModel.RowsCount;
+                var rc = DataModel != null ? DataModel.RowsCount : 0;
                 for (int i = 0; i < rc; i++)
                 {
                     var index = new Index(i, 0);
@@ -420,8 +420,8 @@ namespace BelviRen.Common.CachedTable
         }
 
         /// <summary>
-        /// Disposes the scene nodes of all current views and frees the pool entries that are not
-        /// visible. Pool entries are never removed here.
+        /// Disposes the scene nodes of the current views that no visible cell has taken, and frees
+        /// the pool entries that are not visible. Pool entries of the disposed views are removed.
         /// </summary>
         private void FlushCache()
         {
@@ -430,7 +430,13 @@ namespace BelviRen.Common.CachedTable
             for (; node != null; node = node.Next)
             {
                 ScrollItemContext itemView = node.Value;
+                // A view that UpdateContent has just handed to a visible cell stays alive.
+                if (itemView.ScrollItem != null && _tempList.Any(c => c.ScrollItem == itemView.ScrollItem))
+                    continue;
                 RemoveContent(itemView.ScrollItem, ComponentRemoveMode.Dispose);
+                Tuple<IScrollItem, bool> pooled;
+                if (itemPool.TryGetValue(itemView.Index, out pooled) && pooled.Item1 == itemView.ScrollItem)
+                    itemPool.Remove(itemView.Index);
             }
 
             var visibleList = VisibleIndexes();
@@ -449,8 +455,8 @@ namespace BelviRen.Common.CachedTable
                 if (itemPool != null)
                 {
                     foreach (var item in itemPool) {
-                        // Views in the pool have already been disposed through RemoveContent, so
-                        // this call can dispose a view a second time.
+                        // Views disposed through RemoveContent are taken out of the pool, so
+                        // the views left here are disposed once.
                         item.Value.Item1.Dispose();
                     }
                     itemPool = null;
