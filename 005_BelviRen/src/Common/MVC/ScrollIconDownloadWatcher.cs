@@ -45,14 +45,14 @@ namespace BelviRen.Common.MVC {
 		}
 
 		public void OnDownloadComplete(IDownloadTask downloadTask) {
-			var completedCount = Interlocked.Increment(ref _completedCount);
+			Interlocked.Increment(ref _completedCount);
 
 			// Each finished task adds the completions for all its models, and a failed task still
 			// counts toward the total.
 			if (_taskModelDict.ContainsKey(downloadTask)) {
 				lock (_completed) {
 					_completed.AddRange(_taskModelDict[downloadTask].Select(model => new IconDownload(downloadTask, model)));
-					UpdateIfNeeded(completedCount);
+					UpdateIfNeeded(Volatile.Read(ref _completedCount));
 				}
 			}
 		}
