@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using BelviRen.Common;
 using BelviRen.Common.PersonalOffers;
+using BelviRen.Network.Utils;
 using BelviRen.Social.FileSystem;
 using BelviRen.Social.Network.Api.Payment.Dto;
 using BelviRen.Social.Services;
@@ -21,7 +23,7 @@ namespace BelviRen.Tests.Services
 	}
 
 	[Collection("Game timer")]
-	public class PersonalOfferTests : IFramePulse
+	public class PersonalOfferTests : IFramePulse, IPaymentPageService
 	{
 		public event Action<float> FramePulsate;
 		public float TimeScale { get; set; }
@@ -61,5 +63,34 @@ namespace BelviRen.Tests.Services
 			await manager.ActivateOfferById("7");
 			Assert.Null(manager.ActiveOffer);
 		}
+
+		/// <summary>
+		/// The server's check of the offer fails (TrackPersonalOfferSafe gives null), then refuses it
+		/// (no validated offer): the trigger activates nothing.
+		/// </summary>
+		[Fact]
+		public async Task TriggeredOfferThatTheServerFailsOrRefusesIsNotActivated()
+		{
+			GameTimer.SetDefaultPulser(this);
+			UserInfoHolder.UserId = "u2";
+			var manager = new PersonalOfferManager(new SettingsManager(GameFileSystem.Create(), new FileSystemLock()), this);
+			manager.Init(new PersonalOfferResponse { PersonalOffers = new List<PersonalOffer>
+			{
+				new PersonalOffer { Id = 9, TriggerType = Offer.OnOpenShopScreen, DurationInSeconds = 60, PaymentOption = new PaymentOption() }
+			} });
+
+			foreach (var reply in new[] { null, new PersonalOfferResponse() })
+			{
+				_trackReply = reply;
+				Assert.False(await manager.LogTrigger(TriggerType.OnOpenShopScreen, true));
+				Assert.Null(manager.ActiveOffer);
+			}
+		}
+
+		private PersonalOfferResponse _trackReply;
+
+		public Task<PersonalOfferResponse> TrackPersonalOfferSafe(PersonalOffer po) { return Task.FromResult(_trackReply); }
+		public Task<Maybe<PaymentPageResponse>> GetPaymentPages() { throw new NotSupportedException(); }
+		public Task<PersonalOfferResponse> ListPersonalOffers() { throw new NotSupportedException(); }
 	}
 }

@@ -405,6 +405,11 @@ namespace BelviRen.Common.PersonalOffers
 
         public async Task<bool> LogTrigger(TriggerType trigger, bool ignoreSuspendedState = false)
         {
+            if (ActiveOffer != null || IsCooldownActive(trigger))
+            {
+                return false;
+            }
+
             var pos = GetPersonalOffers(trigger);
             foreach (var po in pos)
             {
@@ -473,13 +478,25 @@ namespace BelviRen.Common.PersonalOffers
         {
             // Precedence is (!ignore && Suspended) || _activating, so even a forced activation is
             // queued while another activation is in progress.
-            if (!ignoreSuspendedState && Suspended || _activating)
+            lock (_syncLock)
             {
-                QueueForActivation(personalOffer);
-                return false;
+                if (!ignoreSuspendedState && Suspended || _activating)
+                {
+                    QueueForActivation(personalOffer);
+                    return false;
+                }
+
+                _activating = true;
             }
 
-            return await ValidateAndTryActivate(personalOffer, ignoreSuspendedState).ConfigureAwait(false);
+            try
+            {
+                return await ValidateAndTryActivate(personalOffer, ignoreSuspendedState).ConfigureAwait(false);
+            }
+            finally
+            {
+                _activating = false;
+            }
         }
 
         private async Task<bool> ValidateAndTryActivate(PersonalOffer personalOffer, bool ignoreSuspendedState)
@@ -487,7 +504,11 @@ namespace BelviRen.Common.PersonalOffers
             // Activation depends on the service reply; the validated copy, not the argument,
             // becomes the active offer.
             var valid = await _paymentPageService.TrackPersonalOfferSafe(personalOffer).ConfigureAwait(false);
-            ValidatedOffer = valid.ValidatedOffer;
+            ValidatedOffer = valid?.ValidatedOffer;
+            if (ValidatedOffer == null)
+            {
+                return false;
+            }
 
             return await TryActivateValidatedOffer(ignoreSuspendedState).ConfigureAwait(false);
         }
