@@ -333,10 +333,13 @@ public class Profile {
         var profileBots = profile.Bots;
         if (profileBots != null) {
             if (Bots != null) {
-                // Indexes the local list by the incoming count, so the incoming list must not be
-                // longer than the local one.
+                // Incoming bots past the end of the local list are appended.
                 for (var i = 0; i < profileBots.Count; i++) {
                     var profileBot = profileBots[i];
+                    if (i >= Bots.Count) {
+                        Bots.Add(profileBot);
+                        continue;
+                    }
                     var bot = Bots[i];
                     if (profileBot.Level > bot.Level) {
                         Bots[i] = profileBot;
@@ -356,6 +359,7 @@ public class Profile {
     public static Profile CreateDefault(DailyPrizeConfig config) {
         var profile = new Profile();
         profile.DailyPrize = new DailyPrizeModel(config);
+        profile.DailyPrize.KeysChanged += profile.OnKeysChanged;
         for (var i = 0; i < profile.VehiclesParams.Length; i++) {
             profile.VehiclesParams[i] = new VehicleParams();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using BelviRen.Common;
 using BelviRen.Network;
@@ -24,7 +25,8 @@ namespace BelviRen.Tests.Services
 
 		/// <summary>
 		/// The profile and user that one start saves (encrypted, in the settings folder) are what
-		/// the next start loads; a new profile takes its daily prizes from the bundled daily.json.
+		/// the next start loads, the server's profile merged in even when it holds more bots; a new
+		/// profile takes its daily prizes from the bundled daily.json.
 		/// </summary>
 		[Fact]
 		public void SavedProfileAndUserAreLoadedByTheNextStart()
@@ -44,13 +46,15 @@ namespace BelviRen.Tests.Services
 					new ConfigProvider(new JsonSerializer(), new ConfigStore(configManager), contentManager, this));
 
 				var first = start();
-				first.UpdateProfile("{\"Level\":7,\"Coins\":1500}", new User { UserId = "u1", Balance = 1500, Level = 7, Lives = 3 });
+				first.UpdateProfile("{\"Bots\":[{\"Level\":1}]}", new User { UserId = "u1" });
+				first.UpdateProfile("{\"Level\":7,\"Coins\":1500,\"Bots\":[{\"Level\":2},{\"Level\":3}]}", new User { UserId = "u1", Balance = 1500, Level = 7, Lives = 3 });
 				first.Update(new global::Pulse.GameTime(TimeSpan.Zero, TimeSpan.Zero));
 
 				var next = start();
 				Assert.Equal(7, next.Profile.Level);
 				Assert.Equal(1500, next.Profile.Coins);
 				Assert.Equal(3, next.Profile.Lives);
+				Assert.Equal(new[] { 2, 3 }, next.Profile.Bots.Select(bot => bot.Level));
 				Assert.Equal("u1", next.GetUserInfo().UserId);
 				Assert.DoesNotContain("1500", File.ReadAllText(Path.Combine(fileSystem.SubstituteVars("$SETTINGS"), "Configs", "Profile")));
 			}
