@@ -63,13 +63,14 @@ namespace BelviRen.Common.Social.Operations.PersonalOffers
 
     protected override async Task InternalExecute(CancellationToken token)
     {
+      IDisposable loadingShower = null;
       try
       {
         // Times only the resource lookup and popup construction, not how long the popup stays
         // open.
         var offerLoadingTimeStopwatch = Stopwatch.StartNew();
 
-        var loadingShower = new LoadingShower(_loadingScreen).WithWaitingMsg();
+        loadingShower = new LoadingShower(_loadingScreen).WithWaitingMsg();
 
         // Falls back to the default offer node when the loader returns none for this offer.
         var rootNode = _personalOfferResourceLoader.CreatePopupNode(_offer.PersonalOffer) ??
@@ -86,12 +87,14 @@ namespace BelviRen.Common.Social.Operations.PersonalOffers
         // between them.
         var popupTask = popup.Show(rootNode).ConfigureAwait(false);
         loadingShower.Dispose();
+        loadingShower = null;
         await popupTask;
         // Not reached if the popup throws, so the flag then stays true.
         _offer.IsBeingViewed = false;
       }
       catch (Exception ex)
       {
+        loadingShower?.Dispose();
         _analyticsService.TrackEvent(_eventsFactory.CreateFromPersonalOffer(GenericEvent.EventName.PersonalOfferAction, _offer, ex.Message)
         .AddEventInitiator(_eventInitiator)
         .AddEventValue(GenericEvent.EventValue.Failed));
