@@ -139,12 +139,11 @@ namespace BelviRen.Downloading
             else
             {
                 // From another thread the caller blocks until the working thread runs the item and
-                // sets the event; if the callback throws, the event is never set and the wait
-                // never ends.
+                // sets the event; the event is set even if the callback throws.
                 using (var wait = new ManualResetEventSlim())
                 {
                     Enqueue(new WorkItem(d, state, wait));
-                    _sync.Release(QueueLength());
+                    _sync.Release();
 
                     wait.Wait();
                 }
@@ -172,10 +171,16 @@ namespace BelviRen.Downloading
 
             public void Execute()
             {
-                _callback(_state);
-                if (_reset != null)
+                try
                 {
-                    _reset.Set();
+                    _callback(_state);
+                }
+                finally
+                {
+                    if (_reset != null)
+                    {
+                        _reset.Set();
+                    }
                 }
             }
         }
