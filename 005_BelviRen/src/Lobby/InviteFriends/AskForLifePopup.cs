@@ -234,7 +234,7 @@ namespace BelviRen.Lobby.InviteFriends
       // display.
       _tree = BuildTree(_models);
 
-      _model.SelectAll(_defaultCheckboxesValue);
+      _model.SelectAll(_defaultCheckboxesValue && (_selectAllBtn != null || _model.Models.Count() <= _maxInvitationsNumber));
       UpdateSelectAllState();
     }
 
