@@ -186,13 +186,16 @@ namespace BelviRen.Lobby
             _personalOfferTimer = new GameTimer(0f, 1000f);
             _personalOfferTimer.Elapsed += UpdateOfferTimer;
             UpdateOfferTimer();
-            _personalOfferButton.StateMachine.SendEvent(new ParamEvent<string>("up"));
+            if (_personalOfferButton != null)
+            {
+                _personalOfferButton.StateMachine.SendEvent(new ParamEvent<string>("up"));
+            }
             _personalOfferTimer.Start();
         }
 
         private void UpdateOfferTimer()
         {
-            if (_currentOffer!=null)
+            if (_currentOffer!=null && _personalOfferTimerTexts != null)
             {
                 // Remaining time is the offer start plus its duration, minus the local clock. Once
                 // the offer has ended this becomes negative.
@@ -214,7 +217,10 @@ namespace BelviRen.Lobby
                 _personalOfferTimer = null;
                 _currentOffer = null;
             }
-            _personalOfferButton.StateMachine.SendEvent(new ParamEvent<string>("default"));
+            if (_personalOfferButton != null)
+            {
+                _personalOfferButton.StateMachine.SendEvent(new ParamEvent<string>("default"));
+            }
         }
 
         public event Action<int> ShopOpened = a => { };
@@ -527,6 +533,7 @@ namespace BelviRen.Lobby
 
         public void OnAdvertisingClosed()
         {
+            _videoRewardType = Currency.None;
             UpdateFreeCoinsBtn();
         }
 
@@ -584,6 +591,7 @@ namespace BelviRen.Lobby
                 // When no ad played, the counter is set to the cap, so the button stays disabled
                 // until the session delay has passed.
                 _profile.RewardedVideoCounter = _gameConfig.MaxRewardedVideoPerSession;
+                _videoRewardType = Currency.None;
                 await new NoRewardVideosPopup(this, _menuFactory).Show();
             }
             UpdateFreeCoinsBtn();
@@ -1007,12 +1015,12 @@ namespace BelviRen.Lobby
             else
             {
                 _lowPriorityPopup = popup;
+                popup.Close += () =>
+                {
+                    popup.Destroy();
+                    _lowPriorityPopup = null;
+                };
             }
-            popup.Close += () =>
-            {
-                popup.Destroy();
-                _lowPriorityPopup = null;
-            };
         }
         
         /// <summary>
@@ -1481,13 +1489,12 @@ namespace BelviRen.Lobby
             else
             {
                 _popup = popup;
+                popup.Close += () =>
+                {
+                    popup.Destroy();
+                    _popup = null;
+                };
             }
-
-            popup.Close += () =>
-            {
-                popup.Destroy();
-                _popup = null;
-            };
         }
 
         /// <summary>
