@@ -170,10 +170,10 @@ namespace BelviRen.Lobby.ScrolledShop {
 					foreach(var view in context.ScrollItem.Views)
 					{
 						view.TransformModel.Position = position;
-						// Each view is placed one item width to the right of the one before it.
-						position.X += _itemSize.Width;
 						AddContent(view);
 					}
+					// Each item is placed one item width to the right of the one before it.
+					position.X += _itemSize.Width;
 				}
 			}
 		}
@@ -206,7 +206,7 @@ namespace BelviRen.Lobby.ScrolledShop {
 					
 					// Чтобы графика не плыла 
 					if(Math.Abs(0f - newPosition.X)<=0.001)
-						newPosition = Vector2D.Zero;
+						newPosition = new Vector2D(0f, newPosition.Y);
 					
 					ch.TransformModel.Position = newPosition;
 			
