@@ -185,9 +185,10 @@ namespace BelviRen.Lobby.Shop.Cars
         /// </summary>
         public void SetData(IconModelBase model)
         {
-            _model = model as CarShopModel;
-            if (_model != null)
+            var carModel = model as CarShopModel;
+            if (carModel != null)
             {
+                _model = carModel;
                 _carName.StateMachine.SendEvent(new ParamEvent<string>(string.Format("car{0}", _carId)));
                 _priceNode.EditedLine.Text = _shopConfig.Vehicles[_carId].Price.ToString();
 
