@@ -172,6 +172,8 @@ namespace BelviRen.Lobby.Shop
         /// </summary>
         protected override void DeinitializeControls(Node node)
         {
+            _userInfoHolder.ProfileChanged -= ProfileChanged;
+
             if (_onBoarding != null)
             {
                 _onBoarding.Destroy();
