@@ -347,6 +347,7 @@ namespace BelviRen.Play.Hud
 					}
 					ShowRateUs();
 					EnableControls(true);
+					_isBackKeyBlocked = false;
 				}
 				base.Update(time);
 				return;
@@ -424,10 +425,10 @@ namespace BelviRen.Play.Hud
 							_profile.Experience = _animateExperienceTo;
 							UpdateProfile(_onboarding);
 							EnableControls(true);
+							_isBackKeyBlocked = false;
 						}
 						SoundsCommon.StopProgress();
 						_animateExperience = false;
-						_isBackKeyBlocked = false;
 					}
 					// Linear fill over the second. For example, from 40 to 100 at 0.5s gives 70,
 					// drawn against _levelConfig.Points.
