@@ -33,6 +33,7 @@ namespace BelviRen.Play
 		private NodePool _powerupPool;
 		private NodePool _coinPool;
         private NodePool _kingCoinPool;
+        private bool _hasKingCoin;
         private NodePool _boosterPool;
         private NodePool _missilePool;
         private NodePool _missileWarningPool;
@@ -97,6 +98,7 @@ namespace BelviRen.Play
             using (var node = _powerupContentManager.Load<Node>("cont_coins.scene")) // проверяем наличие ресурса
             {
                 _kingCoinPool = new NodePool(_powerupContentManager, "cont_coins.scene");
+                _hasKingCoin = node != null;
                 if (node != null)
                     _kingCoinPool.Initialize(50);
             }
@@ -328,6 +330,11 @@ namespace BelviRen.Play
         {
             Node node = _coinPool.TakeNode();
             return node;
+        }
+
+        public bool HasKingCoin
+        {
+            get { return _hasKingCoin; }
         }
 
         public Node CreateKingCoinNode()

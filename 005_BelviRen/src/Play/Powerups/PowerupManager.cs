@@ -184,8 +184,8 @@ namespace BelviRen.Play.Powerups
 		    if (contestInfo != null)
 		    {
 		        // Contest coins stop spawning once the time left falls to the threshold or below,
-		        // and also while the contest is not yet initialized.
-		        if (contestInfo.LeftTime.TotalSeconds > _contestStopSpawnThreshold && contestInitialized)
+		        // while the contest is not yet initialized, and when their scene is absent.
+		        if (contestInfo.LeftTime.TotalSeconds > _contestStopSpawnThreshold && contestInitialized && _nodesFactory.HasKingCoin)
 		        {
 		            // Without configured chances, a single contest coin of the first amount type
 		            // drops.
