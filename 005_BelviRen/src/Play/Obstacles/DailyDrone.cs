@@ -40,9 +40,10 @@ namespace BelviRen.Play.Obstacles
 
             _params = enemyParams;
 
+            _body.Destroy();
             _body = new PhysicsNode();
-            // Created after the base Create, which already builds a body, so this replaces that
-            // reference with a second one.
+            // Created after the base Create, which already builds a body, so that body is destroyed
+            // first and replaced by this one.
             _body.Create(_node, physics, Box2D.XNA.BodyType.Dynamic, true, this);
             
             // Starts one body height above the box top, so it enters from outside.
