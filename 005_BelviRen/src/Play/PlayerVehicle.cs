@@ -578,9 +578,9 @@ namespace BelviRen.Play
             else if (touch is MoveEvent)
             { // Перемещение
                 var me = (MoveEvent)touch;
-                // The drag is scaled by 1.5 and stored until Update uses it; _x is moved on so
+                // The drag is scaled by 1.5 and added up until Update uses it; _x is moved on so
                 // each move gives only the new delta.
-                _dx = (me.MoveTouch.Location.X - _x) * 1.5f;
+                _dx += (me.MoveTouch.Location.X - _x) * 1.5f;
                 _x = me.MoveTouch.Location.X;
             }
             else if (touch is UpEvent || touch is CancelTouchEvent)
