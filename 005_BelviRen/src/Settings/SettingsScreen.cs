@@ -388,10 +388,10 @@ namespace BelviRen.Settings
         private Rectangle GetBounds(Node boundNode)
         {
             var posBounds = boundNode.BoundingRect;
-            // X and Y are taken crosswise from the node position here: the rectangle's Y gets
-            // Position.X and its X gets Position.Y, while width and height stay from BoundingRect.
-            posBounds.Y = (int)boundNode.TransformModel.Position.X;
-            posBounds.X = (int)boundNode.TransformModel.Position.Y;
+            // X and Y are taken from the node position here: the rectangle's X gets
+            // Position.X and its Y gets Position.Y, while width and height stay from BoundingRect.
+            posBounds.Y = (int)boundNode.TransformModel.Position.Y;
+            posBounds.X = (int)boundNode.TransformModel.Position.X;
             return posBounds;
         }
 
