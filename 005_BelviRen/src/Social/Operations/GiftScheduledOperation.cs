@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using BelviRen.Common;
 using BelviRen.Network.Utils;
 using BelviRen.Play;
+using MetroLog;
 
 namespace BelviRen.Social.Operations
 {
@@ -20,6 +21,7 @@ namespace BelviRen.Social.Operations
 
     public class GiftScheduledOperation : BaseScheduledOperation
     {
+        private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger<GiftScheduledOperation>();
         private readonly IOperationExecutor _operationExecutor;
 
         public GiftScheduledOperation(IOperationExecutor operationExecutor, GiftSchedulingConfig config)
@@ -33,7 +35,14 @@ namespace BelviRen.Social.Operations
         /// </summary>
         protected override async void OnTimerTick(object obj)
         {
-            await _operationExecutor.StartOperation<GetGiftOperation>().ConfigureAwait(false);
+            try
+            {
+                await _operationExecutor.StartOperation<GetGiftOperation>().ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Gift scheduled operation failed", ex);
+            }
         }
     }
 }
