@@ -4,11 +4,13 @@ using System.Threading.Tasks;
 using BelviRen.Payments;
 using BelviRen.Social.Services;
 using BelviRen.Utils;
+using MetroLog;
 
 namespace BelviRen.Social.Operations
 {
 	public class InitializePaymentsOperations : BaseAsyncOperation
 	{
+		private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger<InitializePaymentsOperations>();
 		private readonly IPaymentService _paymentService;
 		private readonly IUserInfoHolder _userInfoHolder;
 		private readonly ISocialService _socialService;
@@ -55,7 +57,16 @@ namespace BelviRen.Social.Operations
 			// Runs for every recovery result, including failed ones, so the profile is saved and
 			// sent even when no balance changed.
 			_userInfoHolder.SaveProfile();
-			await _socialService.SendProfile().ConfigureAwait(false);
+			try
+			{
+				await _socialService.SendProfile().ConfigureAwait(false);
+			}
+			catch (Exception e)
+			{
+				// The profile is already saved locally; a failed send is logged, not thrown from the
+				// async void handler.
+				Log.Error("Sending the profile failed", e);
+			}
 		}
 	}
 }
