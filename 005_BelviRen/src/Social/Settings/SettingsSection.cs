@@ -162,7 +162,15 @@ namespace BelviRen.Social.Settings
 
                 // Reading after taking the lock means the snapshot cannot change under the editor
                 // before Dispose writes it back.
-                _settingsDict = ToDictionary(_file.ReadAllLines());
+                try
+                {
+                    _settingsDict = ToDictionary(_file.ReadAllLines());
+                }
+                catch
+                {
+                    _lock.Dispose();
+                    throw;
+                }
             }
 
             public IReadOnlyList<string> ListKeys()
