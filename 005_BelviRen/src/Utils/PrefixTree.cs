@@ -159,7 +159,7 @@ namespace BelviRen.Utils
             {
                 // Values equal to default are skipped, so null values, and default values of value
                 // types, are never returned.
-                if (node._data != null)
+                if (!EqualityComparer<T>.Default.Equals(node._data, default(T)))
                     yield return node._data;
 
                 foreach (var child in node._children)
