@@ -108,9 +108,8 @@ namespace BelviRen.Lanmeza
             catch (Exception ex)
             {
                 capturedException = ExceptionDispatchInfo.Capture(ex);
-                // Here any exception, not only an auth failure, triggers the standalone login
-                // fallback.
-                isAuthException = true;
+                // Other failures do not trigger the standalone login fallback.
+                isAuthException = false;
                 _silentCrashTracker.TrackException(ex);
             }
 
@@ -149,7 +148,7 @@ namespace BelviRen.Lanmeza
 		}
 
 	    /// <summary>
-	    /// Unlike Share, only a LanmezaAuthException triggers the standalone login here; other
+	    /// As in Share, only a LanmezaAuthException triggers the standalone login here; other
 	    /// failures are tracked and rethrown without a login attempt.
 	    /// </summary>
 	    public async Task ShowInviteFriends(TopPanel top, IScreenShower screenShower)
