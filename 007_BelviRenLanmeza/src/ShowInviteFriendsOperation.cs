@@ -108,7 +108,15 @@ namespace BelviRen.Lanmeza
                 await _operationExecutor.StartOperation<LanmezaLoginOperation>();
             }
 
-            var response = await FuncEx.Make<LanmezaAddressBookWithStatus>(GetFriendsRequest).Wrap(Retry).Do();
+            LanmezaAddressBookWithStatus response;
+            try
+            {
+                response = await FuncEx.Make<LanmezaAddressBookWithStatus>(GetFriendsRequest).Wrap(Retry).Do();
+            }
+            finally
+            {
+                _loadingScreen.HideLoadingScreen();
+            }
 
             if (response != null && response.AppAddressBook != null)
             {
@@ -117,7 +125,6 @@ namespace BelviRen.Lanmeza
                 {
                     response.AppAddressBook.Remove(invitedFriendId);
                 }
-                _loadingScreen.HideLoadingScreen();
                 await ShowFriends(response.AppAddressBook.ToBelviRenUsers(_lanmezaAuthConfig));
             }
         }
