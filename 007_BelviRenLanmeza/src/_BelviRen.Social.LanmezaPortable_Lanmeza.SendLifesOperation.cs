@@ -129,8 +129,14 @@ namespace BelviRen.Lanmeza
 			{
 				// GetFriends is wrapped so auth errors are retried up to 2 times before the
 				// exception propagates.
-				this._friends = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._lanmezaApiService.GetFriends()), (Func<Task<LanmezaAddressBookWithStatus>> f) => this._exceptionHandlerFacade.RetryWhenAuthError<LanmezaAddressBookWithStatus>(f, 2)));
-				this._loadingScreen.HideLoadingScreen();
+				try
+				{
+					this._friends = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._lanmezaApiService.GetFriends()), (Func<Task<LanmezaAddressBookWithStatus>> f) => this._exceptionHandlerFacade.RetryWhenAuthError<LanmezaAddressBookWithStatus>(f, 2)));
+				}
+				finally
+				{
+					this._loadingScreen.HideLoadingScreen();
+				}
 				// A null result or null address book ends the operation quietly, and so does an
 				// empty filtered list, so no popup is shown.
 				if (this._friends != null && this._friends.AppAddressBook != null)
