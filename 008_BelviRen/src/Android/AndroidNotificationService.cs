@@ -194,8 +194,9 @@ namespace BelviRen.Android
             intent.PutExtra("title", title);
             intent.PutExtra("notificationType", type);
             intent.SetAction("com.google.android.c2dm.intent.RECEIVE");
-            // Request code 0 with CancelCurrent gives every local push the same slot, so a new one
-            // replaces the pending one, and Cancel matches it whatever the extras.
+            intent.SetData(global::Android.Net.Uri.FromParts("localpush", JsonConvert.SerializeObject(new[] { title, message, type }), null));
+            // The data built from title, message and type gives each distinct local push its own
+            // slot, so only one with the same content replaces the pending one, and Cancel matches it.
             var pendingIntent = PendingIntent.GetBroadcast(_activity, 0, intent, PendingIntentFlags.CancelCurrent);
             return pendingIntent;
         }

@@ -110,6 +110,12 @@ namespace Android.Content
 			return this;
 		}
 
+		public Intent SetData(Android.Net.Uri data)
+		{
+			Data = data;
+			return this;
+		}
+
 		public Intent SetType(string type)
 		{
 			Type = type;

@@ -20,6 +20,14 @@ namespace Android.Net
 		}
 
 		/// <summary>
+		/// An opaque URI of the scheme, the scheme-specific part and the fragment, the last two encoded.
+		/// </summary>
+		public static Uri FromParts(string scheme, string ssp, string fragment)
+		{
+			return new Uri(scheme + ":" + System.Uri.EscapeDataString(ssp) + (fragment == null ? "" : "#" + System.Uri.EscapeDataString(fragment)));
+		}
+
+		/// <summary>
 		/// The part before the first ':', or null for a relative reference.
 		/// </summary>
 		public string Scheme
