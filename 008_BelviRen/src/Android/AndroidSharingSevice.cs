@@ -24,8 +24,8 @@ namespace BelviRen.Android
             Intent sharingIntent = new Intent( Intent.ActionSend );
             sharingIntent.SetType( "text/plain" );
             sharingIntent.PutExtra( Intent.ExtraSubject, "\n\n" );
-            // The url goes in the originating-URI extra, not the text extra.
-            sharingIntent.PutExtra( Intent.ExtraOriginatingUri, url );
+            // The url goes in the text extra.
+            sharingIntent.PutExtra( Intent.ExtraText, url );
 
             _activity.StartActivity( Intent.CreateChooser( sharingIntent, "Invite more" ) );
 
