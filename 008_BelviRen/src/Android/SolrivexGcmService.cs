@@ -96,7 +96,7 @@ namespace BelviRen.Android
             notification.Flags = NotificationFlags.AutoCancel;
            
             notification.SetLatestEventInfo(context, title, message,
-                   PendingIntent.GetActivity(context, 1, uiIntent, PendingIntentFlags.UpdateCurrent));
+                   PendingIntent.GetActivity(context, UniqueNotificationId, uiIntent, PendingIntentFlags.UpdateCurrent));
             return notification;
         }
 
@@ -112,7 +112,7 @@ namespace BelviRen.Android
             notification.Flags = NotificationFlags.AutoCancel;
 
             notification.SetLatestEventInfo(context, title, message,
-                PendingIntent.GetActivity(context, 1, uiIntent, PendingIntentFlags.UpdateCurrent));
+                PendingIntent.GetActivity(context, UniqueNotificationId, uiIntent, PendingIntentFlags.UpdateCurrent));
 
             // The custom layout is applied only when the resource exists; otherwise the default
             // content set above stays.
@@ -137,6 +137,7 @@ namespace BelviRen.Android
             uiIntent.SetFlags(ActivityFlags.NewTask);
             uiIntent.SetFlags(ActivityFlags.FromBackground);
             uiIntent.PutExtra("notificationType", type);
+            ++UniqueNotificationId;
 
             // Big text style is used from API level 16; older versions get the custom layout
             // notification.
@@ -146,7 +147,7 @@ namespace BelviRen.Android
 
             if (notificationManager != null)
             {
-                notificationManager.Notify(++UniqueNotificationId, notification);
+                notificationManager.Notify(UniqueNotificationId, notification);
             }
         }
 
