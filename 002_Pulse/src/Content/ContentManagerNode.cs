@@ -58,8 +58,9 @@ namespace  Pulse.Content
 		public IHierarchicContentManager Parent{
 			get{ return _parent; }
 			set{
-                // _parent is assigned before the old and new parents are told, so their calls back
-                // into this setter see no change and stop.
+                // _parent is assigned before the old and new parents are told, so the new parent's
+                // call back into this setter sees no change; the old parent's RemoveChild sets it
+                // back to null, so the new parent is told through value.
                 if (value != _parent)
                 {
 					var oldParent = _parent;
@@ -68,8 +69,8 @@ namespace  Pulse.Content
 						oldParent.RemoveChild(this);
 					}
 					
-					if ( _parent != null){
-						_parent.AddChild(this);
+					if ( value != null){
+						value.AddChild(this);
 					}
 				}
 			}

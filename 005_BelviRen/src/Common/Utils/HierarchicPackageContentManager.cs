@@ -63,7 +63,8 @@ namespace BelviRen.Common.Utils
             get { return _parent; }
 
             // The field is set before the old parent's RemoveChild and the new parent's AddChild,
-            // so their calls back into this setter see no change and stop.
+            // so the new parent's call back into this setter sees no change; the old parent's
+            // RemoveChild sets it back to null, so the new parent is told through value.
             set
             {
                 if (value != _parent)
@@ -72,8 +73,8 @@ namespace BelviRen.Common.Utils
                     _parent = value;
                     if (oldParent != null)
                         oldParent.RemoveChild(this);
-                    if (_parent != null)
-                        _parent.AddChild(this);
+                    if (value != null)
+                        value.AddChild(this);
                 }
             }
         }
