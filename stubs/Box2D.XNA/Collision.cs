@@ -6,13 +6,21 @@ using Microsoft.Xna.Framework;
 
 namespace Box2D.XNA
 {
+	/// <summary>
+	/// The contact's manifold of the last step, handed to PreSolve; nothing reads its points.
+	/// </summary>
 	public struct Manifold
 	{
+	}
+
+
+	public struct WorldManifold
+	{
 		/// <summary>
-		/// The contact normal from fixture A towards fixture B, in A's body frame; left zero for
+		/// The contact normal from fixture A towards fixture B, in world coordinates; left zero for
 		/// sensor contacts, which have no manifold.
 		/// </summary>
-		public Vector2 _localNormal;
+		public Vector2 _normal;
 	}
 
 

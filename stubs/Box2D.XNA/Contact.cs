@@ -65,9 +65,11 @@ namespace Box2D.XNA
 		}
 
 
-		public void GetManifold(out Manifold manifold)
+		public void GetWorldManifold(out WorldManifold worldManifold)
 		{
-			manifold = Manifold;
+			worldManifold = new WorldManifold();
+			if (Touching && !IsSensor)
+				worldManifold._normal = Normal;
 		}
 
 

@@ -35,12 +35,6 @@ namespace Box2D.XNA
 		}
 
 
-		internal Vector2 RotateBack(Vector2 v)
-		{
-			return new Vector2(Cos * v.X + Sin * v.Y, -Sin * v.X + Cos * v.Y);
-		}
-
-
 		internal Vector2 Apply(Vector2 v)
 		{
 			return Position + Rotate(v);

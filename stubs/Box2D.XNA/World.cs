@@ -106,7 +106,7 @@ namespace Box2D.XNA
 						contact = new Contact(fixtureA, fixtureB);
 						_contacts.Add((fixtureA, fixtureB), contact);
 					}
-					Update(contact, touching, normal, bodyA.Transform);
+					Update(contact, touching, normal);
 				}
 			}
 		}
@@ -117,7 +117,7 @@ namespace Box2D.XNA
 		/// stops, and PreSolve for every touching pair without a sensor, which may disable it for
 		/// this step.
 		/// </summary>
-		private void Update(Contact contact, bool touching, Vector2 normal, Transform xfA)
+		private void Update(Contact contact, bool touching, Vector2 normal)
 		{
 			Manifold oldManifold = contact.Manifold;
 			bool wasTouching = contact.Touching;
@@ -127,8 +127,6 @@ namespace Box2D.XNA
 			contact.Touching = touching;
 			contact.Normal = normal;
 			contact.Manifold = new Manifold();
-			if (touching && !sensor)
-				contact.Manifold._localNormal = xfA.RotateBack(normal);
 			if (!touching)
 				_contacts.Remove((contact.GetFixtureA(), contact.GetFixtureB()));
 

@@ -78,12 +78,12 @@ namespace BelviRen.Play.PhysicsSystem
             // Contacts with bodies that have no ICollidable are ignored.
             if (fix1 != null && fix2 != null)
             {
-                Manifold manifold;
-                contact.GetManifold(out manifold);
-                fix1.OnCollide(fix2, new Vector2D(manifold._localNormal.X, manifold._localNormal.Y));
+                WorldManifold manifold;
+                contact.GetWorldManifold(out manifold);
+                fix1.OnCollide(fix2, new Vector2D(manifold._normal.X, manifold._normal.Y));
                 // The other side receives the normal negated, so each side sees the contact from
                 // its own point of view.
-                fix2.OnCollide(fix1, new Vector2D(-manifold._localNormal.X, -manifold._localNormal.Y));
+                fix2.OnCollide(fix1, new Vector2D(-manifold._normal.X, -manifold._normal.Y));
             }
         }
 
