@@ -79,7 +79,7 @@ namespace BelviRen.Play.Boosters
 
             // The distance is measured from the vehicle's Y at connect time, so the hold phase
             // ends after a fixed stretch of road rather than a fixed time.
-            _start = _vehicle.Position.Y;
+            _start = _vehicle.AnchorPosition.Y;
             _distance = GetBoosterDistance(_config, _level);
             // Config distance is scaled into physics units, then stretched by the duration
             // multiplier; e.g. 100 with a multiplier of 1.5 gives 150 before the physics scale.
