@@ -749,6 +749,10 @@ namespace BelviRen.Play.Obstacles
                 if (pattern[i])
                 {
                     var delay = delayFrom + (delayTo - delayFrom)*(float) RandomGenerator.GetDouble();
+                    if (obstacles[i] != null)
+                    {
+                        obstacles[i].Destroy();
+                    }
                     var missile = CreateMissile(i, delay);
                     obstacles[i] = missile;
                     linePattern[i] = missile;
