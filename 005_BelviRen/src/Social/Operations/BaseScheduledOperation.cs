@@ -28,13 +28,14 @@ namespace BelviRen.Social.Operations
         protected abstract void OnTimerTick(object obj);
 
         /// <summary>
-        /// Disposing cancels the loop. The field is not cleared, so Stop can run more than once.
+        /// Disposing cancels the loop and clears the field, so a second Stop does nothing.
         /// </summary>
         public void Stop()
         {
             if (_timer != null)
             {
                 _timer.Dispose();
+                _timer = null;
             }
         }
 
