@@ -122,8 +122,8 @@ public class AuthorizationHolder: IAuthorizationHolder, ISessionHolder
 
 	public bool IsFirstLogin
 	{
-		// Assumes Info is present once an authorization is set; a null Info here throws.
-		get { return _authorization != null && _authorization.Info.FirstAuth.GetValueOrDefault(); }
+		// Reads Info with a null check, like AuthId.
+		get { return _authorization != null && _authorization.Info != null && _authorization.Info.FirstAuth.GetValueOrDefault(); }
 	}
 
 	public string AuthId
