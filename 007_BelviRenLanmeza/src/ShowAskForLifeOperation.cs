@@ -111,10 +111,17 @@ namespace BelviRen.Lanmeza
                 await _operationExecutor.StartOperation<LanmezaLoginOperation>();
             }
             
-            // Auth errors are retried up to RetryCounter (2) times before giving up. If the result
-            // is null, or its AppAddressBook is null, the loading screen stays up and no popup is
-            // shown.
-            _friends = await FuncEx.Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
+            // Auth errors are retried up to RetryCounter (2) times before giving up. The loading
+            // screen is hidden once the request ends, whatever its result; a null result, or a
+            // null AppAddressBook, shows no popup.
+            try
+            {
+                _friends = await FuncEx.Do(Make(_lanmezaApiService.GetFriends).Wrap(f => _exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
+            }
+            finally
+            {
+                _loadingScreen.HideLoadingScreen();
+            }
 
             if (_friends != null)
             {
@@ -128,10 +135,6 @@ namespace BelviRen.Lanmeza
                         _friends.AppAddressBook.Remove(invitationsForFriend);
                     }
 
-                    // The loading screen is hidden only on the path that goes on to show the
-                    // popup.
-                    _loadingScreen.HideLoadingScreen();
-                    
                     if (_showAllFriends)
                     {
                         await ShowFriends(LanmezaContactEx.ToLifeBelviRenUsers(_friends.AppAddressBook, _lanmezaAuthConfig));
