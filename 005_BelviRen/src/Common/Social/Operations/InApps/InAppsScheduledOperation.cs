@@ -1,11 +1,13 @@
 using System;
 using BelviRen.Social.Operations;
 using BelviRen.Common.InApp;
+using MetroLog;
 
 namespace BelviRen.Common.Social.Operations.InApps
 {
     public class InAppsScheduledOperation: BaseScheduledOperation
     {
+        private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger<InAppsScheduledOperation>();
         private readonly IOperationExecutor _operationExecutor;
 
         /// <summary>
@@ -20,7 +22,14 @@ namespace BelviRen.Common.Social.Operations.InApps
         protected override async void OnTimerTick(object obj)
         {
             // Each tick only hands UpdateInAppsOperation to the executor, which runs the update.
-            await _operationExecutor.StartOperation<UpdateInAppsOperation>();
+            try
+            {
+                await _operationExecutor.StartOperation<UpdateInAppsOperation>();
+            }
+            catch (Exception ex)
+            {
+                Log.Error("In-apps scheduled operation failed", ex);
+            }
         }
     }
 }
