@@ -44,7 +44,8 @@ namespace BelviRen.Common
                 // Only social mode fetches gifts; otherwise the operation completes without a
                 // network call or any event.
                 var giftListResponse = await _giftService.ListGifts();
-                MaybeOperations.Do(giftListResponse, ListGiftReceive);
+                if (giftListResponse.HasValue)
+                    await ListGiftReceive(giftListResponse.Value);
 
                 // Asking requests are forwarded only when the list response has a value and a
                 // non-empty AskingList.
@@ -62,7 +63,7 @@ namespace BelviRen.Common
         /// Collects each listed gift that has an id, one at a time; the lives, the event and
         /// GiftReceived follow only when at least one gift was collected.
         /// </summary>
-        private async void ListGiftReceive(GiftListResponse response)
+        private async Task ListGiftReceive(GiftListResponse response)
         {
             int count = 0;
             if (response.Gifts != null)
