@@ -29,11 +29,16 @@ namespace BelviRen.Downloading
         private void OnDownloadStateChanged(DownloadStateChangedArgs obj)
         {
             // Events for tasks this batch did not start are ignored.
-            if (obj.State == DownloadState.Completed && _runningDownloads.Contains(obj.Task))
+            bool isOwnTask;
+            lock (_runningDownloads)
+            {
+                isOwnTask = _runningDownloads.Contains(obj.Task);
+            }
+            if (obj.State == DownloadState.Completed && isOwnTask)
             {
                 OnComplete(obj.Task);
             }
-            else if ((obj.State == DownloadState.Failed || obj.State == DownloadState.NotFound) && _runningDownloads.Contains(obj.Task))
+            else if ((obj.State == DownloadState.Failed || obj.State == DownloadState.NotFound) && isOwnTask)
             {
                 OnFailed(obj.Task);
             }
