@@ -46,10 +46,11 @@ namespace BelviRen.Downloading
 			int contentLength = await GetContentLengthSafe(task, token).ConfigureAwait(false);
 
 			// -1 comes from a cancelled size check, which has already raised Suspended, so
-			// listeners then also see Failed.
+			// Failed is raised only for a zero length.
 			if (contentLength <= 0)
 			{
-				DownloadStateChanged.Invoke(new DownloadStateChangedArgs(task, DownloadState.Failed));
+				if (contentLength == 0)
+					DownloadStateChanged.Invoke(new DownloadStateChangedArgs(task, DownloadState.Failed));
 
 				return;
 			}
@@ -133,6 +134,9 @@ namespace BelviRen.Downloading
 			using (HttpClient currentClient = _httpFactory.CreateHttpClient())
 			using (var responseMessage = await currentClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token))
 			{
+				// A server that ignores the range sends the whole file, so it is written from the start.
+				if (responseMessage.StatusCode != System.Net.HttpStatusCode.PartialContent)
+					targetStream.Seek(0, SeekOrigin.Begin);
 				using (var httpStream = await responseMessage.Content.ReadAsStreamAsync())
 				{
 					var targetLength = targetStream.Length;
@@ -172,6 +176,11 @@ namespace BelviRen.Downloading
 			{
 				targetStream.Dispose();
 				DownloadStateChanged.Invoke(new DownloadStateChangedArgs(task, DownloadState.Completed, contentLength, currentLength));
+			}
+			else
+			{
+				targetStream.Dispose();
+				DownloadStateChanged.Invoke(new DownloadStateChangedArgs(task, DownloadState.Failed, contentLength, currentLength));
 			}
 		}
 

@@ -57,6 +57,37 @@ namespace BelviRen.Tests.Services
 			Assert.Equal(DownloadState.Unknown, manager.GetDownloadState(task));
 		}
 
+		[Fact]
+		public async Task AResumedDownloadThatTheServerSendsWholeEndsWithTheWholeFile()
+		{
+			var fileSystem = GameFileSystem.Create();
+			var manager = new DownloadManager(new FileDownloader(fileSystem, this, new DownloadingParams()), new CurrentDownloadsList(new SettingsManager(fileSystem, new FileSystemLock())));
+			var done = new TaskCompletionSource<DownloadState>();
+			manager.DownloadStateChanged += args =>
+			{
+				if (args.State != DownloadState.Downloading)
+					done.TrySetResult(args.State);
+			};
+			var body = new byte[100000];
+			new Random(2).NextBytes(body);
+			var port = BelviRen.Tests.Network.PassThroughFacade.FreePort();
+			var task = new DownloadTask(new DownloadId("PO", "8"), "http://127.0.0.1:" + port + "/po/8.png", "$CACHE/PO/8.png");
+			var path = fileSystem.SubstituteVars(task.Destination);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, body[..70000]);
+
+			using (var listener = new HttpListener())
+			{
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				var serving = Serve(listener, body);
+				manager.StartDownload(task);
+				Assert.Equal(DownloadState.Completed, await done.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+			}
+
+			Assert.Equal(body, File.ReadAllBytes(path));
+		}
+
 		private static async Task Serve(HttpListener listener, byte[] body)
 		{
 			while (listener.IsListening)
