@@ -174,6 +174,8 @@ namespace BelviRen.Lobby.Challenge
         {
             // The popup has already taken the coins. Each skip gets a fresh shop event id.
             NextChallenge();
+            _challengeSystem.Save();
+            _userInfoHolder.SaveProfile();
             _shopId = EventTokenGenerator.GenerateEventToken();
             ShopEvent shopEvent = new ShopEvent(_userInfoHolder, _shopId, ShopCategory.SkipChallenge, "skip_challenge", _challengeSystem.SkipCost, Currency.Coins);
             _analyticsService.TrackEvent(shopEvent);
