@@ -219,7 +219,7 @@ namespace BelviRen.Lobby.InviteFriends
             // UpdateSelectAllState calls that read it.
             SetFriendsList(_models);
             _tree = BuildTree(_models);
-            _model.SelectAll(_defaultCheckboxesValue);
+            _model.SelectAll(_defaultCheckboxesValue && (_selectAllBtn != null || _model.Models.Count() <= _maxInvitationsNumber));
             UpdateSelectAllState();
         }
         
