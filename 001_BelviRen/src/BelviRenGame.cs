@@ -251,7 +251,7 @@ namespace BelviRen
         {
             try
             {
-            await _operationExecutor.StartOperation<DetectLocaleOperation>().ConfigureAwait(false);
+            await _operationExecutor.StartOperation<DetectLocaleOperation>();
 
             _menuNodesFactory = _bootstrapper.Resolve<MenuNodesFactory>();
             _analyticsService = _bootstrapper.Resolve<IAnalyticsService>();
@@ -739,8 +739,7 @@ namespace BelviRen
             SaveProfile();
             SoundsCommon.PlayLobbyMusic();
 
-            // ConfigureAwait(false) means the lobby view update may run off the game thread.
-            await _operationExecutor.StartOperation<GoToLobbyOperation>().ConfigureAwait(false);
+            await _operationExecutor.StartOperation<GoToLobbyOperation>();
 
             _lobby.UpdateView();
         }

@@ -107,9 +107,9 @@ namespace BelviRen.Challenge
         {
             if (!Unlocked)
             {
-                // _missionCompleted is not reset here, so IsChallengeCompleted can still read data
-                // from an earlier load.
+                // _missionCompleted is reset too, so no stale flags from an earlier load remain.
                 _missions = new Mission[0];
+                _missionCompleted = new bool[0];
                 return;
             }
 

@@ -638,9 +638,8 @@ namespace BelviRen.Play
 			{
 				var moveEvent = (MoveEvent)touch;
 				// Sideways drag is amplified by 1.5 and kept until the next Update consumes it.
-				// Moves arriving between updates overwrite one another, so only the last delta is
-				// used.
-				_dx = (moveEvent.MoveTouch.Location.X - _x)*1.5f;
+				// Moves arriving between updates add up, so no delta is lost.
+				_dx += (moveEvent.MoveTouch.Location.X - _x)*1.5f;
 				_x = moveEvent.MoveTouch.Location.X;
 			}
 			else if (touch is UpEvent || touch is CancelTouchEvent)

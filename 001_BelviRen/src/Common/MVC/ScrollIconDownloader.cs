@@ -122,13 +122,13 @@ namespace BelviRen.Common.MVC
         /// </summary>
         public void OnDownloadComplete(IDownloadTask downloadTask)
         {
-            int completedCount = System.Threading.Interlocked.Increment(ref _completedCount);
+            System.Threading.Interlocked.Increment(ref _completedCount);
             if(!_taskModelDict.ContainsKey(downloadTask))
                 return;
             lock (_completed)
             {
                 _completed.AddRange(_taskModelDict[downloadTask].Select(model => new IconDownload(downloadTask, model)));
-                UpdateIfNeeded(completedCount);
+                UpdateIfNeeded(System.Threading.Volatile.Read(ref _completedCount));
             }
         }
 

@@ -309,6 +309,7 @@ namespace BelviRen.Play.Hud
                     ShowRateUs();
                     // Controls stay disabled from the level-up until the popup closes.
                     EnableControls(true);
+                    _isBackKeyBlocked = false;
                 }
                 base.Update(time);
                 return;
@@ -370,12 +371,10 @@ namespace BelviRen.Play.Hud
                             _profile.Experience = _animateExperienceTo;
                             UpdateProfile(_onboarding);
                             EnableControls(true);
+                            _isBackKeyBlocked = false;
                         }
                         SoundsCommon.StopProgress();
                         _animateExperience = false;
-                        // The back key stays blocked from Create until the experience bar has
-                        // finished.
-                        _isBackKeyBlocked = false;
                         HandleUpdateCarPopup();
                     }
                     // Linear fill. For example, from 40 to 90 with 0.5 s elapsed, the bar shows 40

@@ -52,6 +52,7 @@ namespace BelviRen.Play.Obstacles
             _background = background;
             _playerVehicle = playerVehicle;
             _powerupConfig = enemyParams;
+            _body.Destroy();
             _body = new PhysicsNode();
             _body.Create(_node, physics, Box2D.XNA.BodyType.Dynamic, true, this);
 

@@ -2,6 +2,7 @@ using BelviRen.Common;
 using BelviRen.Play;
 using BelviRen.Social.Operations;
 using BelviRen.Utils;
+using MetroLog;
 using System;
 
 namespace BelviRen.Social.Operations
@@ -22,6 +23,7 @@ namespace BelviRen.Social.Operations
 
     public class GiftScheduledOperation : BaseScheduledOperation
     {
+        private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger<GiftScheduledOperation>();
         private readonly IOperationExecutor _operationExecutor;
 
         /// <summary>
@@ -40,7 +42,14 @@ namespace BelviRen.Social.Operations
         /// </summary>
         protected override async void OnTimerTick(object obj)
         {
-            await _operationExecutor.StartOperation<GetGiftOperation>();
+            try
+            {
+                await _operationExecutor.StartOperation<GetGiftOperation>();
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Gift scheduled operation failed", ex);
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using BelviRen.Utils;
+using MetroLog;
 
 namespace BelviRen.Social.Operations
 {
@@ -14,6 +15,7 @@ namespace BelviRen.Social.Operations
     /// </summary>
     public class InitializePaymentsOperations : BaseAsyncOperation
     {
+        private static readonly ILogger Log = LogManagerFactory.DefaultLogManager.GetLogger<InitializePaymentsOperations>();
         private readonly IPaymentService _paymentService;
         private readonly IUserInfoHolder _userInfoHolder;
         private readonly ISocialService _socialService;
@@ -52,7 +54,16 @@ namespace BelviRen.Social.Operations
             // The profile is saved and sent whatever the purchase status, including when the gems
             // were left unchanged.
             _userInfoHolder.SaveProfile();
-            await _socialService.SendProfile().ConfigureAwait(false);
+            try
+            {
+                await _socialService.SendProfile().ConfigureAwait(false);
+            }
+            catch (Exception e)
+            {
+                // The profile is already saved locally; a failed send is logged, not thrown from the
+                // async void handler.
+                Log.Error("Sending the profile failed", e);
+            }
         }
     }
 }

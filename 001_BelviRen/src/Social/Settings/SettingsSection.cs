@@ -64,8 +64,16 @@ namespace BelviRen.Social.Settings
 				_lock = _fileSystemLock.Lock(_file);
 
 				// Duplicate keys in the file make ToDictionary throw here, after the lock is
-				// already taken.
-				_settingsDict = ToDictionary(file.ReadAllLines());
+				// already taken, so the lock is released before rethrowing.
+				try
+				{
+					_settingsDict = ToDictionary(file.ReadAllLines());
+				}
+				catch
+				{
+					_lock.Dispose();
+					throw;
+				}
 			}
 
 			public IReadOnlyList<string> ListKeys()
