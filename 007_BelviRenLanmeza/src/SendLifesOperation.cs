@@ -31,8 +31,7 @@ namespace BelviRen.Lanmeza
 	public class SendLifesOperation : BaseAsyncOperation
 	{
 		/// <summary>
-		/// Retry count for auth errors; the GetFriends call passes the literal 2 rather than this
-		/// constant.
+		/// Retry count for auth errors.
 		/// </summary>
 		private const int RetryCounter = 2;
 
@@ -110,10 +109,9 @@ namespace BelviRen.Lanmeza
 			this._eventsFactory = eventsFactory;
 			this._exceptionHandlerFacade = exceptionHandlerFacade;
 			this._uiExceptionHandlerFacade = uiExceptionHandlerFacade;
-			int? num = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount;
 			// Falls back to 10 selectable invites when the config leaves MaxLanmezaInvitesCount
 			// unset.
-			this._maxInvitesCount = ((!num.HasValue) ? 10 : num.Value);
+			this._maxInvitesCount = configProvider.Get<GameConfig>(KnownConfigs.Config.GetDescription()).MaxLanmezaInvitesCount ?? 10;
 			this._taskCompletionSource = new TaskCompletionSource<VoidType>();
 			this._giftService = giftService;
 			this._requestList = requestList;
@@ -131,7 +129,7 @@ namespace BelviRen.Lanmeza
 				// exception propagates.
 				try
 				{
-					this._friends = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._lanmezaApiService.GetFriends()), (Func<Task<LanmezaAddressBookWithStatus>> f) => this._exceptionHandlerFacade.RetryWhenAuthError<LanmezaAddressBookWithStatus>(f, 2)));
+					this._friends = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._lanmezaApiService.GetFriends()), f => this._exceptionHandlerFacade.RetryWhenAuthError(f, RetryCounter)));
 				}
 				finally
 				{
@@ -167,18 +165,17 @@ namespace BelviRen.Lanmeza
 				List<BelviRenUser> friendList = friends.ToList();
 				this._popup = new SendLifesPopup(this._giftService, friendList, this._userAvatarProvider, this._downloadTaskCreator, this._downloader, false, this._maxInvitesCount);
 				this._popup.Create(this._menuFactory, this._top);
-				this._popup.SendLifeButtonNodeClicked += new Action(this.SendLifeButtonNodeClicked);
-				this._popup.QuitButtonNodeClicked += new Action(this.QuitButtonNodeClicked);
+				this._popup.SendLifeButtonNodeClicked += this.SendLifeButtonNodeClicked;
+				this._popup.QuitButtonNodeClicked += this.QuitButtonNodeClicked;
 				this._screenShower.Show(this._popup);
 				// Event5 marks the popup being shown; a failure while building or showing it is
 				// tracked as Fail and rethrown.
-				this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Event5));
+				this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Event5));
 				return this._taskCompletionSource.Task;
 			}
-			catch (Exception ex)
+			catch (Exception exception)
 			{
-				Exception exception = ex;
-				this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Fail).AddAdditionalParams(exception.Message));
+				this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Fail).AddAdditionalParams(exception.Message));
 				throw;
 			}
 		}
@@ -194,19 +191,19 @@ namespace BelviRen.Lanmeza
 			this._popup.DisableInviteButton();
 			// Keeps only selected ids that are keys in the address book whose contact has Has set;
 			// other selections are dropped silently.
-			List<string> usersToAsk = this._popup.SelectedItems.Where((string u) => this._friends.AppAddressBook.Where((KeyValuePair<string, LanmezaContact> v) => v.Value.Has).Select((KeyValuePair<string, LanmezaContact> x) => x.Key).Contains(u)).ToList();
+			List<string> usersToAsk = this._popup.SelectedItems.Where(u => this._friends.AppAddressBook.Where(v => v.Value.Has).Select(x => x.Key).Contains(u)).ToList();
 			List<string> usersToAskCopy = new List<string>();
 			usersToAskCopy.AddRange(usersToAsk);
 			// When nothing eligible is selected, no message is sent, and the button and loading
 			// screen are simply restored.
 			if (usersToAskCopy.Count > 0)
 			{
-				this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Event6).AddAdditionalParams(usersToAskCopy.Count.ToString()));
+				this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Event6).AddAdditionalParams(usersToAskCopy.Count.ToString()));
 				MessageConfig messageConfig = this._configProvider.Get<MessageConfig>(KnownConfigs.Message.GetDescription());
 				// The literal 2 is passed through to SendMessage as-is. Errors go through
 				// MessagesHandler, and the message text, link and button label come from
 				// MessageConfig.
-				MessageSentResult result = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._socailConnector.SendMessage(2, messageConfig.LivesMessage, messageConfig.LivesLink, messageConfig.LivesButtonText, usersToAsk.ToArray<string>())), new Func<Func<Task<MessageSentResult>>, Task<MessageSentResult>>(this._uiExceptionHandlerFacade.MessagesHandler)));
+				MessageSentResult result = await FuncEx.Do(FuncEx.Wrap(FuncEx.Make(() => this._socailConnector.SendMessage(2, messageConfig.LivesMessage, messageConfig.LivesLink, messageConfig.LivesButtonText, usersToAsk.ToArray())), this._uiExceptionHandlerFacade.MessagesHandler));
 				// Only users the result reports as invited are removed from the popup, so failed
 				// recipients stay selectable. A null result passes null here.
 				this._popup.RemoveFriends(result?.InvitedUsers);
@@ -223,7 +220,7 @@ namespace BelviRen.Lanmeza
 
 		protected void QuitButtonNodeClicked()
 		{
-			this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Close));
+			this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.InviteLanmezaButtonClick).AddEventValue(GenericEvent.EventValue.Close));
 			this.Close();
 		}
 
@@ -233,8 +230,8 @@ namespace BelviRen.Lanmeza
 		/// </summary>
 		protected void Close()
 		{
-			this._popup.SendLifeButtonNodeClicked -= new Action(this.SendLifeButtonNodeClicked);
-			this._popup.QuitButtonNodeClicked -= new Action(this.QuitButtonNodeClicked);
+			this._popup.SendLifeButtonNodeClicked -= this.SendLifeButtonNodeClicked;
+			this._popup.QuitButtonNodeClicked -= this.QuitButtonNodeClicked;
 			this._screenShower.Hide();
 			this._taskCompletionSource.TrySetResult(VoidType.Value);
 		}
