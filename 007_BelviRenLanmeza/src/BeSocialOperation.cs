@@ -60,14 +60,13 @@ namespace BelviRen.Lanmeza
 					// The Ok invite event is tracked only after the login operation completes
 					// without throwing.
 					await this._operationExecutor.StartOperation<LanmezaLoginOperation>();
-					this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.Invite).AddEventValue(GenericEvent.EventValue.Ok));
+					this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.Invite).AddEventValue(GenericEvent.EventValue.Ok));
 				}
-				catch (Exception ex)
+				catch (Exception exception)
 				{
-					Exception exception = ex;
 					// A failed login logs a Fail event carrying the exception message, then
 					// rethrows so the caller still sees the error.
-					this._analyticsService.TrackEvent((IClientEvent)this._eventsFactory.CreatePredefined(GenericEvent.EventName.Invite).AddEventValue(GenericEvent.EventValue.Fail).AddAdditionalParams(exception.Message));
+					this._analyticsService.TrackEvent(this._eventsFactory.CreatePredefined(GenericEvent.EventName.Invite).AddEventValue(GenericEvent.EventValue.Fail).AddAdditionalParams(exception.Message));
 					throw;
 				}
 			}

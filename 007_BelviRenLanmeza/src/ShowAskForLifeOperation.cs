@@ -102,11 +102,11 @@ namespace BelviRen.Lanmeza
         {
             _loadingScreen.ShowLoadingScreen();
          
-            string result = _sessionHolder.LanmezaSessionToken;
+            string sessionToken = _sessionHolder.LanmezaSessionToken;
             
             // The stored token may hold the literal text "null" or "(null)" as well as being
             // empty, and each of these means the player is not signed in.
-            if(string.IsNullOrEmpty(result) || result == "null" || result == "(null)")
+            if(string.IsNullOrEmpty(sessionToken) || sessionToken == "null" || sessionToken == "(null)")
             {
                 await _operationExecutor.StartOperation<LanmezaLoginOperation>();
             }
@@ -129,10 +129,10 @@ namespace BelviRen.Lanmeza
                 {
                     // Removes friends who already have valid invitations, so the same person is
                     // not asked twice while an invitation is still valid.
-                    var invitationsForFriends = _invitationService.GetFriendIdsWithValidInvitations();
-                    foreach (var invitationsForFriend in invitationsForFriends)
+                    var invitedFriendIds = _invitationService.GetFriendIdsWithValidInvitations();
+                    foreach (var invitedFriendId in invitedFriendIds)
                     {
-                        _friends.AppAddressBook.Remove(invitationsForFriend);
+                        _friends.AppAddressBook.Remove(invitedFriendId);
                     }
 
                     if (_showAllFriends)
@@ -221,7 +221,7 @@ namespace BelviRen.Lanmeza
             {
                 // Message kind 1 is used for invitations and kind 2 for life requests. A null
                 // result counts as nobody invited.
-                var inviteResult = await FuncEx.Do(Make(() => _socailConnector.SendMessage(1, messageConfig.InviteMessage,
+                var inviteResult = await FuncEx.Do(Make(() => _socailConnector.SendMessage((int)LanmezaMessageType.Invite, messageConfig.InviteMessage,
                     messageConfig.InviteLink, messageConfig.BragButtonText, usersToInvite.ToArray())).Wrap(_uiExceptionHandlerFacade.MessagesHandler));
                 invitesIds.AddRange(inviteResult?.InvitedUsers ?? new List<string>());
             }
