@@ -98,9 +98,9 @@ namespace BelviRen.Lanmeza
             {
                 await _operationExecutor.StartOperation<ShowInviteFriendsOperation>(_loadingScreen, top, screenShower, _screenShower);
             }
-            catch (LanmezaAuthException vex)
+            catch (LanmezaAuthException authException)
             {
-                capturedException = ExceptionDispatchInfo.Capture(vex);
+                capturedException = ExceptionDispatchInfo.Capture(authException);
                 // Auth failures are not sent to the crash tracker, since they are handled by the
                 // fallback login below.
                 isAuthException = true; // cannot await in the `catch` block, so use a flag variable
@@ -159,9 +159,9 @@ namespace BelviRen.Lanmeza
             {
                 await _operationExecutor.StartOperation<ShowInviteFriendsOperation>(_loadingScreen, top, screenShower, _screenShower);
             }
-            catch (LanmezaAuthException vex)
+            catch (LanmezaAuthException authException)
             {
-                capturedException = ExceptionDispatchInfo.Capture(vex);
+                capturedException = ExceptionDispatchInfo.Capture(authException);
                 isAuthException = true; // cannot await in the `catch` block, so use a flag variable
             }
             catch (Exception ex)
@@ -195,9 +195,9 @@ namespace BelviRen.Lanmeza
             {
                 await _operationExecutor.StartOperation<SendLifesOperation>(_loadingScreen, top, screenShower, _screenShower, requestList);
             }
-            catch (LanmezaAuthException vex)
+            catch (LanmezaAuthException authException)
             {
-                capturedException = ExceptionDispatchInfo.Capture(vex);
+                capturedException = ExceptionDispatchInfo.Capture(authException);
             }
             catch (Exception ex)
             {
@@ -221,9 +221,9 @@ namespace BelviRen.Lanmeza
                 // show operations.
                 await _operationExecutor.StartOperation<ShowAskForLifeOperation>(showAllFriends, _loadingScreen, top, screenShower, _screenShower);
             }
-            catch (LanmezaAuthException vex)
+            catch (LanmezaAuthException authException)
             {
-                capturedException = ExceptionDispatchInfo.Capture(vex);
+                capturedException = ExceptionDispatchInfo.Capture(authException);
                 isAuthException = true; // cannot await in the `catch` block, so use a flag variable
             }
             catch (Exception ex)

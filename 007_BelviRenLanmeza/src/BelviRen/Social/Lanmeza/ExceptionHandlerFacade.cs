@@ -52,8 +52,7 @@ namespace BelviRen.Social.Lanmeza
 			BelviRen.Network.SessionExpiredException sessionEx = null;
 			try
 			{
-				var result = await taskFactory(request).ConfigureAwait(false);
-				return result;
+				return await taskFactory(request).ConfigureAwait(false);
 			}
 			catch (BelviRen.Network.SessionExpiredException ex)
 			{
@@ -68,14 +67,14 @@ namespace BelviRen.Social.Lanmeza
 				{
 					try
 					{
-						var da = await this._authorizationService.Value.AuthorizeByKey(auth).ConfigureAwait(false);
-						this._authorizationHolder.SetAuthorization(da);
+						var authorization = await this._authorizationService.Value.AuthorizeByKey(auth).ConfigureAwait(false);
+						this._authorizationHolder.SetAuthorization(authorization);
 						// Only a BaseRequest can carry the new session; any other request type
 						// falls through and the original SessionExpiredException is thrown.
-						var myreq = request as BelviRen.Social.Network.Api.Common.Dto.BaseRequest;
-						if (myreq!=null)
+						var baseRequest = request as BelviRen.Social.Network.Api.Common.Dto.BaseRequest;
+						if (baseRequest!=null)
 						{
-							myreq.Session=da.Session;
+							baseRequest.Session=authorization.Session;
 							// The repeat is a single attempt, so a second expiry from it
 							// propagates and is not re-authorized again.
 							return await taskFactory(request).ConfigureAwait(false);
@@ -91,12 +90,12 @@ namespace BelviRen.Social.Lanmeza
 				}
 				else
 				{
-					var da = await this._authorizationService.Value.AuthorizeDeviceLocal().ConfigureAwait(false);
-					this._authorizationHolder.SetAuthorization(da);
-					var myreq = request as BelviRen.Social.Network.Api.Common.Dto.BaseRequest;
-					if (myreq!=null)
+					var authorization = await this._authorizationService.Value.AuthorizeDeviceLocal().ConfigureAwait(false);
+					this._authorizationHolder.SetAuthorization(authorization);
+					var baseRequest = request as BelviRen.Social.Network.Api.Common.Dto.BaseRequest;
+					if (baseRequest!=null)
 					{
-						myreq.Session=da.Session;
+						baseRequest.Session=authorization.Session;
 						return await taskFactory(request).ConfigureAwait(false);
 					}
 				}
@@ -107,26 +106,25 @@ namespace BelviRen.Social.Lanmeza
 		{
 			try
 			{
-				var resp = await taskFactory().ConfigureAwait(false);
-				return resp;
+				return await taskFactory().ConfigureAwait(false);
 			}
 			catch (System.Exception ex)
 			{
-				System.Exception ex2 = null;
+				System.Exception connectivityException = null;
 				// A direct WebException or TaskCanceledException, or one wrapped one level deep,
 				// counts as lost connectivity; deeper nesting does not.
 				if (ex is System.Net.WebException)
-					ex2=ex;
+					connectivityException=ex;
 				else if (ex.InnerException!=null&&ex.InnerException is System.Net.WebException)
-					ex2=ex.InnerException;
+					connectivityException=ex.InnerException;
 				else if (ex is System.Threading.Tasks.TaskCanceledException)
-					ex2=ex;
+					connectivityException=ex;
 				else if (ex.InnerException!=null&&ex.InnerException is System.Threading.Tasks.TaskCanceledException)
-					ex2=ex.InnerException;
-				if (ex2!=null)
+					connectivityException=ex.InnerException;
+				if (connectivityException!=null)
 				{
-					if (((ex2 is System.Net.WebException)||(ex2 is System.Threading.Tasks.TaskCanceledException)))
-						throw new BelviRen.Network.NoInternetException(ex2);
+					if (((connectivityException is System.Net.WebException)||(connectivityException is System.Threading.Tasks.TaskCanceledException)))
+						throw new BelviRen.Network.NoInternetException(connectivityException);
 				}
 				throw;
 			}
@@ -136,47 +134,45 @@ namespace BelviRen.Social.Lanmeza
 			// Three calls in total, with no delay between them; after the third
 			// NoInternetException the last one is rethrown.
 			var triesRemaining = 3;
-			BelviRen.Network.NoInternetException ex = null;
+			BelviRen.Network.NoInternetException lastException = null;
 			while (triesRemaining>0)
 			{
 				try
 				{
-					var result = await taskFactory().ConfigureAwait(false);
-					return result;
+					return await taskFactory().ConfigureAwait(false);
 				}
-				catch (BelviRen.Network.NoInternetException ex2)
+				catch (BelviRen.Network.NoInternetException exception)
 				{
 					triesRemaining--;
-					ex=ex2;
+					lastException=exception;
 				}
 			}
-			throw ex;
+			throw lastException;
 		}
 		public async System.Threading.Tasks.Task<TResponse> RetryWhenServerError<TResponse>(System.Func<System.Threading.Tasks.Task<TResponse>> taskFactory)
 		{
 			// Server and parse errors share one budget of three calls, and whichever failed last
 			// is rethrown.
 			var triesRemaining = 3;
-			System.Exception ex = null;
+			System.Exception lastException = null;
 			while (triesRemaining>0)
 			{
 				try
 				{
-					var result = await taskFactory().ConfigureAwait(false);
-					return result;
+					return await taskFactory().ConfigureAwait(false);
 				}
-				catch (BelviRen.Network.ServerException ex2)
+				catch (BelviRen.Network.ServerException exception)
 				{
 					triesRemaining--;
-					ex=ex2;
+					lastException=exception;
 				}
-				catch (BelviRen.Network.ParseException ex2)
+				catch (BelviRen.Network.ParseException exception)
 				{
 					triesRemaining--;
-					ex=ex2;
+					lastException=exception;
 				}
 			}
-			throw ex;
+			throw lastException;
 		}
 		public async System.Threading.Tasks.Task<TResponse> ParseResponseError<TResponse>(System.Func<System.Threading.Tasks.Task<TResponse>> taskFactory)
 		{
@@ -194,24 +190,23 @@ namespace BelviRen.Social.Lanmeza
 		}
 		public async System.Threading.Tasks.Task<TResponse> SocialNotAuthorized<TResponse>(System.Func<System.Threading.Tasks.Task<TResponse>> taskFactory)
 		{
-			System.Exception ex3 = null;
+			System.Exception authException = null;
 			try
 			{
 				return await taskFactory().ConfigureAwait(false);
 			}
 			catch (BelviRen.Network.SocialAuthenticationException ex)
 			{
-				ex3=ex;
+				authException=ex;
 			}
 			// The messenger connection is restored before the single repeat; a failure from that
 			// repeat propagates as is.
-			if (ex3!=null)
+			if (authException!=null)
 			{
 				await this._socialConnector.Value.ConnectStandalone(true);
-				var result = await taskFactory().ConfigureAwait(false);
-				return result;
+				return await taskFactory().ConfigureAwait(false);
 			}
-			throw ex3;
+			throw authException;
 		}
 		/// <summary>
 		/// With the default of 1 there is no retry: the first LanmezaAuthException is reported and
@@ -224,8 +219,7 @@ namespace BelviRen.Social.Lanmeza
 			{
 				try
 				{
-					var result = await taskFactory().ConfigureAwait(false);
-					return result;
+					return await taskFactory().ConfigureAwait(false);
 				}
 				catch (BelviRen.Lanmeza.LanmezaAuthException ex)
 				{
