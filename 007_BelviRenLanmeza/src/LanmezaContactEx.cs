@@ -14,7 +14,7 @@ namespace BelviRen.Lanmeza
         {
             if (contact != null)
             {
-                BelviRenUser ret = new BelviRenUser
+                return new BelviRenUser
                 {
                     FirstName = string.Empty,
                     LastName = string.Empty,
@@ -22,7 +22,6 @@ namespace BelviRen.Lanmeza
                     AvatarUrl = string.Format(lanmezaAuthConfig.AvatarUrl, contact.Photo),
                     Id = id
                 };
-                return ret;
             }
             return null;
         }

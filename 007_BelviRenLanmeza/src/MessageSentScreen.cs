@@ -14,7 +14,7 @@ namespace BelviRen.Lanmeza
 		public void Create(MenuNodesFactory menuNodesFactory)
 		{
 			// Passes no top panel, so the screen is shown without one.
-			base.Create(menuNodesFactory, (TopPanel)null);
+			base.Create(menuNodesFactory, null);
 		}
 
 		protected override Node CreateNode(MenuNodesFactory menuNodesFactory)

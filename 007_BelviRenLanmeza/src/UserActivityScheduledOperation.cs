@@ -15,8 +15,8 @@ namespace BelviRen.Lanmeza
 
         public UserActivitySchedulingConfig(ConfigProvider config)
         {
-            var stunConfig = config.Get<GameConfig>(KnownConfigs.Config.GetDescription());
-            PeriodInMinutes = stunConfig.ReportUserActivityPeriod;
+            var gameConfig = config.Get<GameConfig>(KnownConfigs.Config.GetDescription());
+            PeriodInMinutes = gameConfig.ReportUserActivityPeriod;
         }
     }
 
