@@ -267,8 +267,8 @@ namespace BelviRen.Challenge
                 // throwing.
                 if (_userInfoHolder.Profile.ChallengeIndex < configChallenges.Challenges.Length)
                 {
-                    var something = configChallenges.Challenges[_userInfoHolder.Profile.ChallengeIndex];
-                    Load(something);
+                    var challengeConfig = configChallenges.Challenges[_userInfoHolder.Profile.ChallengeIndex];
+                    Load(challengeConfig);
                 }
                 else
                 {

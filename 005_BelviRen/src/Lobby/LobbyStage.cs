@@ -1562,7 +1562,7 @@ namespace BelviRen.Lobby
             var rewards = _gameConfig.ScoreboardRewards ?? new[]{10, 5, 1};
             // Candidates are all bots plus friends found in the reward models, with each friend's
             // score overwritten by the friend list value.
-            var models2 = models.Where(b => b.IsBot).ToList();
+            var rewardCandidates = models.Where(b => b.IsBot).ToList();
             for (int i = 0; i < friends.Count; i++)
             {
                 var friend = friends[i];
@@ -1571,53 +1571,53 @@ namespace BelviRen.Lobby
                 if (model != null)
                 {
                     model.Score = (int)friend.Score.Value;
-                    models2.Add(model);
+                    rewardCandidates.Add(model);
                 }
             }
 
             // Keeps only as many top scorers as there are rewards. The player is appended if they
             // fell outside that set, and the list is sorted again.
-            models2 = models2.OrderByDescending(t => t.Score).ToList();
-            if (models2.Count > rewards.Length)
+            rewardCandidates = rewardCandidates.OrderByDescending(t => t.Score).ToList();
+            if (rewardCandidates.Count > rewards.Length)
             {
-                models2 = models2.GetRange(0, rewards.Length);
+                rewardCandidates = rewardCandidates.GetRange(0, rewards.Length);
             }
             // The player may come from the full model list when they were outside the top entries.
-            var player = models2.FirstOrDefault(m => m.IsPlayer);
+            var player = rewardCandidates.FirstOrDefault(m => m.IsPlayer);
             LeaderBoardModel self = player ?? models.FirstOrDefault(m => m.IsPlayer);
             if (player == null)
             {
-                models2.Add(self);
+                rewardCandidates.Add(self);
             }
-            models2 = models2.OrderByDescending(t => t.Score).ToList();
+            rewardCandidates = rewardCandidates.OrderByDescending(t => t.Score).ToList();
             // After sorting, a surplus last entry is dropped unless it is the player. Example:
             // with 3 rewards and the player in 4th place, 4 entries remain and the player gets no
             // reward, because index 3 has none.
-            if (models2.Count > rewards.Length && models2.Last().SocialId != self.SocialId)
+            if (rewardCandidates.Count > rewards.Length && rewardCandidates.Last().SocialId != self.SocialId)
             {
-                models2.RemoveAt(models2.Count - 1);
+                rewardCandidates.RemoveAt(rewardCandidates.Count - 1);
             }
 
-            for (int i = 0; i < models2.Count; i++)
+            for (int i = 0; i < rewardCandidates.Count; i++)
             {
                 if (i < rewards.Length)
                 {
-                    models2[i].Reward = rewards[i];
-                    models2[i].Rank = i;
+                    rewardCandidates[i].Reward = rewards[i];
+                    rewardCandidates[i].Rank = i;
                 }
             }
 
-            for (int i = 0; i < models2.Count; i++)
+            for (int i = 0; i < rewardCandidates.Count; i++)
             {
                 if (i < rewards.Length)
                 {
-                    models2[i].Reward = rewards[i];
+                    rewardCandidates[i].Reward = rewards[i];
                 }
                 // Brag candidates are real friends, not bots or the player, whose weekly score is
                 // below the player's high score.
-                if (_profile.HighScore > models2[i].Score && !models2[i].IsBot && !models2[i].IsPlayer)
+                if (_profile.HighScore > rewardCandidates[i].Score && !rewardCandidates[i].IsBot && !rewardCandidates[i].IsPlayer)
                 {
-                    bragModels.Add(models2[i]);
+                    bragModels.Add(rewardCandidates[i]);
                 }
             }
 
@@ -1625,13 +1625,13 @@ namespace BelviRen.Lobby
             if (self.Reward > 0)
             {
                 string eventToken = EventTokenGenerator.GenerateEventToken();
-                _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, BonusEvent.Category.WeeklyChallenge, BonusEvent.Type.Gems.ToString(), self.Reward, 0, null, models2.IndexOf(self).ToString()));
+                _analyticsService.TrackEvent(new BonusEvent(_userInfoHolder, eventToken, BonusEvent.Category.WeeklyChallenge, BonusEvent.Type.Gems.ToString(), self.Reward, 0, null, rewardCandidates.IndexOf(self).ToString()));
             }
 
             var popup = new RewardPopup(_userAvatarProvider,
                                                           _downloadTaskCreator,
                                                           _downloader);
-            popup.Create(_menuFactory, _top, models2);
+            popup.Create(_menuFactory, _top, rewardCandidates);
             popup.Close += () => OnCloseWeeklyReward(bragModels);
             ShowLowPriorityPopup(popup);
             // Reset and the gem grant happen before the popup is closed, so the reward is kept

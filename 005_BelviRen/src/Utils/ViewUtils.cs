@@ -17,10 +17,10 @@ namespace BelviRen.Utils
         /// <param name="node">Node to resize.</param>
         public static Size Resize(this Node node)
         {
-            int k;
+            int screenHeight;
             ProjectionDescription projectionDescription = node.Game.RenderSupport.DefaultProjectionState.Description;
             // Screen height in projection units. The panel fills it minus the two border nodes.
-            k = (int) projectionDescription.ParallelProjection.Height;
+            screenHeight = (int) projectionDescription.ParallelProjection.Height;
 
             Node topWidthNode = node.FindById("top_width");
             Node bottomWidthNode = node.FindById("bottom_width");
@@ -34,11 +34,11 @@ namespace BelviRen.Utils
 
             int borders = topWidthNode.BoundingRect.Height + bottomWidthNode.BoundingRect.Height;
             int width = resizeNode.SpriteRenderer.Size.Width;
-            int height1 = (k - borders);
-            // How much the nine-patch grows. For example, k=800 and borders=120 give 680, which
-            // adds 80 to a height of 600.
-            float addition = height1 - resizeNode.SpriteRenderer.Size.Height;
-            resizeNode.SpriteRenderer.Size = new Size(width, height1);
+            int panelHeight = (screenHeight - borders);
+            // How much the nine-patch grows. For example, screenHeight=800 and borders=120 give
+            // 680, which adds 80 to a height of 600.
+            float addition = panelHeight - resizeNode.SpriteRenderer.Size.Height;
+            resizeNode.SpriteRenderer.Size = new Size(width, panelHeight);
 
 
             MaskModelNode massNode = node.FindById<MaskModelNode>("scaling_mask");

@@ -51,7 +51,7 @@ namespace BelviRen.Common.Contests
             {
                 // The first update with a running contest sends at once; after that, only once the
                 // period in seconds has passed.
-                if ((object)_contestGetOpponentsCollected == null || IsHighTimeOpponentsUpdate(time))
+                if (_contestGetOpponentsCollected == null || IsHighTimeOpponentsUpdate(time))
                 {
                     _contestGetOpponentsCollected = time;
 

@@ -225,14 +225,14 @@ namespace BelviRen.Lobby.ScrolledShop {
 				
 				// Модифицируем контетнт,
 				
-				float _threshold = _itemSize.Width * 3 + TouchableArea.X;
+				float threshold = _itemSize.Width * 3 + TouchableArea.X;
 				// An item counts as off-screen once it is three widths plus the area offset away
 				// from zero.
-				if (Math.Abs(value.X) >= _threshold)
+				if (Math.Abs(value.X) >= threshold)
 				{
 					var values = items.Values.ToList();
-					Vector2D maxx = values.First();
-					Vector2D minn = values.First();
+					Vector2D rightmost = values.First();
+					Vector2D leftmost = values.First();
 					
 					for(int i4 = 0; i4 < values.Count; i4++)
 					{
@@ -240,25 +240,25 @@ namespace BelviRen.Lobby.ScrolledShop {
 						
 						// The rightmost and leftmost positions are found among all the cached
 						// items.
-						if(temp.X >= maxx.X)
-							maxx = temp;
+						if(temp.X >= rightmost.X)
+							rightmost = temp;
 						
-						if(temp.X <= minn.X)
-							minn = temp;
+						if(temp.X <= leftmost.X)
+							leftmost = temp;
 					}
 					
 					int direction = 1;
-					Vector2D toChange = maxx;
+					Vector2D toChange = rightmost;
 					
 					// An item that left on the right is moved one width left of the leftmost item;
 					// otherwise it is moved one width right of the rightmost item.
 					if (value.X > 0)
 					{
 						direction = -1;
-						toChange = minn;
+						toChange = leftmost;
 					}
-					float xxx = direction * _itemSize.Width + toChange.X;
-					value = new Vector2D(xxx, value.Y);
+					float newX = direction * _itemSize.Width + toChange.X;
+					value = new Vector2D(newX, value.Y);
 					items[index] = value;
 				}
 			}

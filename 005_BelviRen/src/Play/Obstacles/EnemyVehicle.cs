@@ -177,8 +177,8 @@ namespace BelviRen.Play.Obstacles
                 {
                     // The bar fills with damage: 3 of 4 hits left shows 0.25, and it stays hidden
                     // while undamaged.
-                    var val = 1 - (float) _hits/_totalHits;
-                    _hitsProgress.Numeric.SetValues(0, val, 1);
+                    var damageFraction = 1 - (float) _hits/_totalHits;
+                    _hitsProgress.Numeric.SetValues(0, damageFraction, 1);
                     _hitsProgress.Hidden = _hits == _totalHits;
                 }
 

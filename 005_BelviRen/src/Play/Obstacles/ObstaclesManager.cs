@@ -675,13 +675,13 @@ namespace BelviRen.Play.Obstacles
             if (wave >= config.Length - 1)
                 wave = config.Length - 1;
             var levels = config[wave];
-            var num = (int) (RandomGenerator.GetDouble()*100d);
+            var roll = (int) (RandomGenerator.GetDouble()*100d);
             var level = 0;
             var sum = 0;
             for (; level < levels.Length - 1; level++)
             {
                 sum += levels[level];
-                if (sum >= num)
+                if (sum >= roll)
                     break;
             }
             return level;
