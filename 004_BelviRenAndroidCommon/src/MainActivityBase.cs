@@ -135,8 +135,8 @@ namespace BelviRen.Android.Common
             {
                 if (intent.HasExtra("notificationType"))
                 {
-                    var contentId = intent.Extras.GetString("notificationType");
-                    _launchOptionsStore.StoreFromNotification(contentId);
+                    var notificationType = intent.Extras.GetString("notificationType");
+                    _launchOptionsStore.StoreFromNotification(notificationType);
                     Log.Info("Launch from notification" + intent.DataString);
                 }
             }

@@ -64,8 +64,8 @@ namespace BelviRen
         {
             // On a miss this asks for a new video to be cached and checks again, so it returns
             // true only if one is already ready.
-            var r = Chartboost.HasRewardedVideo(CBLocation.LocationDefault);
-            if (!r)
+            var hasRewardedVideo = Chartboost.HasRewardedVideo(CBLocation.LocationDefault);
+            if (!hasRewardedVideo)
             {
                 Chartboost.CacheRewardedVideo(CBLocation.LocationDefault);
             }

@@ -162,10 +162,10 @@ namespace BelviRen.Android
         public INotificationMessage SendLocalPush(string title, string message, string type, TimeSpan when, string id)
         {
             var pendingIntent = CreateIntent(title, message, type);
-            var calendar = (AlarmManager)_activity.GetSystemService(Context.AlarmService);
+            var alarmManager = (AlarmManager)_activity.GetSystemService(Context.AlarmService);
             // ElapsedRealtime is relative to boot, so the alarm fires after the delay, e.g. a 2
             // hour TimeSpan adds 7,200,000 ms to the current clock.
-            calendar.Set(AlarmType.ElapsedRealtime, SystemClock.ElapsedRealtime() + (long)when.TotalMilliseconds, pendingIntent);
+            alarmManager.Set(AlarmType.ElapsedRealtime, SystemClock.ElapsedRealtime() + (long)when.TotalMilliseconds, pendingIntent);
 
             // The stored time is wall-clock UTC, unlike the alarm, which uses boot-relative time.
             var notificationMessage = new BaseNotificationMessage(type, message, title, DateTime.UtcNow + when,id);
@@ -183,8 +183,8 @@ namespace BelviRen.Android
             Save();
 
             var pendingIntent = CreateIntent(message.Title, message.Message, message.Type);
-            var calendar = (AlarmManager)_activity.GetSystemService(Context.AlarmService);
-            calendar.Cancel(pendingIntent);
+            var alarmManager = (AlarmManager)_activity.GetSystemService(Context.AlarmService);
+            alarmManager.Cancel(pendingIntent);
         }
 
         private PendingIntent CreateIntent(string title, string message, string type)

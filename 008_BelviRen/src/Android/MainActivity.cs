@@ -192,9 +192,9 @@ namespace BelviRen.Android
             {
                 if ( intent.HasExtra( "notificationType" ) )
                 {
-                    string launchUrl = intent.Extras.GetString( "notificationType" );
+                    string notificationType = intent.Extras.GetString( "notificationType" );
                     
-                    LaunchOptionsStoreEx.StoreFromNotification(_launchOptionsStore, launchUrl);
+                    LaunchOptionsStoreEx.StoreFromNotification(_launchOptionsStore, notificationType);
                 }
             }
             catch ( Exception )
