@@ -14,12 +14,12 @@ namespace Pulse.BitmapFont
 		public static bool IsCompatible(Stream st)
 		{
 			var res = true;
-			var str = new byte[] { (byte)'B', (byte)'I', (byte)'N', (byte)'F', (byte)'F', (byte)'O', (byte)'N', (byte)'T' };
-			var buf = new byte[8];
+			var signature = new byte[] { (byte)'B', (byte)'I', (byte)'N', (byte)'F', (byte)'F', (byte)'O', (byte)'N', (byte)'T' };
+			var buf = new byte[IdLength];
 			st.Read(buf, 0, IdLength);
 			for (var i = 0; i < IdLength; i++)
 			{
-				res = res && (buf[i] == str[i]);
+				res = res && (buf[i] == signature[i]);
 			}
 			return res;
 		}
@@ -31,7 +31,7 @@ namespace Pulse.BitmapFont
 			{
 				// Layout: 8-byte id, 5 ignored bytes, a skipped Int16-length block, line height,
 				// base line, an Int16-length UTF-8 texture name, then counted glyphs and kernings.
-				reader.ReadBytes(8);
+				reader.ReadBytes(IdLength);
 				reader.Read(new byte[5], 0, 5);
 				var length = reader.ReadInt16();
 				var buffer = new byte[length];

@@ -17,19 +17,19 @@ namespace Pulse.Graphics
 
         public QuadIndices(IGraphicsDevice device) : base(device)
         {
-            ushort num = 0;
+            ushort firstVertex = 0;
 
             _indices = new ushort[MaxIndices];
             // Each quad uses vertices n..n+3 as triangles (n, n+1, n+2) and (n, n+2, n+3).
             for (int i = 0; i + 6 - 1 < MaxIndices; i += 6)
             {
-                _indices[i] = num;
-                _indices[i + 1] = (ushort)(num + 1);
-                _indices[i + 2] = (ushort)(num + 2);
-                _indices[i + 3] = num;
-                _indices[i + 4] = (ushort)(num + 2);
-                _indices[i + 5] = (ushort)(num + 3);
-                num += 4;
+                _indices[i] = firstVertex;
+                _indices[i + 1] = (ushort)(firstVertex + 1);
+                _indices[i + 2] = (ushort)(firstVertex + 2);
+                _indices[i + 3] = firstVertex;
+                _indices[i + 4] = (ushort)(firstVertex + 2);
+                _indices[i + 5] = (ushort)(firstVertex + 3);
+                firstVertex += 4;
             }
 
             IndexBuffer = device.CreateIndexBuffer(IndexSize.UnsignedShort, _indices.Length, BufferUsage.Static);

@@ -39,29 +39,29 @@ namespace Pulse.Zip
         {
             // Clamps count to the bytes remaining; at or past the end, count becomes 0 and Read
             // returns 0.
-            long num = _length - _position;
-            if (num < 0L)
+            long remaining = _length - _position;
+            if (remaining < 0L)
             {
-                num = 0L;
+                remaining = 0L;
             }
 
-            if (count > num)
+            if (count > remaining)
             {
-                count = (int)num;
+                count = (int)remaining;
             }
 
-            int num2;
+            int bytesRead;
             lock (_baseStream)
             {
                 // Seeks on every read so several bounded streams over one base stream don't
                 // disturb each other's positions.
                 _baseStream.Seek(_origin + _position, SeekOrigin.Begin);
-                num2 = _baseStream.Read(buffer, offset, count);
+                bytesRead = _baseStream.Read(buffer, offset, count);
             }
 
             // Advances by the bytes actually read, which may be fewer than requested.
-            _position += num2;
-            return num2;
+            _position += bytesRead;
+            return bytesRead;
         }
 
         /// <summary>Writing is not supported; will raise.</summary>

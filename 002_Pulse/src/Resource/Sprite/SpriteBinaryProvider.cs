@@ -16,7 +16,7 @@ namespace Pulse.Resource.Sprite
 		{
 			// Fixed 8-byte signature that a binary sprite stream must start with.
 			var data = new byte[] { 0x42, 0x49, 0x4E, 0x46, 0x53, 0x50, 0x52, 0x46 };
-			var idBin = new byte[8];
+			var idBin = new byte[IdLength];
 			// Reads the header and so advances the stream by 8 bytes; the caller must rewind
 			// before GetSpriteResource, which skips the same 8 bytes again.
 			st.Read(idBin,0,IdLength);
@@ -41,7 +41,7 @@ namespace Pulse.Resource.Sprite
 				br.ReadBytes(IdLength);
 				var spriteSize = (int)st.Length;
 				// curPos counts bytes consumed so far, starting after the 8-byte signature.
-				var curPos = 8;
+				var curPos = IdLength;
 
 				//Считываем имя текстуры
 				var nameLength = br.ReadInt16();
