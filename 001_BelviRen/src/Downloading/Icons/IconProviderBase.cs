@@ -166,10 +166,10 @@ namespace BelviRen.Downloading.Icons
 				{
 					_contentCache[contentDir] = new ContentManager(_game, new FileStorage(_localFileSystem.SubstituteVars(contentDir)));
 				}
-			}
 
-			IContentManager contentManager = _contentCache[contentDir];
-			return contentManager;
+				IContentManager contentManager = _contentCache[contentDir];
+				return contentManager;
+			}
 		}
 
 		private void RemoveDownload(IDownloadTask existingTask)

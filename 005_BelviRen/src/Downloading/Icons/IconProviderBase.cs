@@ -163,14 +163,13 @@ namespace BelviRen.Downloading.Icons
         {
             lock (_contentCache)
             {
-                // The check and insert are locked, but the read below is not.
                 if (!_contentCache.ContainsKey(contentDir))
                 {
                     _contentCache[contentDir] = new ContentManager(_game, new FileStorage(_localFileSystem.SubstituteVars(contentDir)));
                 }
+                var contentManager = _contentCache[contentDir];
+                return contentManager;
             }
-            var contentManager = _contentCache[contentDir];
-            return contentManager;
         }
 
         private void RemoveDownload(IDownloadTask existingTask)
