@@ -65,11 +65,11 @@ namespace Pulse.Internal.Audio.OpenSL
         /// </summary>
         protected override void DoEnqueBuffer(AudioBuffer buffer)
         {
-            if (_buffers.Count == 0) {
-                var current = (OpenSlAudioBuffer)buffer;
-                ((OpenSlPullingAudioDevice)AudioDevice).SetBuffer (Player, current.Data, current.DataSize);
-            }
             lock (_buffers) {
+                if (_buffers.Count == 0) {
+                    var current = (OpenSlAudioBuffer)buffer;
+                    ((OpenSlPullingAudioDevice)AudioDevice).SetBuffer (Player, current.Data, current.DataSize);
+                }
                 _buffers.Enqueue ((OpenSlAudioBuffer)buffer);
             }
         }
