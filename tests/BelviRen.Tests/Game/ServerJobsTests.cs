@@ -3,6 +3,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using BelviRen.Common;
 using BelviRen.Common.Contests;
+using BelviRen.Network;
+using BelviRen.Network.Http;
 using BelviRen.Utils;
 using BelviRen.Payments;
 using BelviRen.Social.Network.Api.Payment.Dto;
@@ -20,7 +22,7 @@ namespace BelviRen.Tests.Services
 	/// through the app's operation executor as they start them (their screens need scenes).
 	/// </summary>
 	[Collection(PassThroughFacade.NetworkConfigCollection)]
-	public class ServerJobsTests : IClassFixture<App>
+	public class ServerJobsTests : IClassFixture<App>, ISessionHolder
 	{
 		private readonly App _app;
 		private readonly IOperationExecutor _operations;
@@ -44,6 +46,28 @@ namespace BelviRen.Tests.Services
 			var kept = await _app.Bootstrapper.Resolve<ISocialService>().GetProfile();
 			Assert.Equal(123, Profile.Load(kept.Value.ProfileData.AsMemoryStream()).Coins);
 		}
+
+		[Fact]
+		public async Task TheOvertakenRivalsOfASyncThatTheServerRefusesAreSentWithTheNext()
+		{
+			var holder = _app.Bootstrapper.Resolve<IUserInfoHolder>();
+			var scoreBoard = _app.Bootstrapper.Resolve<IScoreBoardSocialInfo>();
+			var rivals = _app.Bootstrapper.Resolve<RivalsHolder>();
+			var facade = new PassThroughFacade();
+			var expired = new SocialService(new GameApiService(facade, new JsonSerializer(), facade, new RequestSettings()), this, holder, new CryptoManager(), scoreBoard);
+			var overtaken = new[] { "2" };
+			rivals.SetOvertakenRivals(overtaken);
+
+			await new SyncUserProfileOperation(_operations, expired, scoreBoard, holder, rivals).Execute();
+			Assert.Same(overtaken, rivals.GetOvertakenRivals());
+
+			await _operations.StartOperation<SyncUserProfileOperation>();
+			Assert.Null(rivals.GetOvertakenRivals());
+		}
+
+		public string SessionToken => "a session the server never gave";
+		public string LanmezaSessionToken => null;
+		public event Action SessionChanged { add { } remove { } }
 
 		[Fact]
 		public async Task AWeeksScoreboardIsCollectedOnce()

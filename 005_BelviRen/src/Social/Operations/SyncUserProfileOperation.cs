@@ -67,11 +67,14 @@ namespace BelviRen.Social.Operations
                     }
                 }
             }
-            _rivalsHolder.SetOvertakenRivals(null);
-
             var data = await _socialService.SyncProfile(rivals.Count == 0 && !_shouldPushEmptyRewards ? null : profileRewardData, profileOvertakenRivals);
             if(data.HasValue)
             {
+                // Cleared once sent, unless a race that ended meanwhile has set its own.
+                if(_rivalsHolder.GetOvertakenRivals() == profileOvertakenRivals)
+                {
+                    _rivalsHolder.SetOvertakenRivals(null);
+                }
                 _userInfoHolder.UpdateProfile(data.Value.ProfileData, data.Value.User);
                 _scoreBoardSocialInfo.UpdateRewards(data.Value.RewardData);
             }
