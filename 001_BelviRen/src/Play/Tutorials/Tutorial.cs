@@ -18,6 +18,7 @@ namespace BelviRen.Play.Tutorials
 		Node _node;
 		MenuNodesFactory _menuNodesFactory;
 		private bool _done;
+		private bool _waitingForFireState;
 
 		enum Stage
 		{
@@ -44,11 +45,15 @@ namespace BelviRen.Play.Tutorials
 					{
 						SwitchToStage(Stage.Transition);
 					}
-					var stateFire = _node.StateMachine.FindStateById("tutorial_2");
-					stateFire.Entered += () =>
+					if (!_waitingForFireState)
 					{
-						SwitchToStage(Stage.Move);
-					};
+						var stateFire = _node.StateMachine.FindStateById("tutorial_2");
+						stateFire.Entered += () =>
+						{
+							SwitchToStage(Stage.Move);
+						};
+						_waitingForFireState = true;
+					}
 					break;
 				}
 				case Stage.Move:

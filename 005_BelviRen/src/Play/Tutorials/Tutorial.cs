@@ -15,6 +15,7 @@ namespace BelviRen.Play.Tutorials
 		private Node _node;
 		private MenuNodesFactory _menuNodesFactory;
 		private bool _done;
+		private bool _waitingForFireState;
 		private Stage _stage;
 		private PlayerVehicle _playerVehicle;
 		private float _position;
@@ -50,10 +51,14 @@ namespace BelviRen.Play.Tutorials
 					{
 						SwitchToStage(Stage.Transition);
 					}
-					var waitForFireState = _node.StateMachine.FindStateById("tutorial_2");
-					// This subscribes a new handler on every frame spent in the Fire stage, and
-					// each one switches to Move when the state is entered.
-					waitForFireState.Entered += () => SwitchToStage(Stage.Move);
+					// One handler, subscribed on the first frame of the Fire stage, switches to
+					// Move when the state is entered.
+					if (!_waitingForFireState)
+					{
+						var waitForFireState = _node.StateMachine.FindStateById("tutorial_2");
+						waitForFireState.Entered += () => SwitchToStage(Stage.Move);
+						_waitingForFireState = true;
+					}
 					break;
 				case Stage.Move:
 					float position = _playerVehicle.Position.X;
