@@ -477,8 +477,8 @@ namespace Dagger.Internal {
 			try {
 				// Each call makes a new local ref per set. Both are deleted in finally, so
 				// repeated calls do not fill the local reference table.
-				__args [0] = new JValue (global::Android.Runtime.JavaCollection.ToLocalJniHandle (p0)); 
-				__args [1] = new JValue (global::Android.Runtime.JavaCollection.ToLocalJniHandle (p1)); 
+				__args [0] = new JValue (global::Android.Runtime.JavaSet.ToLocalJniHandle (p0)); 
+				__args [1] = new JValue (global::Android.Runtime.JavaSet.ToLocalJniHandle (p1)); 
 
 				if (GetType () == ThresholdType)
 					JNIEnv.CallVoidMethod  (Handle, id_getDependencies_Ljava_util_Set_Ljava_util_Set_, __args);

@@ -1,5 +1,5 @@
 // Stands in for the Java collection wrappers of Xamarin's Mono.Android (JavaArray<T>, JavaList<T>,
-// JavaDictionary<K,V>, JavaCollection, JavaSet): a collection handed to Java becomes a peer object
+// JavaDictionary<K,V>, JavaSet): a collection handed to Java becomes a peer object
 // that holds it, and its handle reads the same collection back.
 using System;
 using System.Collections;
@@ -62,19 +62,16 @@ namespace Android.Runtime
 		}
 	}
 
-	public static class JavaCollection
-	{
-		public static IntPtr ToLocalJniHandle(ICollection items)
-		{
-			return CollectionPeer.ToHandle(items);
-		}
-	}
-
 	public static class JavaSet
 	{
 		public static ICollection FromJniHandle(IntPtr handle, JniHandleOwnership transfer)
 		{
 			return CollectionPeer.FromHandle<ICollection>(handle);
+		}
+
+		public static IntPtr ToLocalJniHandle(ICollection items)
+		{
+			return CollectionPeer.ToHandle(items);
 		}
 	}
 }
