@@ -92,7 +92,7 @@ namespace BelviRen.Payments
             
             // Listeners are told about the product lookup whether it succeeds or fails, so the
             // report comes before the early return.
-            OnProductReceived(product.HasValue ? TransactionStatus.Succesful : TransactionStatus.Failed, product.Value);
+            OnProductReceived(product.HasValue ? TransactionStatus.Success : TransactionStatus.Failed, product.Value);
             
             if (!product.HasValue)
             {
@@ -101,7 +101,7 @@ namespace BelviRen.Payments
             
             var startPurchaseResult = await StartPurchase(CreateRequest(paymentOption,source, featureId));
             
-            OnServerTransactionReceived(startPurchaseResult.HasValue ? TransactionStatus.Succesful : TransactionStatus.Failed, product.Value);
+            OnServerTransactionReceived(startPurchaseResult.HasValue ? TransactionStatus.Success : TransactionStatus.Failed, product.Value);
 
             if (!startPurchaseResult.HasValue)
             {
@@ -123,7 +123,7 @@ namespace BelviRen.Payments
                 isCanceled = true;
             }
 
-            OnNativeTransactionReceived(isCanceled ? TransactionStatus.Canceled : transaction.HasValue ? TransactionStatus.Succesful : TransactionStatus.Failed, product.Value);
+            OnNativeTransactionReceived(isCanceled ? TransactionStatus.Canceled : transaction.HasValue ? TransactionStatus.Success : TransactionStatus.Failed, product.Value);
             
             // The server transaction is already open at this point, so both a cancel and a failure
             // must release it on the server before returning.
@@ -137,7 +137,7 @@ namespace BelviRen.Payments
             // listeners as a success.
             var finishPurchseResult = await FinichPurchase(transaction.Value, product.Value, startPurchaseResult.Value.TransactionId);
             
-            OnFinishPurchase(finishPurchseResult.Status == PaymentStatus.Failed ? TransactionStatus.Failed : TransactionStatus.Succesful, product.Value);
+            OnFinishPurchase(finishPurchseResult.Status == PaymentStatus.Failed ? TransactionStatus.Failed : TransactionStatus.Success, product.Value);
 
             return finishPurchseResult.Status;
         }
