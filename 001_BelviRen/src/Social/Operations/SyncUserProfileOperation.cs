@@ -43,8 +43,7 @@ namespace BelviRen.Social.Operations
 
         protected override async Task InternalExecute(CancellationToken token)
         {
-            // Read before the clear below, so the previous overtaken set still reaches
-            // SyncProfile.
+            // The overtaken set stored by the last race; SyncProfile sends it.
             var oldOvertaken = _rivalsHolder.GetOvertakenRivals();
 
             var rivals = _scoreBoardSocialInfo.GetRivals();
@@ -80,13 +79,14 @@ namespace BelviRen.Social.Operations
                     rewardData.Bragged.Add(rival, (int) braggedState);
             }
 
-            // Cleared before the sync call, so the old set is gone locally even if SyncProfile
-            // fails.
-            _rivalsHolder.SetOvertakenRivals(null);
-
             // With no rivals, null is sent unless empty rewards were asked for, e.g. rivals 0 and
             // flag false gives null.
             await _socialService.SyncProfile(rivals.Count == 0 && !_shouldPushEmptyRewards ? null : rewardData, oldOvertaken);
+
+            // Cleared only after the sync call, so a failed sync keeps the set for the next one,
+            // and a set stored by a race that ended meanwhile stays.
+            if (_rivalsHolder.GetOvertakenRivals() == oldOvertaken)
+                _rivalsHolder.SetOvertakenRivals(null);
 
             // Challenges are refreshed only after the profile sync completes without throwing.
             await _operationExexcutor.StartOperation<UpdateChallengesOperation>();
